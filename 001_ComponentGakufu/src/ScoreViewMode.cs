@@ -1,0 +1,9 @@
+namespace Component_Gakufu
+{
+	public enum ScoreViewMode
+	{
+		Normal,
+		Western,
+		Indian
+	}
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+namespace briraTix.Dalnodex.Models
+{
+    public enum ClassInfoDisplayType
+    {
+        TITLE,
+        PRODUCER
+    }
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+using UnityEngine.UI;
+using briraTix.Dalnodex.Utilities;
+
+namespace briraTix.Dalnodex.Ui
+{
+    public class LanguageButtonControl : MonoBehaviour
+    {
+    }
+}

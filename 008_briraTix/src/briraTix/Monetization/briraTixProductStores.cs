@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace briraTix.Monetization
+{
+    public enum briraTixProductStores
+    {
+        GooglePlay,
+        MacAppStore,
+        AppSpecificServer
+    }
+}
