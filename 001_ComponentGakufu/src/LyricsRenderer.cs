@@ -52,7 +52,7 @@ namespace Component_Gakufu
 					}
 				}
 
-				var lyricView = new LyricView(musicFont, text, noteView);
+				var lyricView = new LyricView(musicFont, text, noteView, null);
 				lyricView.LaneIndex = lane;
 				lyricView.Staff = noteView.FirstNotehead.Staff;
 				lyricView.Position.x = 18.5f;

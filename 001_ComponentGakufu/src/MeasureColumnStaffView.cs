@@ -113,7 +113,7 @@ namespace Component_Gakufu
                 {
                     var graceNoteLinkSprite = firstNote.MeasureView.ScoreView.MusicFont.WhiteSprite;
                     var p = lastNote.FirstNotehead.Position + lastNote.Position - new Vector2(lastNote.LeftWidth + 10, 0);
-                    var graceNoteLink = new VectorSprite(graceNoteLinkSprite, p, Vector2.one, Vector2.zero) { Color = Color.clear };
+                    var graceNoteLink = new VectorSprite(graceNoteLinkSprite, p, Vector2.one, Vector2.zero) { Color = UnityEngine.Color.clear };
                     Items.Add(graceNoteLink);
                 }
             }

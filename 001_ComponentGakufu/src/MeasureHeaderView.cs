@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using Component_MusicXml;
 using UnityEngine;
 using Component_Vector;
+using Time = Component_MusicXml.Time;
 
 namespace Component_Gakufu
 {

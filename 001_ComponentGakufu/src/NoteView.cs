@@ -25,10 +25,10 @@ namespace Component_Gakufu
 
         public static Color[] VoiceColors = new Color[]
         {
-            Color.blue,
-            Color.green,
-            Color.yellow,
-            Color.magenta,
+            UnityEngine.Color.blue,
+            UnityEngine.Color.green,
+            UnityEngine.Color.yellow,
+            UnityEngine.Color.magenta,
         };
 
         public float? DefaultX;
@@ -165,7 +165,7 @@ namespace Component_Gakufu
             {
                 IsRest = true;
 
-                if (note.Rest.Measure != null && note.Rest.Measure == YesNo.yes)
+                if (note.Rest.Measure != null && note.Rest.Measure == YesNo.Yes)
                 {
                     NoteType = NoteTypeValue.whole;
                 }
@@ -176,7 +176,7 @@ namespace Component_Gakufu
             }
 
             IsGrace = note.Grace != null;
-            IsSlashedGrace = note.Grace != null && note.Grace.Slash != null && note.Grace.Slash == YesNo.yes;
+            IsSlashedGrace = note.Grace != null && note.Grace.Slash != null && note.Grace.Slash == YesNo.Yes;
             IsUnpitched = note.Unpitched != null;
             IsCue = note.Cue;
             Dots = note.Dots != null ? note.Dots.Length : 0;
@@ -514,7 +514,7 @@ namespace Component_Gakufu
             }
             else
             {
-                accidental = new AccidentalView(MusicFont, note.Accidental.Value, note.Accidental.Parentheses != null && note.Accidental.Parentheses == YesNo.yes, notehead.NoteView.ScaleModifier);
+                accidental = new AccidentalView(MusicFont, note.Accidental.Value, note.Accidental.Parentheses != null && note.Accidental.Parentheses == YesNo.Yes, notehead.NoteView.ScaleModifier);
             }
 
             accidental.Position.y = notehead.Position.y;

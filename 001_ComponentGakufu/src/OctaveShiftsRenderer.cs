@@ -149,10 +149,10 @@ namespace Component_Gakufu
 
                 Vector2 start = DirectionsRenderer.CalculateDirectionViewPosition(musicFont, item.StartColumn,
                                                                                   item.Start.Position, null,
-                                                                                  item.StaffIndex);
+                                                                                  item.StaffIndex, 0, null);
                 Vector2 end =
                     DirectionsRenderer.CalculateDirectionViewPosition(musicFont, endColumn, item.End.Position, null,
-                                                                      item.StaffIndex, offsetExtra);
+                                                                      item.StaffIndex, offsetExtra, null);
                 // The start and end are pulled left by different amounts. The clamp below then
                 // keeps a same-measure span at least 96 units wide.
                 start.x -= 32;

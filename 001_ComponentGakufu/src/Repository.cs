@@ -183,7 +183,7 @@ namespace Component_Gakufu
                 // per measure piece.
                 MeasureView.RenderMultiMeasureSpan(startNoteHead.NoteView.MeasureView, startPoint, endNoteHead.NoteView.MeasureView, endPoint, -font.SpaceHeight*2f, -font.SpaceHeight*0.5f, (m, s, e, i, c) =>
                 {
-                    var slur = SlursRenderer.CreateSlurView(s, e, direction, height, thickness);
+                    var slur = SlursRenderer.CreateSlurView(s, e, direction, height, thickness, null);
                     slur.Sprite = font.AntiAliasLineSprite;
                     m.VectorCanvas.Add(slur);
                 });

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 
 using Component_MusicXml;
+using Component_Vector;
 
 using UnityEngine;
 
@@ -135,7 +136,7 @@ namespace Component_Gakufu
                     float offset = staffData.IsBracketed ? -24 : 0;
                     for (int t = 0; t < tunings.Length; t++)
                     {
-                        VectorText tuning = new VectorText(MusicFont.TextFont, tunings[t].TuningStep.ToString(),scale:1f/3f,alignment:TextAlignment.Center, verticalTextAlignment:VerticalTextAlignment.Center);
+                        VectorText tuning = new VectorText(MusicFont.TextFont, tunings[t].TuningStep.ToString(),scale:1f/3f,alignment:TextAlignment.Center, verticalAlignment:VerticalTextAlignment.Center);
                         tuning.Position.x = Measures[0].leftMargin - 20 + offset;
                         // String t sits on line t+1, so the first tuning entry labels the first
                         // line.
@@ -151,7 +152,7 @@ namespace Component_Gakufu
                         str += tunings[t].TuningStep.ToString();
                     }
                     Debug.Log(str);
-                                           VectorText tuning = new VectorText(MusicFont.TextFont, str,scale:0.3f, alignment:TextAlignment.Left, verticalTextAlignment:VerticalTextAlignment.Bottom);
+                                           VectorText tuning = new VectorText(MusicFont.TextFont, str,scale:0.3f, alignment:TextAlignment.Left, verticalAlignment:VerticalTextAlignment.Bottom);
                         tuning.Position.x = Measures[0].leftMargin + 10;
                         tuning.Position.y = staffData.Top - 60;
 			     Measures[0].VectorCanvas.Add(tuning);

@@ -51,7 +51,7 @@ public static class KeyExtensions
 	static readonly float[] c4Flats = new float[] { 3.5f, 5.0f, 3.0f, 4.5f, 2.5f, 4.0f, 2.0f, };
 
 	//────────────────
-	public static int Normalize( int fifths, bool allowSevenAccidentals = true )
+	public static int Normalize( this int fifths, bool allowSevenAccidentals = true )
 	{
 		var value = fifths;
 		if( allowSevenAccidentals )
@@ -68,7 +68,7 @@ public static class KeyExtensions
 	}
 
 	//────────────────
-	public static int Transpose( int fifths, int transpose )
+	public static int Transpose( this int fifths, int transpose )
 	{
 		// Multiples of an octave keep the key; otherwise each semitone moves 7 fifths, e.g. +1
 		// from 0 gives 7, C♯ major.

@@ -6,7 +6,7 @@ public static class MetronomeExtensions
 	/// </summary>
 	public static string ToText( this Metronome metronome )
 	{
-		if( metronome.BeatUnit == null ) return null;
+		if( metronome.BeatUnit == null || metronome.PerMinute == null ) return null;
 
 		var beatUnit = GetBeatUnit( metronome.BeatUnit.Value );
 		if( beatUnit == null ) return null;
@@ -16,7 +16,6 @@ public static class MetronomeExtensions
 		// One " ." per dot entry, whatever the entry holds.
 		foreach( var d in metronome.BeatUnitDot ) sb.Append( " ." );
 		sb.Append( "=" );
-		// PerMinute is read without a null check.
 		sb.Append( metronome.PerMinute.Value );
 		return sb.ToString();
 	}

@@ -2,7 +2,7 @@ namespace Component_MusicXml {
 public static class PitchExtensions
 {
 	//────────────────
-	public static float ToLine( this Unpitched unpitched, Clef clef, bool ignoreOctave )
+	public static float ToLine( this Unpitched unpitched, Clef clef, bool ignoreOctave = false )
 	{
 		// Unpitched notes with no display position default to B4.
 		var step = unpitched.DisplayStep ?? Step.B;
@@ -11,7 +11,7 @@ public static class PitchExtensions
 	}
 
 	//────────────────
-	public static float ToLine( this Pitch pitch, Clef clef, bool ignoreOctave )
+	public static float ToLine( this Pitch pitch, Clef clef, bool ignoreOctave = false )
 	{
 		return ToLine( pitch.Step, pitch.Octave, clef, ignoreOctave );
 	}

@@ -109,7 +109,7 @@ public static class XmlHelper
 		return enumerable.ToArray();
 	}
 
-	public static T[] ElmListObj<T>( this XElement root, string name, Func<XElement, T> create, bool removeNull )
+	public static T[] ElmListObj<T>( this XElement root, string name, Func<XElement, T> create, bool removeNull = false )
 	{
 		IEnumerable<T> enumerable = root.Elements( name ).Select( create );
 		if( removeNull )

@@ -4,6 +4,11 @@ using Component_SongPlayer;
 using UnityEngine;
 
 namespace Component_Ongaku {
+	/// <summary>
+	/// data is interleaved floats, and channels gives the interleave count.
+	/// </summary>
+	public delegate void AudioLoaderResult(bool success, float[] data, int channels, int sampleRate);
+
   public partial class AudioData {
     public readonly int Channels;
     public readonly ByteShortArray Data;
@@ -75,6 +80,12 @@ namespace Component_Ongaku {
     public void ToWave(string path) {
       using (var fileStream = File.Create(path))
         ToWave(fileStream);
+    }
+
+    private static void ConvertToPcm16(IList<float> src, out ByteShortArray data) {
+      data = new ByteShortArray(src.Count * 2);
+      for (var i = 0; i < src.Count; i++)
+        data.Shorts[i] = (short)(Mathf.Clamp(src[i], -1f, 1f) * short.MaxValue);
     }
 
     private static short GetMaxAbs(short[] data, int offset, int count, int channels, int channelOffset) {

@@ -75,7 +75,7 @@ namespace Component_SongPlayer
             // when none exists or the first comes later.
             if ((timeSigEvents.Count == 0) || (timeSigEvents[0].AbsoluteTime > 0))
             {
-                timeSigEvents.Insert(0, new TimeSignatureEvent(0, 4, 4, 0, 0));
+                timeSigEvents.Insert(0, new TimeSignatureEvent(0, 4, 2, 0, 0));
             }
             TimeSignature = timeSigEvents[0];
             if (KeySignatureEvent == null)

@@ -68,7 +68,7 @@ namespace Component_Vector
         /// <summary>
         /// Returns only the width; see the overload for height and baseline.
         /// </summary>
-        public float MeasureText(string text, float scale)
+        public float MeasureText(string text, float scale = 1.0f)
         {
             float width, height, offsetY;
 

@@ -8,5 +8,7 @@ namespace Component_Vector
         Top = 0,
         Middle = 1,
         Bottom = 2,
+        Center = Middle,
+        Auto = 3,
     }
 }

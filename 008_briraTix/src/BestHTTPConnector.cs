@@ -3,6 +3,8 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 
+namespace BestHTTPConnector
+{
 /// <summary>
 /// Wraps BestHTTP requests. Every public call sends at once, returns the live HTTPRequest so the
 /// caller can abort it, and reports failure through a callback instead of an exception.
@@ -472,6 +474,8 @@ public class BestHTTPConnector : WebConnector
             }
         }
     }
+
+}
 
     #region public enum
 

@@ -7,6 +7,8 @@ using Newtonsoft.Json;
 using LitJson;
 using briraTix.Dalnodex.DataAccess;
 using briraTix.Dalnodex.Data.Entities;
+using briraTix.Dalnodex.Environment;
+using briraTix.Dalnodex.Utilities;
 
 /// <summary>
 /// Signs the user in by opening a browser login page and polling a server, and queries Graph API

@@ -56,7 +56,7 @@ public class HttpConnector : MonoBehaviour {
         // Dns.GetHostEntry is a synchronous lookup, so this blocks the calling thread until DNS
         // answers or fails.
         try {
-            System.Net.Dns.GetHostEntry("www.google.com");
+            System.Net.Dns.GetHostEntry(briraTix.Dalnodex.Environment.EnvironmentVariables.ConnectivityHost);
             return true;
         } catch (Exception e1) {
             Debug.Log("Error! There is no internet connection available. " + e1);

@@ -227,7 +227,7 @@ namespace briraTix.Dalnodex.DataAccess
 			{
 				// Synchronous DNS lookup on the calling thread, so it blocks until resolution
 				// completes or fails. Any exception counts as offline.
-				Dns.GetHostEntry("www.google.com");
+				Dns.GetHostEntry(EnvironmentVariables.ConnectivityHost);
 				return true;
 			}
 			catch
@@ -266,7 +266,7 @@ namespace briraTix.Dalnodex.DataAccess
 			var first = _isInternetConnected;
 			try
 			{
-				Dns.GetHostEntry("www.google.com");
+				Dns.GetHostEntry(EnvironmentVariables.ConnectivityHost);
 				_isInternetConnected = true;
 				OfflineMode = false;
 
@@ -843,9 +843,9 @@ namespace briraTix.Dalnodex.DataAccess
 			Action<HTTPErrorResponseCode> CallBackFailed = error =>
 			{
 				Debug.Log("Chg Pwd Server failed with error: " + error);
-				// Error and NoResponse are shown as a wrong current password. Every other code is
+				// Error and None (a non-2xx reply) are shown as a wrong current password. Every other code is
 				// shown as a general failure.
-				if (error == HTTPErrorResponseCode.Error || error == HTTPErrorResponseCode.NoResponse)
+				if (error == HTTPErrorResponseCode.Error || error == HTTPErrorResponseCode.None)
 				{
 					onPasswordChangeComplete(Enum.DisplayableMessage.ChangePasswordMissmatch);
 				}

@@ -438,7 +438,7 @@ namespace briraTix.Dalnodex.Internal
 		void IEventListener<OnSendDisplayResults>.HandleEvent(OnSendDisplayResults message)
 		{
 			// Only world searches are reported to analytics.
-			if (message.SearchType == Search.SearchTypes.World)
+			if (message.SearchType == Enum.Search.SearchTypes.World)
 			{
 				analyticsController.SearchReturnEvent(message);
 			}

@@ -47,7 +47,7 @@ namespace briraTix.Dalnodex.Internal
         {
             DataManager.Instance.GetMidiURL(p_userProfile, p_userSong, (DisplayableMessage Error, string URL, DateTime transactionTime) =>
            {
-               if (Error == DisplayableMessage.NONE)
+               if (Error == DisplayableMessage.None)
                {
                    // A stored path whose file has since been deleted counts as missing, so the
                    // song is downloaded again instead of failing later on open.
@@ -68,7 +68,7 @@ namespace briraTix.Dalnodex.Internal
                            // again below.
                            MonoBehaviourSingleton<Blocker>.Instance.Show();
 
-                           if (downloadMIDIsuccess == DisplayableMessage.NONE)
+                           if (downloadMIDIsuccess == DisplayableMessage.None)
                            {
                                // The encrypted path is what gets saved, so later calls take the
                                // cached branch and skip the download.

@@ -122,7 +122,7 @@ namespace briraTix.Dalnodex.Ui
 
 			// Password change only makes sense for accounts created in the app itself and needs a
 			// connection.
-			ChangePasswordGameObject.SetActive(PlayerPreferencesManager.LastLoginSocialNetwork == SocialNetwork.DALNODEX && MonoBehaviourSingleton<GuiManager>.Instance.IsInternetUp);
+			ChangePasswordGameObject.SetActive(PlayerPreferencesManager.LastLoginSocialNetwork == SocialNetwork.NONE && MonoBehaviourSingleton<GuiManager>.Instance.IsInternetUp);
 			LegalGameObject.SetActive(MonoBehaviourSingleton<GuiManager>.Instance.IsInternetUp);
 
 			UserNameText.text = Login.LoginInterface.Instance.UserLoggedIn ? $"{MonoBehaviourSingleton<GuiManager>.Instance.UserProfile.FirstName} {MonoBehaviourSingleton<GuiManager>.Instance.UserProfile.LastName}" : string.Empty;

@@ -1,0 +1,10 @@
+namespace Component_MusicXml
+{
+    [ModelType("simpleType")]
+    public enum AboveBelow
+    {
+        [Text("above")] Above,
+        [Text("below")] Below,
+        [Text("above")] above = Above,
+    }
+}

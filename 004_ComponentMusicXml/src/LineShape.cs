@@ -1,0 +1,9 @@
+namespace Component_MusicXml
+{
+    [ModelType("simpleType")]
+    public enum LineShape
+    {
+        [Text("straight")] Straight,
+        [Text("curved")] Curved,
+    }
+}

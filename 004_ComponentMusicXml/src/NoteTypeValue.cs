@@ -1,0 +1,40 @@
+namespace Component_MusicXml
+{
+    [ModelType("simpleType")]
+    public enum NoteTypeValue
+    {
+        [Text("1024th")] Note1024,
+        [Text("512th")] Note512,
+        [Text("256th")] Note256,
+        [Text("128th")] Note128,
+        [Text("64th")] Note64,
+        [Text("32nd")] Note32,
+        [Text("16th")] Note16,
+        [Text("eighth")] Eighth,
+        [Text("quarter")] Quarter,
+        [Text("half")] Half,
+        [Text("whole")] Whole,
+        [Text("breve")] Breve,
+        [Text("long")] Long,
+        [Text("maxima")] Maxima,
+        EightDotted,
+        [Text("1024th")] _1024th = Note1024,
+        [Text("512th")] _512th = Note512,
+        [Text("256th")] _256th = Note256,
+        [Text("128th")] _128th = Note128,
+        [Text("64th")] _64th = Note64,
+        [Text("32nd")] _32nd = Note32,
+        [Text("16th")] _16th = Note16,
+        [Text("eighth")] _Eighth = Eighth,
+        [Text("quarter")] _Quarter = Quarter,
+        [Text("half")] _Half = Half,
+        [Text("whole")] _Whole = Whole,
+        [Text("long")] _Long = Long,
+        [Text("quarter")] quarter = Quarter,
+        [Text("whole")] whole = Whole,
+        [Text("breve")] breve = Breve,
+        [Text("long")] longa = Long,
+        [Text("maxima")] maxima = Maxima,
+        [Text("breve")] Double = Breve,
+    }
+}

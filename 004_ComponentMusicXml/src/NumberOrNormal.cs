@@ -1,0 +1,7 @@
+namespace Component_MusicXml
+{
+    [ModelType("simpleType")]
+    public class NumberOrNormal
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace Component_MusicXml
+{
+    [ModelType("simpleType")]
+    public enum ShowFrets
+    {
+        [Text("numbers")] Numbers,
+        [Text("letters")] Letters,
+    }
+}

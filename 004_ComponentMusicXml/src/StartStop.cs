@@ -1,0 +1,9 @@
+namespace Component_MusicXml
+{
+    [ModelType("simpleType")]
+    public enum StartStop
+    {
+        [Text("start")] Start,
+        [Text("stop")] Stop,
+    }
+}

@@ -1,0 +1,10 @@
+namespace Component_MusicXml
+{
+    [ModelType("simpleType")]
+    public enum StartStopSingle
+    {
+        [Text("start")] Start,
+        [Text("stop")] Stop,
+        [Text("single")] Single,
+    }
+}

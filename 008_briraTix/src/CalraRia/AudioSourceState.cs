@@ -1,0 +1,7 @@
+namespace CalraRia
+{
+    public enum AudioSourceState
+    {
+        FREE
+    }
+}

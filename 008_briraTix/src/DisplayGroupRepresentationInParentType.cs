@@ -1,0 +1,7 @@
+public enum DisplayGroupRepresentationInParentType
+{
+    HIDDEN,
+    BUTTON,
+    HEADER,
+    CUSTOM_OBJECT
+}

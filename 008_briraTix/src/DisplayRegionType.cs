@@ -1,0 +1,6 @@
+public enum DisplayRegionType
+{
+    BODY,
+    HEADER,
+    BOTTOM
+}

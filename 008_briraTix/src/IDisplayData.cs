@@ -1,0 +1,4 @@
+public interface IDisplayData
+{
+    DisplayObjectType GetDisplayType();
+}

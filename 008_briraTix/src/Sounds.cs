@@ -1,0 +1,12 @@
+public enum Sounds
+{
+    WindowOpen,
+    WindowClose,
+    TurnOn,
+    Kaboom,
+    VampireOut,
+    ResultsReady,
+    Like,
+    GenericTap,
+    Error
+}

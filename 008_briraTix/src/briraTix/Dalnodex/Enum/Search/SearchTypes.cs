@@ -1,0 +1,31 @@
+namespace briraTix.Dalnodex.Enum.Search
+{
+	public enum SearchTypes
+	{
+		World,
+		WorldSearchRequests,
+		Library,
+		LibraryAlbums,
+		StoredSongs,
+		Favorites,
+		Popular,
+		AllPopular,
+		RecentlyAdded,
+		AllRecentlyAdded,
+		RecentlyPlayedHistory,
+		Jingles,
+		BGM,
+		BeginnerSongs,
+		AllTags,
+		Genres,
+		GenresSongs,
+		GenresTopSongs,
+		Classes,
+		Lesson,
+		LocalLessons,
+		RequestAllFullfilledSongs,
+		UsersRequests,
+		UserFastTrackedRequests,
+		TrendingRequests
+	}
+}

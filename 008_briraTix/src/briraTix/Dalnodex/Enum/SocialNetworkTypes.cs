@@ -1,0 +1,7 @@
+namespace briraTix.Dalnodex.Enum
+{
+	public enum SocialNetworkTypes
+	{
+		Email
+	}
+}

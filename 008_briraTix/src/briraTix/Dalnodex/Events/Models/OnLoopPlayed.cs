@@ -1,0 +1,8 @@
+namespace briraTix.Dalnodex.Events.Models
+{
+	public class OnLoopPlayed
+	{
+		public int loopStart;
+		public int loopEnd;
+	}
+}

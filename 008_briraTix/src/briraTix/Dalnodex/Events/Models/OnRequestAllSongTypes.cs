@@ -1,0 +1,10 @@
+using System.Collections.Generic;
+using briraTix.Dalnodex.Models;
+
+namespace briraTix.Dalnodex.Events.Models
+{
+	public class OnRequestAllSongTypes
+	{
+		public List<SongInfo.TagName> TagList;
+	}
+}

@@ -1,0 +1,8 @@
+namespace briraTix.Dalnodex.Events.Models
+{
+	public class OnRequestChangeEmailPassword
+	{
+		public string CurrentPassword;
+		public string NewPassword;
+	}
+}

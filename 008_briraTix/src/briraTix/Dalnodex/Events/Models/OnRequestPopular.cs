@@ -1,0 +1,12 @@
+namespace briraTix.Dalnodex.Events.Models
+{
+	public class OnRequestPopular
+	{
+		public enum SearchOption
+		{
+			Top
+		}
+
+		public SearchOption SearchOptionType;
+	}
+}

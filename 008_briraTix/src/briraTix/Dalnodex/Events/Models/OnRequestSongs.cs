@@ -1,0 +1,13 @@
+namespace briraTix.Dalnodex.Events.Models
+{
+	public class OnRequestSongs
+	{
+		public enum SearchType
+		{
+			Popular,
+			RecentlyAdded
+		}
+
+		public SearchType SongSearchType;
+	}
+}

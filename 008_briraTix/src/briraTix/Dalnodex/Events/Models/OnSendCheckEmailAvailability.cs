@@ -1,0 +1,7 @@
+namespace briraTix.Dalnodex.Events.Models
+{
+	public class OnSendCheckEmailAvailability
+	{
+		public string EmailToCheck;
+	}
+}

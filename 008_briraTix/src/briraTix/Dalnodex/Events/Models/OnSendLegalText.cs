@@ -1,0 +1,7 @@
+namespace briraTix.Dalnodex.Events.Models
+{
+	public class OnSendLegalText
+	{
+		public string LegalText;
+	}
+}

@@ -1,0 +1,7 @@
+namespace briraTix.Dalnodex.Events.Models
+{
+	public class OnSendPlayEnabled
+	{
+		public bool Enabled;
+	}
+}

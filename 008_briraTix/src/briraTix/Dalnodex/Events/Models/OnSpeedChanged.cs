@@ -1,0 +1,8 @@
+namespace briraTix.Dalnodex.Events.Models
+{
+	public class OnSpeedChanged
+	{
+		public float speedValue;
+		public float tempoValue;
+	}
+}

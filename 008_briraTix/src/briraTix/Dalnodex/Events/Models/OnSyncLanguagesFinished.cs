@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace briraTix.Dalnodex.Events.Models
+{
+	public class OnSyncLanguagesFinished
+	{
+		public List<string> ListOfLanguages;
+	}
+}

@@ -1,0 +1,6 @@
+namespace briraTix.Dalnodex.Events.Models
+{
+	public class OnUserLoginFailure
+	{
+	}
+}

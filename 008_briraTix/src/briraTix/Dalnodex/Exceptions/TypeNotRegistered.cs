@@ -1,0 +1,8 @@
+using System;
+
+namespace briraTix.Dalnodex.Exceptions
+{
+	public class TypeNotRegistered : Exception
+	{
+	}
+}

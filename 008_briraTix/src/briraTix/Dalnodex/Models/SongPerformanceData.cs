@@ -1,0 +1,11 @@
+using System.Collections.Generic;
+
+namespace briraTix.Dalnodex.Models
+{
+	public class SongPerformanceData
+	{
+		public string message;
+		public BarPerformance[] barsData;
+		public Dictionary<string, string> additionalData;
+	}
+}

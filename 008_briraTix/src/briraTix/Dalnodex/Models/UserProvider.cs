@@ -1,0 +1,8 @@
+namespace briraTix.Dalnodex.Models
+{
+	public class UserProvider
+	{
+		public string ProviderGuid;
+		public string Guid;
+	}
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace briraTix.Dalnodex.Utilities.Annotations
+{
+	[AttributeUsage(AttributeTargets.Property)]
+	public class Inject : Attribute
+	{
+	}
+}

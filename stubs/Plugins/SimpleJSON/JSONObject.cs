@@ -1,0 +1,16 @@
+// Stand-in for the SimpleJSON plug-in: a JSON object node (see JSONNode).
+using Newtonsoft.Json.Linq;
+
+namespace SimpleJSON
+{
+	public class JSONObject : JSONNode
+	{
+		public JSONObject() : base(new JObject())
+		{
+		}
+
+		internal JSONObject(JObject o) : base(o)
+		{
+		}
+	}
+}

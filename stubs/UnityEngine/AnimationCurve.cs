@@ -1,0 +1,55 @@
+// Stand-in for Unity's UnityEngine.AnimationCurve: Hermite interpolation between keys.
+using System;
+using System.Linq;
+
+namespace UnityEngine
+{
+	[Serializable]
+	public class AnimationCurve
+	{
+		[SerializeField] Keyframe[] m_Keys;
+
+		public AnimationCurve() { m_Keys = new Keyframe[0]; }
+		public AnimationCurve(params Keyframe[] keys) { m_Keys = (keys ?? new Keyframe[0]).OrderBy(k => k.time).ToArray(); }
+
+		public Keyframe[] keys { get { return (Keyframe[])m_Keys.Clone(); } set { m_Keys = value.OrderBy(k => k.time).ToArray(); } }
+		public int length { get { return m_Keys.Length; } }
+		public Keyframe this[int index] { get { return m_Keys[index]; } }
+		public int AddKey(float time, float value) { m_Keys = m_Keys.Append(new Keyframe(time, value)).OrderBy(k => k.time).ToArray(); return Array.FindIndex(m_Keys, k => k.time == time); }
+
+		public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
+		{
+			float t = timeEnd == timeStart ? 0f : (valueEnd - valueStart) / (timeEnd - timeStart);
+			return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, t), new Keyframe(timeEnd, valueEnd, t, 0f));
+		}
+		public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd)
+		{
+			return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, 0f), new Keyframe(timeEnd, valueEnd, 0f, 0f));
+		}
+
+		public float Evaluate(float time)
+		{
+			if (m_Keys.Length == 0) return 0f;
+			if (time <= m_Keys[0].time) return m_Keys[0].value;
+			var last = m_Keys[m_Keys.Length - 1];
+			if (time >= last.time) return last.value;
+			int i = 1;
+			while (m_Keys[i].time < time) i++;
+			Keyframe a = m_Keys[i - 1], b = m_Keys[i];
+			float dt = b.time - a.time, t = (time - a.time) / dt, t2 = t * t, t3 = t2 * t;
+			return (2f * t3 - 3f * t2 + 1f) * a.value + (t3 - 2f * t2 + t) * dt * a.outTangent + (-2f * t3 + 3f * t2) * b.value + (t3 - t2) * dt * b.inTangent;
+		}
+	}
+
+	[Serializable]
+	public struct Keyframe
+	{
+		public float time;
+		public float value;
+		public float inTangent;
+		public float outTangent;
+
+		public Keyframe(float time, float value) : this(time, value, 0f, 0f) { }
+		public Keyframe(float time, float value, float inTangent, float outTangent) { this.time = time; this.value = value; this.inTangent = inTangent; this.outTangent = outTangent; }
+	}
+}

@@ -1,0 +1,31 @@
+// Stand-in for Unity's UnityEngine.EventSystems.PointerEventData: a pointer event built by the caller.
+namespace UnityEngine.EventSystems
+{
+	public class PointerEventData : BaseEventData
+	{
+		public enum InputButton
+		{
+			Left = 0,
+			Right = 1,
+			Middle = 2
+		}
+
+		public PointerEventData(EventSystem eventSystem) : base(eventSystem)
+		{
+		}
+
+		public Vector2 position { get; set; }
+
+		public Vector2 delta { get; set; }
+
+		public Vector2 pressPosition { get; set; }
+
+		public Vector2 scrollDelta { get; set; }
+
+		public int clickCount { get; set; }
+
+		public InputButton button { get; set; }
+
+		public Camera pressEventCamera { get { return null; } }
+	}
+}

@@ -1,0 +1,143 @@
+// The engine's part at run time (Unity's player loop, headless): frames with Start/Update/coroutines/Invoke/LateUpdate,
+// the audio filter callback, and a thread-safe queue of actions run on the main thread.
+using System;
+using System.Collections;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+
+namespace UnityEngine
+{
+	public static class PlayerLoop
+	{
+		internal enum Phase { Start, Update, EndOfFrame }
+		internal sealed class Timer { public float due, repeat; public string name; public Action action; }
+
+		internal static readonly List<Component> s_Components = new List<Component>();
+		internal static readonly List<Component> s_PendingRemoval = new List<Component>();
+		static readonly List<Timer> s_Timers = new List<Timer>();
+		static readonly ConcurrentQueue<Action> s_Posted = new ConcurrentQueue<Action>();
+		static int s_PendingIO;
+		static double s_AudioCarry;
+
+		public static readonly List<string> OpenedUrls = new List<string>();
+		public static bool QuitRequested { get; internal set; }
+		public static int PendingIO { get { return Volatile.Read(ref s_PendingIO); } }
+
+		public static void Post(Action a) { s_Posted.Enqueue(a); }
+		public static Task TrackIO(Task task)
+		{
+			Interlocked.Increment(ref s_PendingIO);
+			task.ContinueWith(_ => Interlocked.Decrement(ref s_PendingIO), TaskContinuationOptions.ExecuteSynchronously);
+			return task;
+		}
+		internal static void After(float seconds, Action a) { s_Timers.Add(new Timer { due = Time.time + seconds, action = a }); }
+
+		static IEnumerable<MonoBehaviour> Behaviours { get { return s_Components.OfType<MonoBehaviour>().ToArray(); } }
+
+		public static void Frame(float deltaTime = 1f / 60f)
+		{
+			Time.s_FrameCount++;
+			Time.s_UnscaledDeltaTime = deltaTime;
+			Time.s_UnscaledTime += deltaTime;
+			Time.s_DeltaTime = deltaTime * Time.timeScale;
+			Time.s_Time += Time.s_DeltaTime;
+
+			while (s_Posted.TryDequeue(out var action)) Guard(action);
+
+			foreach (var b in Behaviours)
+				if (!b.m_Started && b.m_Awoken && b.isActiveAndEnabled)
+				{
+					b.m_Started = true;
+					if (b.Message("Start") is IEnumerator routine && b.isActiveAndEnabled) b.StartCoroutine(routine);
+				}
+			foreach (var b in Behaviours) if (b.m_Started && b.isActiveAndEnabled) b.Message("Update");
+
+			foreach (var t in s_Timers.Where(t => t.due <= Time.time).ToArray()) { s_Timers.Remove(t); Guard(t.action); }
+			foreach (var b in Behaviours)
+				foreach (var t in b.m_Invokes.Where(t => t.due <= Time.time).ToArray())
+				{
+					if (t.repeat > 0f) t.due += t.repeat; else b.m_Invokes.Remove(t);
+					if (!b.m_Destroyed) t.action();
+				}
+
+			StepCoroutines(Phase.Update);
+			foreach (var b in Behaviours) if (b.m_Started && b.isActiveAndEnabled) b.Message("LateUpdate");
+			PumpAudio(deltaTime);
+			StepCoroutines(Phase.EndOfFrame);
+
+			foreach (var c in s_PendingRemoval.ToArray())
+			{
+				if (c is Transform t) t.Detach();
+				else c.m_GameObject?.m_Components.Remove(c);
+			}
+			s_PendingRemoval.Clear();
+		}
+
+		static void StepCoroutines(Phase phase)
+		{
+			foreach (var b in Behaviours)
+				foreach (var c in b.m_Coroutines.ToArray())
+					if (!b.m_Destroyed) c.Step(phase);
+		}
+
+		static void PumpAudio(float deltaTime)
+		{
+			int rate = AudioSettings.outputSampleRate, block = Math.Max(1, AudioSettings.GetConfiguration().dspBufferSize);
+			s_AudioCarry += deltaTime * rate;
+			var filters = Behaviours.Where(b => b.isActiveAndEnabled && Component.FindMessage(b.GetType(), "OnAudioFilterRead", 2) != null)
+				.GroupBy(b => b.gameObject).ToArray();
+			while (s_AudioCarry >= block)
+			{
+				s_AudioCarry -= block;
+				foreach (var group in filters)
+				{
+					var data = new float[block * 2];
+					foreach (var f in group) if (f.isActiveAndEnabled) f.Message("OnAudioFilterRead", data, 2);
+				}
+			}
+		}
+
+		static void Guard(Action a)
+		{
+			try { a(); }
+			catch (Exception e) { Debug.LogException(e); }
+		}
+
+		public static void Run(float seconds, float deltaTime = 1f / 60f)
+		{
+			float end = Time.time + seconds;
+			while (Time.time + deltaTime * 0.5f < end) Frame(deltaTime);
+		}
+
+		public static bool RunUntil(Func<bool> done, float maxSeconds = 10f)
+		{
+			float end = Time.time + maxSeconds;
+			while (!done())
+			{
+				if (Time.time >= end) return false;
+				if (PendingIO > 0) Thread.Sleep(2);
+				Frame();
+			}
+			return true;
+		}
+
+		public static void Reset()
+		{
+			foreach (var go in GameObject.s_All.ToArray()) if (go.transform == null || go.transform.parent == null) Object.DestroyImmediate(go);
+			GameObject.s_All.Clear();
+			s_Components.Clear();
+			s_PendingRemoval.Clear();
+			s_Timers.Clear();
+			while (s_Posted.TryDequeue(out _)) { }
+			OpenedUrls.Clear();
+			QuitRequested = false;
+			s_AudioCarry = 0;
+			Time.s_Time = Time.s_DeltaTime = Time.s_UnscaledTime = Time.s_UnscaledDeltaTime = 0f;
+			Time.s_FrameCount = 0;
+			Time.timeScale = 1f;
+		}
+	}
+}

@@ -1,0 +1,10 @@
+// Stand-in for Unity's UnityEngine.TextMesh: the text it holds.
+namespace UnityEngine
+{
+	public sealed class TextMesh : Component
+	{
+		public string text { get; set; } = "";
+		public Color color { get; set; } = Color.white;
+		public int fontSize { get; set; }
+	}
+}

@@ -1,0 +1,12 @@
+// Stand-in for Unity's UnityEngine.UI.RawImage: shows a texture.
+namespace UnityEngine.UI
+{
+	public class RawImage : MaskableGraphic
+	{
+		[SerializeField] Texture m_Texture;
+
+		public Texture texture { get { return m_Texture; } set { m_Texture = value; } }
+
+		public override Texture mainTexture { get { return m_Texture != null ? m_Texture : s_WhiteTexture; } }
+	}
+}

@@ -1,0 +1,47 @@
+// Stand-in for Unity's UnityEngine.UI.VertexHelper: keeps the vertices and triangle indices it is given (nothing is drawn).
+using System.Collections.Generic;
+
+namespace UnityEngine.UI
+{
+	public class VertexHelper
+	{
+		readonly List<UIVertex> m_Vertices = new List<UIVertex>();
+		readonly List<int> m_Indices = new List<int>();
+
+		public int currentVertCount { get { return m_Vertices.Count; } }
+
+		public int currentIndexCount { get { return m_Indices.Count; } }
+
+		public void Clear()
+		{
+			m_Vertices.Clear();
+			m_Indices.Clear();
+		}
+
+		public void AddVert(Vector3 position, Color32 color, Vector2 uv0)
+		{
+			m_Vertices.Add(new UIVertex { position = position, color = color, uv0 = uv0 });
+		}
+
+		public void AddTriangle(int idx0, int idx1, int idx2)
+		{
+			m_Indices.Add(idx0);
+			m_Indices.Add(idx1);
+			m_Indices.Add(idx2);
+		}
+
+		public void PopulateUIVertex(ref UIVertex vertex, int i)
+		{
+			vertex = m_Vertices[i];
+		}
+
+		public void GetUIVertexStream(List<UIVertex> stream)
+		{
+			stream.Clear();
+			foreach (int i in m_Indices)
+			{
+				stream.Add(m_Vertices[i]);
+			}
+		}
+	}
+}
