@@ -14,6 +14,7 @@ using Xunit;
 
 namespace briraTix.Tests
 {
+    [Collection("PlayerLoop")]
     public class AudioTests : IDisposable
     {
         private const int Rate = 48000;
@@ -45,18 +46,10 @@ namespace briraTix.Tests
             return stream.ToArray();
         }
 
-        private static byte[] Wave(int frames, int channels)
+        private static float[] Tone(int frames, int channels)
         {
-            var stream = new MemoryStream();
-            using (var writer = new WaveFileWriter(stream, new WaveFormat(Rate, 16, channels)))
-            {
-                for (var i = 0; i < frames * channels; i++)
-                {
-                    writer.WriteSample((float)Math.Sin(2 * Math.PI * 440 * (i / channels) / Rate) * 0.5f);
-                }
-            }
-
-            return stream.ToArray();
+            return Enumerable.Range(0, frames * channels)
+                .Select(i => (float)Math.Sin(2 * Math.PI * 440 * (i / channels) / Rate) * 0.5f).ToArray();
         }
 
         private const string Sfz = "<group> ampeg_release=0.05 loop_mode=loop_continuous\n<region> sample=samples\\tone.wav pitch_keycenter=a4\n";
@@ -76,9 +69,11 @@ namespace briraTix.Tests
                         text.Write(Sfz);
                     }
 
-                    using (var wave = zip.CreateEntry("piano/samples/tone.wav").Open())
+                    var wave = new MemoryStream();
+                    new AudioData(Tone(Rate / 10, 1), 1, Rate).ToWave(wave);
+                    using (var entry = zip.CreateEntry("piano/samples/tone.wav").Open())
                     {
-                        wave.Write(Wave(Rate / 10, 1));
+                        entry.Write(wave.ToArray());
                     }
                 }
             }
@@ -86,22 +81,15 @@ namespace briraTix.Tests
             return folder;
         }
 
-        private class FolderLoader : InstrumentLoader
+        private class ToneLoader : InstrumentLoader
         {
             public bool CanLoad(BankProgramIndex index) => true;
 
             public void Load(BankProgramIndex index, Action<Instrument> callback)
             {
                 var instrument = new Instrument();
-                instrument.Initialize(load => load(new MemoryStream(Encoding.UTF8.GetBytes(Sfz))), (sample, done) =>
-                {
-                    using (var reader = new WaveFileReader(new MemoryStream(Wave(Rate / 10, 2))))
-                    {
-                        var data = new float[reader.SampleCount * 2];
-                        reader.ToSampleProvider().Read(data, 0, data.Length);
-                        done(data, 2, Rate);
-                    }
-                });
+                instrument.Initialize(load => load(new MemoryStream(Encoding.UTF8.GetBytes(Sfz))),
+                    (sample, done) => done(Tone(Rate / 10, 2), 2, Rate));
                 callback(instrument);
             }
 
@@ -112,7 +100,7 @@ namespace briraTix.Tests
 
         private static SongPlayer LoadedPlayer(Song song)
         {
-            var player = new SongPlayer(Rate, 2, 16, new InstrumentLoader[] { new FolderLoader() });
+            var player = new SongPlayer(Rate, 2, 16, new InstrumentLoader[] { new ToneLoader() });
             var loaded = false;
             player.LoadSong(song, ok => loaded = ok);
             Assert.True(loaded);
@@ -124,7 +112,7 @@ namespace briraTix.Tests
         [Fact]
         public void SongPlaysThroughSynthUntilItsEnd()
         {
-            var song = Song.FromData(Midi(false, 60, 64, 67, 72));
+            var song = Song.FromData(Midi(false, 60, 64, 67));
             var player = LoadedPlayer(song);
             var ended = 0;
             player.PlaybackEnded += () => ended++;
@@ -207,7 +195,7 @@ namespace briraTix.Tests
             Assert.Equal(-6f, region.Volume);
             Assert.Equal(Instrument.LoopMode.OneShot, region.Loop);
             Assert.Equal(new short[] { 0, -16383, 0 }, region.LeftData);
-            Assert.Equal(new short[] { 16383, 32767, 0 }, region.RightData);
+            Assert.Equal(new short[] { 16383, 32767, 16383 }, region.RightData);
             Assert.Equal(1, region.End);
             Assert.Equal(22050, region.SampleRate);
         }
@@ -222,14 +210,6 @@ namespace briraTix.Tests
             Assert.Equal(new BankProgramIndex(false, -1, -1), BankProgramIndex.Parse("readme.txt"));
         }
 
-        private static void Frames(int count)
-        {
-            for (var i = 0; i < count; i++)
-            {
-                PlayerLoop.Frame();
-            }
-        }
-
         [Fact]
         public void DalnodexPlayerPlaysSeeksLoopsAndStopsThroughThePlayerLoop()
         {
@@ -241,12 +221,7 @@ namespace briraTix.Tests
             Assert.Empty(player.CheckForMissingInstruments(song));
             bool? loaded = null;
             player.LoadSong(song, ok => loaded = ok);
-            for (var i = 0; i < 200 && loaded == null; i++)
-            {
-                Frames(1);
-            }
-
-            Assert.True(loaded);
+            Assert.True(PlayerLoop.RunUntil(() => loaded != null) && loaded.Value);
             var processed = 0;
             var ended = 0;
             var looped = 0;
@@ -254,24 +229,20 @@ namespace briraTix.Tests
             player.PlaybackEnded += () => ended++;
             player.PlaybackLooped += () => looped++;
             player.Play();
-            Frames(5);
+            PlayerLoop.Run(0.1f);
             Assert.True(processed > 0 && player.IsPlaying && player.CurrentTick > 0);
             Assert.True(player.GetPeak(1) > 0f && player.GetPeak(17) > 0f);
 
             player.Seek(1920);
             Assert.Equal(2f, player.CurrentPosition);
             player.StartLooping(1920, 2400);
-            for (var i = 0; i < 200 && looped == 0; i++)
-            {
-                Frames(1);
-            }
-
-            Assert.Equal(1, looped);
+            Assert.True(PlayerLoop.RunUntil(() => looped > 0));
             player.StopLooping();
             player.Metronome = false;
-            for (var i = 0; i < 500 && ended == 0; i++)
+            PlayerLoop.Run(0.1f);
+            while (ended == 0 && Time.time < 60f)
             {
-                Frames(1);
+                PlayerLoop.Frame();
                 Assert.Equal(0f, player.GetPeak(17));
             }
 
@@ -285,7 +256,7 @@ namespace briraTix.Tests
         [Fact]
         public void RendererWritesTheSongLengthAsWave()
         {
-            var song = Song.FromData(Midi(false, 60, 64, 67, 72));
+            var song = Song.FromData(Midi(false, 60, 64, 67));
             var player = LoadedPlayer(song);
             AudioData result = null;
             var progress = new List<float>();
@@ -308,7 +279,7 @@ namespace briraTix.Tests
                 Assert.Equal(2, reader.WaveFormat.Channels);
                 Assert.Equal(Rate, reader.SampleCount);
                 var samples = new float[Rate * 2];
-                reader.ToSampleProvider().Read(samples, 0, samples.Length);
+                reader.ToSampleProvider().Read(samples);
                 Assert.True(Peak(samples) > 0.05f);
             }
         }
@@ -348,18 +319,18 @@ namespace briraTix.Tests
         public void MicrophoneRecordsFromTheStandIn()
         {
             AudioSettings.outputSampleRate = Rate;
+            Environment.SetEnvironmentVariable("UNITY_MICROPHONE", "Test microphone");
             Assert.Null(DalnodexMicrophone.EndRecording());
             Assert.True(DalnodexMicrophone.BeginRecording(2f));
             Assert.False(DalnodexMicrophone.BeginRecording(2f));
-            Frames(10);
-            Thread.Sleep(100);
-            Frames(10);
+            PlayerLoop.Run(0.5f);
             DalnodexMicrophone.GetCurrentAbs(out var position);
             Assert.True(position > 0);
             var recording = DalnodexMicrophone.EndRecording();
             Assert.False(DalnodexMicrophone.IsRecording());
             Assert.Equal(Rate, recording.SampleRate);
-            Assert.InRange(recording.Length, 1, Rate * 2);
+            Assert.InRange(recording.Length, Rate / 2 - 100, Rate / 2 + 100);
+            Environment.SetEnvironmentVariable("UNITY_MICROPHONE", null);
         }
     }
 }

@@ -73,7 +73,7 @@ namespace briraTix.Tests
 					if (field.FieldType == typeof(Sprite)) field.SetValue(target, NewSprite(37, 32));
 					else if (field.FieldType == typeof(VectorFont)) field.SetValue(target, glyphs);
 					else if (field.FieldType == typeof(float)) field.SetValue(target, 0.15f);
-					else if (field.FieldType.IsValueType && field.FieldType.Namespace == null && field.FieldType.DeclaringType == typeof(MusicFont)) field.SetValue(target, Fill(field.GetValue(target)));
+					else if (field.FieldType.DeclaringType == typeof(MusicFont)) field.SetValue(target, Fill(field.GetValue(target)));
 				}
 				return target;
 			}

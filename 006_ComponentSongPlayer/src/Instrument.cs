@@ -194,9 +194,9 @@ namespace Component_SongPlayer
             }
 
             /// <summary>
-            /// Splits the interleaved data into 16-bit left and right (mono: one array for both) with one guard frame,
-            /// as the voice reads one frame past its position. Start, end and loop points are kept inside the sample;
-            /// a loop without width plays without looping.
+            /// Splits the interleaved data into 16-bit left and right (mono: one array for both) with one guard frame
+            /// that repeats the loop start, as the voice reads one frame past its position. Start, end and loop points
+            /// are kept inside the sample (loop_end is the loop's last frame); a loop without width plays without looping.
             /// </summary>
             internal void SetData(float[] data, int channels, int sampleRate)
             {
@@ -216,13 +216,16 @@ namespace Component_SongPlayer
                 End = Math.Clamp((int)Number("end", frames - 1), 0, frames - 1);
                 Start = Math.Clamp((int)Number("offset", 0), 0, End);
                 LoopStart = Math.Clamp((int)Number("loop_start", 0), 0, End);
-                LoopEnd = Math.Clamp((int)Number("loop_end", End), 0, End);
+                LoopEnd = Math.Clamp((int)Number("loop_end", End) + 1, 0, End + 1);
                 if (LoopEnd <= LoopStart)
                 {
                     Loop = Loop == LoopMode.OneShot ? LoopMode.OneShot : LoopMode.NoLoop;
                     LoopStart = 0;
                     LoopEnd = End + 1;
                 }
+
+                LeftData[frames] = LeftData[LoopStart];
+                RightData[frames] = RightData[LoopStart];
             }
 
             private static short ToShort(float value)

@@ -23,18 +23,18 @@ namespace UnityEngine
 		}
 		public void AddClip(AnimationClip clip, string newName) { m_States[newName] = new AnimationState { name = newName, clip = clip }; }
 		public int GetClipCount() { return m_States.Count; }
-		public bool isPlaying { get { return m_Playing != null && Time.time < m_Started + this[m_Playing].length / Mathf.Max(0.0001f, Mathf.Abs(this[m_Playing].speed)); } }
-		float m_Started;
+		public bool isPlaying { get { return m_Playing != null && Time.time < m_PlayStart + this[m_Playing].length / Mathf.Max(0.0001f, Mathf.Abs(this[m_Playing].speed)); } }
+		float m_PlayStart;
 		public bool IsPlaying(string name) { return m_Playing == name && isPlaying; }
 		public bool Play() { return clip != null ? Play(clip.name) : false; }
-		public bool Play(string animation) { this[animation].enabled = true; m_Playing = animation; m_Started = Time.time; return true; }
+		public bool Play(string animation) { this[animation].enabled = true; m_Playing = animation; m_PlayStart = Time.time; return true; }
 		public bool Play(PlayMode mode) { return Play(); }
 		public bool Play(string animation, PlayMode mode) { return Play(animation); }
 		public void CrossFade(string animation) { Play(animation); }
 		public void CrossFade(string animation, float fadeLength) { Play(animation); }
 		public void Stop() { m_Playing = null; }
 		public void Stop(string name) { if (m_Playing == name) m_Playing = null; }
-		public void Rewind() { m_Started = Time.time; }
+		public void Rewind() { m_PlayStart = Time.time; }
 		public void Sample() { }
 		public IEnumerator GetEnumerator() { return m_States.Values.GetEnumerator(); }
 	}

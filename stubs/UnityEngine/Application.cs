@@ -33,7 +33,7 @@ namespace UnityEngine
 		}
 		public static string streamingAssetsPath { get { return Setting("UNITY_STREAMING_ASSETS_PATH") ?? dataPath + "/StreamingAssets"; } }
 		public static string temporaryCachePath { get { var p = Path.Combine(Path.GetTempPath(), "briraTix"); Directory.CreateDirectory(p); return p; } }
-		public static string version { get { return Setting("UNITY_APP_VERSION") ?? "1.0.0"; } }
+		public static string version { get { return Setting("UNITY_APP_VERSION") ?? "3.3.4"; } }
 		public static string productName { get { return "briraTix"; } }
 		public static string identifier { get { return "briraTix"; } }
 		public static string unityVersion { get { return "2019.4.0f1"; } }
@@ -53,6 +53,7 @@ namespace UnityEngine
 		{
 			if (PlayerLoop.QuitRequested) return;
 			PlayerLoop.QuitRequested = true;
+			PlayerPrefs.Save();
 			foreach (var c in PlayerLoop.s_Components.ToArray()) if (c is MonoBehaviour mb && !mb.m_Destroyed) mb.Message("OnApplicationQuit");
 		}
 	}

@@ -5,7 +5,7 @@ namespace UnityEngine
 	{
 		static AudioConfiguration s_Config = new AudioConfiguration { speakerMode = AudioSpeakerMode.Stereo, dspBufferSize = 1024, sampleRate = 48000, numRealVoices = 32, numVirtualVoices = 512 };
 
-		public static int outputSampleRate { get { return s_Config.sampleRate; } }
+		public static int outputSampleRate { get { return s_Config.sampleRate; } set { s_Config.sampleRate = value; } }
 		public static AudioSpeakerMode speakerMode { get { return s_Config.speakerMode; } set { s_Config.speakerMode = value; } }
 		public static AudioSpeakerMode driverCapabilities { get { return AudioSpeakerMode.Stereo; } }
 		public static double dspTime { get { return Time.unscaledTime; } }

@@ -5,7 +5,7 @@ namespace UnityEngine
 {
 	public class Behaviour : Component
 	{
-		bool m_Enabled = true;
+		[SerializeField] bool m_Enabled = true;
 		[NonSerialized] internal bool m_Awoken, m_EnabledCalled, m_Started;
 
 		public bool enabled
@@ -32,7 +32,6 @@ namespace UnityEngine
 			bool on = m_Enabled && m_GameObject.activeInHierarchy;
 			if (on == m_EnabledCalled) return;
 			m_EnabledCalled = on;
-			if (!on && this is MonoBehaviour mb && !m_GameObject.activeInHierarchy) mb.StopAllCoroutines();
 			Message(on ? "OnEnable" : "OnDisable");
 		}
 	}

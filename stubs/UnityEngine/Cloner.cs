@@ -9,8 +9,16 @@ namespace UnityEngine
 {
 	internal static class Cloner
 	{
-		internal static GameObject CloneGameObject(GameObject original, Transform parent, bool worldSpace)
+		internal static Object CloneFields(Object original)
 		{
+			var copy = (Object)Activator.CreateInstance(original.GetType(), true);
+			CopyFields(original, copy, new Dictionary<Object, Object>(), 0);
+			return copy;
+		}
+
+		internal static Object Clone(Object originalObject, Transform parent, bool worldSpace)
+		{
+			var original = originalObject is Component oc ? oc.gameObject : (GameObject)originalObject;
 			var map = new Dictionary<Object, Object>(ReferenceEqualityComparer.Instance);
 			var clone = CreateTree(original, map);
 			clone.name = original.name + "(Clone)";
@@ -20,7 +28,7 @@ namespace UnityEngine
 			clone.transform.SetParent(parent, false);
 			if (worldSpace) clone.transform.position = pos;
 			clone.RefreshActive();
-			return clone;
+			return map[originalObject];
 		}
 
 		static GameObject CreateTree(GameObject src, Dictionary<Object, Object> map)
@@ -49,10 +57,10 @@ namespace UnityEngine
 
 		static bool IsSerialized(FieldInfo f)
 		{
-			if (f.IsStatic || f.IsInitOnly || f.IsNotSerialized || f.IsLiteral) return false;
+			if (f.IsStatic || f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute), false) || f.IsLiteral) return false;
 			if (typeof(Delegate).IsAssignableFrom(f.FieldType)) return false;
-			if (f.DeclaringType.Assembly == typeof(Object).Assembly) return true;
-			return f.IsPublic || f.IsDefined(typeof(SerializeField), false);
+			if (f.IsPublic || f.IsDefined(typeof(SerializeField), false)) return true;
+			return f.Name.EndsWith(">k__BackingField") && (f.DeclaringType.Namespace ?? "").StartsWith("UnityEngine");
 		}
 
 		static void CopyFields(object src, object dst, Dictionary<Object, Object> map, int depth)
@@ -80,7 +88,7 @@ namespace UnityEngine
 				foreach (var item in (IList)v) list.Add(CopyValue(item, map, depth + 1));
 				return list;
 			}
-			if (!type.IsSerializable || typeof(IDictionary).IsAssignableFrom(type)) return v;
+			if (!type.IsDefined(typeof(SerializableAttribute), false) || typeof(IDictionary).IsAssignableFrom(type)) return v;
 			object dst = type.IsValueType ? RuntimeHelpers.GetUninitializedObject(type) : (type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null ? Activator.CreateInstance(type, true) : RuntimeHelpers.GetUninitializedObject(type));
 			CopyFields(v, dst, map, depth + 1);
 			return dst;

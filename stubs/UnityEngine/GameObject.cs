@@ -53,7 +53,11 @@ namespace UnityEngine
 			{
 				m_ActiveCache = now;
 				foreach (var c in m_Components.ToArray())
-					if (c is Behaviour b) { if (now) b.Activate(); else b.RefreshEnabled(); }
+					if (c is Behaviour b)
+					{
+						if (now) b.Activate();
+						else { (b as MonoBehaviour)?.StopAllCoroutines(); b.RefreshEnabled(); }
+					}
 			}
 			if (m_Transform != null) foreach (var child in m_Transform.m_Children.ToArray()) child.gameObject.RefreshActive();
 		}

@@ -69,7 +69,7 @@ namespace UnityEngine
 				if (t.IsArray) return t.GetArrayRank() == 1 && IsElementType(t.GetElementType());
 				if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return IsElementType(t.GetGenericArguments()[0]);
 				if (t.IsGenericType || t.IsAbstract || t.IsInterface || typeof(IDictionary).IsAssignableFrom(t)) return false;
-				return t.IsSerializable || (t.IsValueType && t.Namespace == "UnityEngine");
+				return t.IsDefined(typeof(SerializableAttribute), false) || (t.IsValueType && t.Namespace == "UnityEngine");
 			}
 			static bool IsElementType(Type t) { return !t.IsArray && !(t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) && IsSerializableType(t); }
 
@@ -77,10 +77,10 @@ namespace UnityEngine
 			{
 				var fields = new List<MemberInfo>();
 				var chain = new List<Type>();
-				for (var t = objectType; t != null && t != typeof(object) && t != typeof(Object) && t != typeof(Component) && t != typeof(ValueType); t = t.BaseType) chain.Insert(0, t);
+				for (var t = objectType; t != null && t != typeof(object) && t != typeof(ValueType) && t != typeof(MonoBehaviour) && t != typeof(ScriptableObject) && t != typeof(Object); t = t.BaseType) chain.Insert(0, t);
 				foreach (var t in chain)
 					foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-						if (!f.IsInitOnly && !f.IsNotSerialized && (f.IsPublic || f.IsDefined(typeof(SerializeField), false)) && IsSerializableType(f.FieldType) && !fields.Any(m => m.Name == f.Name))
+						if (!f.IsInitOnly && !f.IsDefined(typeof(NonSerializedAttribute), false) && (f.IsPublic || f.IsDefined(typeof(SerializeField), false)) && IsSerializableType(f.FieldType) && !fields.Any(m => m.Name == f.Name))
 							fields.Add(f);
 				return fields;
 			}

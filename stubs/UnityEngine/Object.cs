@@ -46,7 +46,7 @@ namespace UnityEngine
 			{
 				if (go.m_Destroyed || !go.activeInHierarchy) continue;
 				if (type.IsInstanceOfType(go)) found.Add(go);
-				foreach (var c in go.m_Components) if (!c.m_Destroyed && type.IsInstanceOfType(c) && (!(c is Behaviour b) || b.enabled)) found.Add(c);
+				foreach (var c in go.m_Components) if (!c.m_Destroyed && type.IsInstanceOfType(c)) found.Add(c);
 			}
 			return found.ToArray();
 		}
@@ -67,14 +67,8 @@ namespace UnityEngine
 		public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace)
 		{
 			if (IsNull(original)) throw new ArgumentException("The Object you want to instantiate is null.");
-			if (original is GameObject go) return Cloner.CloneGameObject(go, parent, instantiateInWorldSpace);
-			if (original is Component comp)
-			{
-				var cloneGo = Cloner.CloneGameObject(comp.gameObject, parent, instantiateInWorldSpace);
-				int index = comp.gameObject.m_Components.IndexOf(comp);
-				return cloneGo.m_Components[index];
-			}
-			var copy = original.ShallowClone();
+			if (original is GameObject || original is Component) return Cloner.Clone(original, parent, instantiateInWorldSpace);
+			var copy = original is ScriptableObject ? Cloner.CloneFields(original) : original.ShallowClone();
 			copy.name = original.name + "(Clone)";
 			if (copy is ScriptableObject so) so.Created();
 			return copy;

@@ -21,6 +21,7 @@ namespace UnityEngine
 		static readonly ConcurrentQueue<Action> s_Posted = new ConcurrentQueue<Action>();
 		static int s_PendingIO;
 		static double s_AudioCarry;
+		static float s_FixedCarry;
 
 		public static readonly List<string> OpenedUrls = new List<string>();
 		public static bool QuitRequested { get; internal set; }
@@ -53,6 +54,8 @@ namespace UnityEngine
 					b.m_Started = true;
 					if (b.Message("Start") is IEnumerator routine && b.isActiveAndEnabled) b.StartCoroutine(routine);
 				}
+			for (s_FixedCarry += Time.s_DeltaTime; s_FixedCarry >= Time.fixedDeltaTime && Time.fixedDeltaTime > 0f; s_FixedCarry -= Time.fixedDeltaTime)
+				foreach (var b in Behaviours) if (b.m_Started && b.isActiveAndEnabled) b.Message("FixedUpdate");
 			foreach (var b in Behaviours) if (b.m_Started && b.isActiveAndEnabled) b.Message("Update");
 
 			foreach (var t in s_Timers.Where(t => t.due <= Time.time).ToArray()) { s_Timers.Remove(t); Guard(t.action); }
@@ -65,6 +68,7 @@ namespace UnityEngine
 
 			StepCoroutines(Phase.Update);
 			foreach (var b in Behaviours) if (b.m_Started && b.isActiveAndEnabled) b.Message("LateUpdate");
+			Canvas.ForceUpdateCanvases();
 			PumpAudio(deltaTime);
 			StepCoroutines(Phase.EndOfFrame);
 
@@ -89,12 +93,14 @@ namespace UnityEngine
 			s_AudioCarry += deltaTime * rate;
 			var filters = Behaviours.Where(b => b.isActiveAndEnabled && Component.FindMessage(b.GetType(), "OnAudioFilterRead", 2) != null)
 				.GroupBy(b => b.gameObject).ToArray();
-			while (s_AudioCarry >= block)
+			int frames = (int)s_AudioCarry;
+			s_AudioCarry -= frames;
+			for (int n; frames > 0; frames -= n)
 			{
-				s_AudioCarry -= block;
+				n = Math.Min(frames, block);
 				foreach (var group in filters)
 				{
-					var data = new float[block * 2];
+					var data = new float[n * 2];
 					foreach (var f in group) if (f.isActiveAndEnabled) f.Message("OnAudioFilterRead", data, 2);
 				}
 			}
@@ -118,7 +124,7 @@ namespace UnityEngine
 			while (!done())
 			{
 				if (Time.time >= end) return false;
-				if (PendingIO > 0) Thread.Sleep(2);
+				if (PendingIO > 0) Thread.Sleep(16);
 				Frame();
 			}
 			return true;
@@ -135,6 +141,7 @@ namespace UnityEngine
 			OpenedUrls.Clear();
 			QuitRequested = false;
 			s_AudioCarry = 0;
+			s_FixedCarry = 0f;
 			Time.s_Time = Time.s_DeltaTime = Time.s_UnscaledTime = Time.s_UnscaledDeltaTime = 0f;
 			Time.s_FrameCount = 0;
 			Time.timeScale = 1f;

@@ -8,9 +8,9 @@ namespace UnityEngine
 		public enum Axis { Horizontal = 0, Vertical = 1 }
 		public enum Edge { Left = 0, Right = 1, Top = 2, Bottom = 3 }
 
-		Vector2 m_AnchorMin = new Vector2(0.5f, 0.5f), m_AnchorMax = new Vector2(0.5f, 0.5f), m_Pivot = new Vector2(0.5f, 0.5f);
-		Vector2 m_SizeDelta = new Vector2(100f, 100f), m_AnchoredPosition;
-		float m_PosZ;
+		[SerializeField] Vector2 m_AnchorMin = new Vector2(0.5f, 0.5f), m_AnchorMax = new Vector2(0.5f, 0.5f), m_Pivot = new Vector2(0.5f, 0.5f);
+		[SerializeField] Vector2 m_SizeDelta = new Vector2(100f, 100f), m_AnchoredPosition;
+		[SerializeField] float m_PosZ;
 
 		internal RectTransform() { }
 

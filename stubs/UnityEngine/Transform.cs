@@ -9,9 +9,9 @@ namespace UnityEngine
 	{
 		[NonSerialized] internal Transform m_Parent;
 		[NonSerialized] internal readonly List<Transform> m_Children = new List<Transform>();
-		internal Vector3 m_LocalPosition;
-		internal Quaternion m_LocalRotation = Quaternion.identity;
-		internal Vector3 m_LocalScale = Vector3.one;
+		[SerializeField] internal Vector3 m_LocalPosition;
+		[SerializeField] internal Quaternion m_LocalRotation = Quaternion.identity;
+		[SerializeField] internal Vector3 m_LocalScale = Vector3.one;
 
 		internal Transform() { }
 

@@ -13,7 +13,7 @@ namespace UnityEngine.UI
 
 		public Graphic targetGraphic { get { return m_TargetGraphic; } set { m_TargetGraphic = value; } }
 
-		public Image image { get { return m_TargetGraphic as Image; } set { m_TargetGraphic = value; } }
+		public Image image { get { return m_TargetGraphic as Image; } }
 
 		public ColorBlock colors { get { return m_Colors; } set { m_Colors = value; } }
 

@@ -12,7 +12,7 @@ namespace UnityEngine.UI
 
 		public TextGenerationSettings GetGenerationSettings(Vector2 extents)
 		{
-			return new TextGenerationSettings { fontSize = fontSize, generationExtents = extents };
+			return new TextGenerationSettings { fontSize = fontSize };
 		}
 	}
 }

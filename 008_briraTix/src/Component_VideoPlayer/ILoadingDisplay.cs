@@ -1,0 +1,7 @@
+namespace Component_VideoPlayer
+{
+  public interface ILoadingDisplay
+  {
+    void EnableLoading(bool loading);
+  }
+}

@@ -1,0 +1,8 @@
+namespace Component_VideoPlayer
+{
+  public enum VideoType
+  {
+    YOUTUBE,
+    SERVER
+  }
+}

@@ -1,0 +1,7 @@
+namespace briraTix.Dalnodex.Ui
+{
+	public interface EscapePossibleInterface
+	{
+		void Escape();
+	}
+}

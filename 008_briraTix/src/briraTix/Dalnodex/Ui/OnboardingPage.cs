@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace briraTix.Dalnodex.Ui
+{
+	public class OnboardingPage : MonoBehaviour
+	{
+	}
+}
