@@ -48,7 +48,7 @@ namespace BestHTTP
 		public HTTPRequest Send()
 		{
 			State = HTTPRequestStates.Processing;
-			Task.Run(Run);
+			PlayerLoop.TrackIO(Task.Run(Run));
 			return this;
 		}
 
