@@ -34,7 +34,6 @@ namespace UnityEngine
 		static GameObject CreateTree(GameObject src, Dictionary<Object, Object> map)
 		{
 			var go = new GameObject(src.name, true);
-			go.tag = src.tag; go.layer = src.layer;
 			map[src] = go;
 			foreach (var c in src.m_Components)
 			{

@@ -29,10 +29,6 @@ namespace UnityEngine
 
 		public GameObject gameObject { get { return this; } }
 		public Transform transform { get { return m_Transform; } }
-		public string tag { get; set; } = "Untagged";
-		public int layer { get; set; }
-		public bool isStatic { get; set; }
-		public bool CompareTag(string tag) { return this.tag == tag; }
 		public bool activeSelf { get { return m_ActiveSelf; } }
 		public bool activeInHierarchy { get { return m_ActiveSelf && (m_Transform?.parent == null || m_Transform.parent.gameObject.activeInHierarchy); } }
 
@@ -117,11 +113,7 @@ namespace UnityEngine
 
 		public T GetComponent<T>() { foreach (var c in Live) if (c is T t) return t; return default(T); }
 		public Component GetComponent(Type type) { return Live.FirstOrDefault(type.IsInstanceOfType); }
-		public Component GetComponent(string type) { return Live.FirstOrDefault(c => c.GetType().Name == type); }
-		public bool TryGetComponent<T>(out T component) { component = GetComponent<T>(); return component != null; }
 		public T[] GetComponents<T>() { return Live.OfType<T>().ToArray(); }
-		public void GetComponents<T>(List<T> results) { results.Clear(); results.AddRange(Live.OfType<T>()); }
-		public Component[] GetComponents(Type type) { return Live.Where(type.IsInstanceOfType).ToArray(); }
 
 		IEnumerable<GameObject> Descendants(bool includeInactive)
 		{
@@ -130,36 +122,17 @@ namespace UnityEngine
 			foreach (var child in m_Transform.m_Children.ToArray())
 				foreach (var g in child.gameObject.Descendants(includeInactive)) yield return g;
 		}
-		IEnumerable<GameObject> Ancestors(bool includeInactive)
+		IEnumerable<GameObject> Ancestors()
 		{
 			for (var t = m_Transform; t != null; t = t.parent)
-				if (includeInactive || t.gameObject.activeInHierarchy) yield return t.gameObject;
+				if (t.gameObject.activeInHierarchy) yield return t.gameObject;
 		}
 
 		public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
 		public T GetComponentInChildren<T>(bool includeInactive) { return GetComponentsInChildren<T>(includeInactive).FirstOrDefault(); }
-		public Component GetComponentInChildren(Type type, bool includeInactive = false) { return GetComponentsInChildren(type, includeInactive).FirstOrDefault(); }
 		public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive) { return Descendants(includeInactive).SelectMany(g => g.Live.OfType<T>()).ToArray(); }
-		public void GetComponentsInChildren<T>(bool includeInactive, List<T> results) { results.Clear(); results.AddRange(GetComponentsInChildren<T>(includeInactive)); }
-		public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) { return Descendants(includeInactive).SelectMany(g => g.Live.Where(type.IsInstanceOfType)).ToArray(); }
-		public T GetComponentInParent<T>() { return GetComponentInParent<T>(false); }
-		public T GetComponentInParent<T>(bool includeInactive) { return GetComponentsInParent<T>(includeInactive).FirstOrDefault(); }
-		public Component GetComponentInParent(Type type) { return Ancestors(false).SelectMany(g => g.Live.Where(type.IsInstanceOfType)).FirstOrDefault(); }
-		public T[] GetComponentsInParent<T>(bool includeInactive = false) { return Ancestors(includeInactive).SelectMany(g => g.Live.OfType<T>()).ToArray(); }
-
-		public void SendMessage(string methodName) { SendMessage(methodName, null); }
-		public void SendMessage(string methodName, object value)
-		{
-			foreach (var c in Live.ToArray())
-			{
-				var m = Component.FindMessage(c.GetType(), methodName, value == null ? 0 : 1);
-				if (m != null) Component.Call(c, m, value == null ? null : new[] { value });
-			}
-		}
-		public void BroadcastMessage(string methodName) { foreach (var g in Descendants(false)) g.SendMessage(methodName); }
-
-		public static GameObject Find(string name) { return s_All.FirstOrDefault(g => !g.m_Destroyed && g.activeInHierarchy && g.name == name); }
+		public Component GetComponentInParent(Type type) { return Ancestors().SelectMany(g => g.Live.Where(type.IsInstanceOfType)).FirstOrDefault(); }
 
 		internal override void DestroyCore(bool immediate)
 		{

@@ -13,8 +13,6 @@ namespace UnityEngine
 		string m_Name = "";
 
 		public virtual string name { get { return m_Name; } set { m_Name = value; } }
-		public HideFlags hideFlags { get; set; }
-		public int GetInstanceID() { return m_InstanceId; }
 		public override string ToString() { return name + " (" + GetType().FullName + ")"; }
 		public override bool Equals(object other) { return other is Object o ? this == o : other == null && m_Destroyed; }
 		public override int GetHashCode() { return m_InstanceId; }
@@ -24,15 +22,8 @@ namespace UnityEngine
 		public static bool operator !=(Object a, Object b) { return !(a == b); }
 		public static implicit operator bool(Object o) { return !IsNull(o); }
 
-		public static void Destroy(Object obj) { Destroy(obj, 0f); }
-		public static void Destroy(Object obj, float t)
-		{
-			if (IsNull(obj)) return;
-			if (t > 0f) { PlayerLoop.After(t, () => Destroy(obj)); return; }
-			obj.DestroyCore(false);
-		}
-		public static void DestroyImmediate(Object obj) { DestroyImmediate(obj, false); }
-		public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) { if (!IsNull(obj)) obj.DestroyCore(true); }
+		public static void Destroy(Object obj) { if (!IsNull(obj)) obj.DestroyCore(false); }
+		public static void DestroyImmediate(Object obj) { if (!IsNull(obj)) obj.DestroyCore(true); }
 		internal virtual void DestroyCore(bool immediate) { m_Destroyed = true; }
 		public static void DontDestroyOnLoad(Object target) { }
 
@@ -54,17 +45,7 @@ namespace UnityEngine
 		public static T Instantiate<T>(T original) where T : Object { return (T)Instantiate((Object)original, null, false); }
 		public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Instantiate((Object)original, parent, false); }
 		public static T Instantiate<T>(T original, Transform parent, bool instantiateInWorldSpace) where T : Object { return (T)Instantiate((Object)original, parent, instantiateInWorldSpace); }
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return Instantiate(original, position, rotation, null); }
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
-		{
-			var clone = Instantiate<T>(original, parent, false);
-			var t = clone is GameObject g ? g.transform : clone is Component c ? c.transform : null;
-			if (t != null) { t.position = position; t.rotation = rotation; }
-			return clone;
-		}
-		public static Object Instantiate(Object original) { return Instantiate(original, null, false); }
-		public static Object Instantiate(Object original, Transform parent) { return Instantiate(original, parent, false); }
-		public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace)
+		static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace)
 		{
 			if (IsNull(original)) throw new ArgumentException("The Object you want to instantiate is null.");
 			if (original is GameObject || original is Component) return Cloner.Clone(original, parent, instantiateInWorldSpace);
@@ -75,7 +56,4 @@ namespace UnityEngine
 		}
 		internal virtual Object ShallowClone() { var c = (Object)MemberwiseClone(); c.m_Destroyed = false; c.m_InstanceId = System.Threading.Interlocked.Increment(ref s_NextId); return c; }
 	}
-
-	[Flags]
-	public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSaveInEditor = 4, NotEditable = 8, DontSaveInBuild = 16, DontUnloadUnusedAsset = 32, DontSave = 52, HideAndDontSave = 61 }
 }

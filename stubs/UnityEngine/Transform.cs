@@ -16,68 +16,44 @@ namespace UnityEngine
 		internal Transform() { }
 
 		public virtual Vector3 localPosition { get { return m_LocalPosition; } set { m_LocalPosition = value; } }
-		public Quaternion localRotation { get { return m_LocalRotation; } set { m_LocalRotation = value; } }
 		public Vector3 localScale { get { return m_LocalScale; } set { m_LocalScale = value; } }
-		public Vector3 localEulerAngles { get { return m_LocalRotation.eulerAngles; } set { m_LocalRotation = Quaternion.Euler(value); } }
 
 		public Vector3 position
 		{
 			get { return m_Parent == null ? localPosition : m_Parent.TransformPoint(localPosition); }
 			set { localPosition = m_Parent == null ? value : m_Parent.InverseTransformPoint(value); }
 		}
-		public Quaternion rotation
+		Quaternion rotation
 		{
 			get { return m_Parent == null ? m_LocalRotation : m_Parent.rotation * m_LocalRotation; }
 			set { m_LocalRotation = m_Parent == null ? value : Quaternion.Inverse(m_Parent.rotation) * value; }
 		}
 		public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
-		public Vector3 lossyScale { get { return m_Parent == null ? m_LocalScale : Vector3.Scale(m_Parent.lossyScale, m_LocalScale); } }
-		public Vector3 right { get { return rotation * Vector3.right; } }
-		public Vector3 up { get { return rotation * Vector3.up; } }
-		public Vector3 forward { get { return rotation * Vector3.forward; } }
+		Vector3 lossyScale { get { return m_Parent == null ? m_LocalScale : Vector3.Scale(m_Parent.lossyScale, m_LocalScale); } }
 
-		public Vector3 TransformPoint(Vector3 p)
+		Vector3 TransformPoint(Vector3 p)
 		{
-			var w = localRotation * Vector3.Scale(m_LocalScale, p) + localPosition;
+			var w = m_LocalRotation * Vector3.Scale(m_LocalScale, p) + localPosition;
 			return m_Parent == null ? w : m_Parent.TransformPoint(w);
 		}
-		public Vector3 InverseTransformPoint(Vector3 p)
+		Vector3 InverseTransformPoint(Vector3 p)
 		{
 			if (m_Parent != null) p = m_Parent.InverseTransformPoint(p);
-			p = Quaternion.Inverse(localRotation) * (p - localPosition);
+			p = Quaternion.Inverse(m_LocalRotation) * (p - localPosition);
 			return new Vector3(Div(p.x, m_LocalScale.x), Div(p.y, m_LocalScale.y), Div(p.z, m_LocalScale.z));
 		}
-		public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
-		public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
-		public Vector3 TransformVector(Vector3 v) { return TransformPoint(v) - TransformPoint(Vector3.zero); }
 		static float Div(float a, float b) { return b == 0f ? 0f : a / b; }
-		public void Translate(Vector3 translation) { position += translation; }
-		public void Rotate(Vector3 eulers) { localRotation = localRotation * Quaternion.Euler(eulers); }
 
 		public Transform parent { get { return m_Parent; } set { SetParent(value, true); } }
-		public Transform root { get { var t = this; while (t.m_Parent != null) t = t.m_Parent; return t; } }
 		public int childCount { get { return m_Children.Count; } }
 		public Transform GetChild(int index) { return m_Children[index]; }
 		public IEnumerator GetEnumerator() { return m_Children.ToArray().GetEnumerator(); }
-		public bool IsChildOf(Transform parent) { for (var t = this; t != null; t = t.m_Parent) if (t == parent) return true; return false; }
-		public Transform Find(string n)
-		{
-			Transform t = this;
-			foreach (var part in n.Split('/'))
-			{
-				Transform next = null;
-				foreach (var c in t.m_Children) if (c.name == part) { next = c; break; }
-				if ((t = next) == null) return null;
-			}
-			return t;
-		}
-		public void DetachChildren() { foreach (var c in m_Children.ToArray()) c.SetParent(null); }
 
 		public void SetParent(Transform p) { SetParent(p, true); }
 		public void SetParent(Transform p, bool worldPositionStays)
 		{
 			if (ReferenceEquals(p, m_Parent)) return;
-			if (p != null && p.IsChildOf(this)) { Debug.LogError("Cannot set the parent to a child of itself."); return; }
+			for (var t = p; t != null; t = t.m_Parent) if (t == this) { Debug.LogError("Cannot set the parent to a child of itself."); return; }
 			Vector3 pos = position, scale = lossyScale;
 			Quaternion rot = rotation;
 			m_Parent?.m_Children.Remove(this);
@@ -96,15 +72,14 @@ namespace UnityEngine
 		internal virtual void OnParentChanged() { }
 		internal void Detach() { m_Parent?.m_Children.Remove(this); m_Parent = null; }
 
-		public int GetSiblingIndex() { return m_Parent == null ? 0 : m_Parent.m_Children.IndexOf(this); }
-		public void SetSiblingIndex(int index)
+		public void SetAsFirstSibling() { MoveTo(0); }
+		public void SetAsLastSibling() { MoveTo(int.MaxValue); }
+		void MoveTo(int index)
 		{
 			if (m_Parent == null) return;
 			var list = m_Parent.m_Children;
 			list.Remove(this);
 			list.Insert(Mathf.Clamp(index, 0, list.Count), this);
 		}
-		public void SetAsFirstSibling() { SetSiblingIndex(0); }
-		public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
 	}
 }

@@ -14,6 +14,12 @@ namespace Component_MusicView.Viewer
         BassTab = 5,
 
         // Modes that are not notation based.
-        Lyrics = 6
+        Lyrics = 6,
+
+        Score = StandardTrebleScore,
+        GuitarScore = TransposedTrebleScore,
+        BassScore = TransposedBassScore,
+        VocalsScoreC = StandardBassScore,
+        Karaoke = Lyrics
     }
 }

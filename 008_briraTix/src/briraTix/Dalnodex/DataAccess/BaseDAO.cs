@@ -94,12 +94,13 @@ namespace briraTix.Dalnodex.DataAccess
         /// The reader is opened before readDataAction runs, and the action must read dbReader
         /// within the call, because the reader is closed in finally.
         /// </summary>
-        protected void ReadData (string query, Action readDataAction, Action<SqliteException> exceptionAction = null)
+        protected void ReadData (string query, Action readDataAction, Action<SqliteException> exceptionAction = null, params object[] values)
         {
             using (dbCommand = dbConnection.CreateCommand ())
             {
                 dbCommand.Connection = dbConnection;
                 dbCommand.CommandText = query;
+                AddParameters (values);
                 try
                 {
                     dbReader = dbCommand.ExecuteReader ();
@@ -126,6 +127,17 @@ namespace briraTix.Dalnodex.DataAccess
                     }
                     dbCommand.Dispose ();
                 }
+            }
+        }
+
+        /// <summary>
+        /// Binds the values, in order, to the ? placeholders of dbCommand's text.
+        /// </summary>
+        protected void AddParameters (params object[] values)
+        {
+            foreach (object value in values)
+            {
+                dbCommand.Parameters.Add (new SqliteParameter { Value = value });
             }
         }
     }
