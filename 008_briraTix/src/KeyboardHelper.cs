@@ -14,7 +14,7 @@ public class KeyboardHelper : MonoBehaviour
 			visible = TouchScreenKeyboard.visible;
 			foreach (var page in FindObjectsOfType<LoginSlidingPage>())
 			{
-				page.SendMessage("OnKeyboardChanged", visible);
+				page.gameObject.SendMessage("OnKeyboardChanged", visible);
 			}
 		}
 	}

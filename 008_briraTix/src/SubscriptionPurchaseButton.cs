@@ -12,7 +12,7 @@ public class SubscriptionPurchaseButton :MonoBehaviour {
 	[SerializeField] private Text subscriptionText;
 
     /// <summary>
-    /// Assigned by SubscriptionPurchasePanel. OnClicked does not invoke it.
+    /// Assigned by SubscriptionPurchasePanel.
     /// </summary>
     public Action<SubscriptionProductInfo> onClicked;
 
@@ -31,5 +31,6 @@ public class SubscriptionPurchaseButton :MonoBehaviour {
 	[UsedImplicitly]
 	public void OnClicked()
 	{
+		if (onClicked != null) onClicked(subscriptionProduct);
 	}
 }

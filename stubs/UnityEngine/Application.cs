@@ -32,24 +32,12 @@ namespace UnityEngine
 			}
 		}
 		public static string streamingAssetsPath { get { return Setting("UNITY_STREAMING_ASSETS_PATH") ?? dataPath + "/StreamingAssets"; } }
-		public static string temporaryCachePath { get { var p = Path.Combine(Path.GetTempPath(), "briraTix"); Directory.CreateDirectory(p); return p; } }
 		public static string version { get { return Setting("UNITY_APP_VERSION") ?? "3.3.4"; } }
-		public static string productName { get { return "briraTix"; } }
-		public static string identifier { get { return "briraTix"; } }
-		public static string unityVersion { get { return "2019.4.0f1"; } }
 		public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
 		public static bool isMobilePlatform { get { return false; } }
-		public static bool isEditor { get { return false; } }
-		public static bool isPlaying { get { return true; } }
-		public static bool isFocused { get { return true; } }
-		public static bool runInBackground { get; set; }
-		public static int targetFrameRate { get; set; } = -1;
-		public static SystemLanguage systemLanguage { get { return SystemLanguage.English; } }
-		public static NetworkReachability internetReachability { get { return NetworkReachability.ReachableViaLocalAreaNetwork; } }
 
 		public static void OpenURL(string url) { PlayerLoop.OpenedUrls.Add(url); }
-		public static void Quit() { Quit(0); }
-		public static void Quit(int exitCode)
+		public static void Quit()
 		{
 			if (PlayerLoop.QuitRequested) return;
 			PlayerLoop.QuitRequested = true;
@@ -60,10 +48,6 @@ namespace UnityEngine
 
 	public enum RuntimePlatform
 	{
-		OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16, WebGLPlayer = 17
+		OSXPlayer = 1, WindowsPlayer = 2, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13
 	}
-
-	public enum NetworkReachability { NotReachable = 0, ReachableViaCarrierDataNetwork = 1, ReachableViaLocalAreaNetwork = 2 }
-
-	public enum SystemLanguage { English = 10, Japanese = 22, Unknown = 42 }
 }

@@ -1,5 +1,5 @@
 // Stand-in for Unity's UnityEngine.AssetBundle: a bundle is a plain folder or a zip file of assets;
-// WAV files load as AudioClip, images as Texture2D, anything else as TextAsset.
+// WAV files load as AudioClip, anything else as TextAsset.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -12,7 +12,7 @@ namespace UnityEngine
 	{
 		Dictionary<string, Func<byte[]>> m_Entries;
 
-		public static AssetBundle LoadFromFile(string path)
+		static AssetBundle LoadFromFile(string path)
 		{
 			var entries = new Dictionary<string, Func<byte[]>>();
 			if (Directory.Exists(path))
@@ -48,7 +48,6 @@ namespace UnityEngine
 		public static AssetBundleCreateRequest LoadFromFileAsync(string path) { return new AssetBundleCreateRequest { m_Bundle = LoadFromFile(path) }; }
 
 		public string[] GetAllAssetNames() { return m_Entries.Keys.OrderBy(k => k, StringComparer.Ordinal).ToArray(); }
-		public bool Contains(string name) { return Find(name) != null; }
 
 		string Find(string name)
 		{
@@ -58,22 +57,19 @@ namespace UnityEngine
 		}
 
 		public T LoadAsset<T>(string name) where T : Object { return LoadAsset(name, typeof(T)) as T; }
-		public Object LoadAsset(string name) { return LoadAsset(name, typeof(Object)); }
-		public Object LoadAsset(string name, Type type)
+		Object LoadAsset(string name, Type type)
 		{
 			var key = Find(name);
 			if (key == null) return null;
 			var bytes = m_Entries[key]();
 			Object asset;
-			if (type == typeof(AudioClip) || (type == typeof(Object) && key.EndsWith(".wav"))) asset = WavReader.Read(bytes, key);
-			else if (type == typeof(Texture2D)) { var t = new Texture2D(2, 2); t.LoadImage(bytes); asset = t; }
+			if (type == typeof(AudioClip)) asset = WavReader.Read(bytes, key);
 			else if (type.IsAssignableFrom(typeof(TextAsset))) asset = new TextAsset(bytes);
 			else return null;
 			if (asset != null) asset.name = Path.GetFileNameWithoutExtension(key);
 			return asset;
 		}
-		public AssetBundleRequest LoadAssetAsync<T>(string name) where T : Object { return LoadAssetAsync(name, typeof(T)); }
-		public AssetBundleRequest LoadAssetAsync(string name, Type type) { return new AssetBundleRequest { m_Asset = LoadAsset(name, type) }; }
+		public AssetBundleRequest LoadAssetAsync<T>(string name) where T : Object { return new AssetBundleRequest { m_Asset = LoadAsset(name, typeof(T)) }; }
 		public void Unload(bool unloadAllLoadedObjects) { m_Destroyed = true; }
 	}
 }

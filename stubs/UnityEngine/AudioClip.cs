@@ -9,18 +9,9 @@ namespace UnityEngine
 		int m_Channels = 1, m_Frequency = 44100, m_Samples;
 		AudioDataLoadState m_State = AudioDataLoadState.Loaded;
 
-		public delegate void PCMReaderCallback(float[] data);
-		public delegate void PCMSetPositionCallback(int position);
-
 		public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
 		{
 			return new AudioClip { name = name, m_Samples = lengthSamples, m_Channels = channels, m_Frequency = frequency, m_Data = new float[lengthSamples * channels] };
-		}
-		public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream, PCMReaderCallback pcmreadercallback)
-		{
-			var clip = Create(name, lengthSamples, channels, frequency, stream);
-			pcmreadercallback?.Invoke(clip.m_Data);
-			return clip;
 		}
 
 		public int samples { get { return m_Samples; } }
@@ -28,9 +19,6 @@ namespace UnityEngine
 		public int frequency { get { return m_Frequency; } }
 		public float length { get { return m_Frequency == 0 ? 0f : (float)m_Samples / m_Frequency; } }
 		public AudioDataLoadState loadState { get { return m_State; } }
-		public AudioClipLoadType loadType { get { return AudioClipLoadType.DecompressOnLoad; } }
-		public bool preloadAudioData { get { return true; } }
-		public bool loadInBackground { get { return false; } }
 
 		public bool LoadAudioData() { m_State = AudioDataLoadState.Loaded; return true; }
 		public bool UnloadAudioData() { m_State = AudioDataLoadState.Unloaded; return true; }
@@ -51,5 +39,4 @@ namespace UnityEngine
 	}
 
 	public enum AudioDataLoadState { Unloaded = 0, Loading = 1, Loaded = 2, Failed = 3 }
-	public enum AudioClipLoadType { DecompressOnLoad = 0, CompressedInMemory = 1, Streaming = 2 }
 }

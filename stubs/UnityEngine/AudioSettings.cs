@@ -3,15 +3,12 @@ namespace UnityEngine
 {
 	public sealed class AudioSettings
 	{
-		static AudioConfiguration s_Config = new AudioConfiguration { speakerMode = AudioSpeakerMode.Stereo, dspBufferSize = 1024, sampleRate = 48000, numRealVoices = 32, numVirtualVoices = 512 };
+		static AudioConfiguration s_Config = new AudioConfiguration { speakerMode = AudioSpeakerMode.Stereo, dspBufferSize = 1024, sampleRate = 48000 };
 
 		public static int outputSampleRate { get { return s_Config.sampleRate; } set { s_Config.sampleRate = value; } }
-		public static AudioSpeakerMode speakerMode { get { return s_Config.speakerMode; } set { s_Config.speakerMode = value; } }
-		public static AudioSpeakerMode driverCapabilities { get { return AudioSpeakerMode.Stereo; } }
-		public static double dspTime { get { return Time.unscaledTime; } }
+		public static AudioSpeakerMode speakerMode { get { return s_Config.speakerMode; } }
 		public static AudioConfiguration GetConfiguration() { return s_Config; }
 		public static bool Reset(AudioConfiguration config) { s_Config = config; return true; }
-		public static void GetDSPBufferSize(out int bufferLength, out int numBuffers) { bufferLength = s_Config.dspBufferSize; numBuffers = 4; }
 	}
 
 	public struct AudioConfiguration
@@ -19,8 +16,6 @@ namespace UnityEngine
 		public AudioSpeakerMode speakerMode;
 		public int dspBufferSize;
 		public int sampleRate;
-		public int numRealVoices;
-		public int numVirtualVoices;
 	}
 
 	public enum AudioSpeakerMode { Raw = 0, Mono = 1, Stereo = 2, Quad = 3, Surround = 4, Mode5point1 = 5, Mode7point1 = 6, Prologic = 7 }

@@ -12,13 +12,11 @@ namespace UnityEngine
 		public float volume { get; set; } = 1f;
 		public float pitch { get; set; } = 1f;
 		public bool loop { get; set; }
-		public bool mute { get; set; }
 		public bool playOnAwake { get; set; } = true;
 		public int priority { get; set; } = 128;
 		public bool spatialize { get; set; }
 		public bool spatializePostEffects { get; set; }
 		public float spatialBlend { get; set; }
-		public float panStereo { get; set; }
 		public float reverbZoneMix { get; set; } = 1f;
 		public float dopplerLevel { get; set; } = 1f;
 		public float spread { get; set; }
@@ -26,22 +24,12 @@ namespace UnityEngine
 		public float maxDistance { get; set; } = 500f;
 		public AudioRolloffMode rolloffMode { get; set; }
 		public AudioMixerGroup outputAudioMixerGroup { get; set; }
-		public bool bypassEffects { get; set; }
-		public bool ignoreListenerVolume { get; set; }
-		public bool ignoreListenerPause { get; set; }
 
 		public bool isPlaying { get { return m_Playing && (loop || clip == null || Time.time - m_PlayStart < clip.length / Mathf.Max(0.0001f, Mathf.Abs(pitch))); } }
-		public float time { get { return m_Playing ? Time.time - m_PlayStart : 0f; } set { m_PlayStart = Time.time - value; } }
-		public int timeSamples { get { return clip == null ? 0 : (int)(time * clip.frequency); } set { if (clip != null) time = (float)value / clip.frequency; } }
 
 		public void Play() { m_Playing = true; m_PlayStart = Time.time; }
-		public void Play(ulong delay) { Play(); }
-		public void PlayDelayed(float delay) { m_Playing = true; m_PlayStart = Time.time + delay; }
-		public void PlayOneShot(AudioClip clip) { }
 		public void PlayOneShot(AudioClip clip, float volumeScale) { }
 		public void Stop() { m_Playing = false; }
-		public void Pause() { m_Playing = false; }
-		public void UnPause() { m_Playing = true; }
 	}
 
 	public enum AudioRolloffMode { Logarithmic = 0, Linear = 1, Custom = 2 }

@@ -7,12 +7,12 @@ namespace UnityEngine
 	{
 		static readonly (string name, Color color)[] s_Named =
 		{
-			("red", Color.red), ("cyan", Color.cyan), ("blue", Color.blue), ("darkblue", new Color(0f, 0f, 160f / 255f)), ("lightblue", new Color(173f / 255f, 216f / 255f, 230f / 255f)),
+			("red", new Color(1f, 0f, 0f)), ("cyan", new Color(0f, 1f, 1f)), ("blue", Color.blue), ("darkblue", new Color(0f, 0f, 160f / 255f)), ("lightblue", new Color(173f / 255f, 216f / 255f, 230f / 255f)),
 			("purple", new Color(128f / 255f, 0f, 128f / 255f)), ("yellow", new Color(1f, 1f, 0f)), ("lime", new Color(0f, 1f, 0f)), ("fuchsia", Color.magenta), ("magenta", Color.magenta),
 			("white", Color.white), ("silver", new Color(192f / 255f, 192f / 255f, 192f / 255f)), ("grey", new Color(128f / 255f, 128f / 255f, 128f / 255f)), ("gray", new Color(128f / 255f, 128f / 255f, 128f / 255f)),
 			("black", Color.black), ("orange", new Color(1f, 165f / 255f, 0f)), ("brown", new Color(165f / 255f, 42f / 255f, 42f / 255f)), ("maroon", new Color(128f / 255f, 0f, 0f)),
 			("green", new Color(0f, 128f / 255f, 0f)), ("olive", new Color(128f / 255f, 128f / 255f, 0f)), ("navy", new Color(0f, 0f, 128f / 255f)), ("teal", new Color(0f, 128f / 255f, 128f / 255f)),
-			("aqua", Color.cyan),
+			("aqua", new Color(0f, 1f, 1f)),
 		};
 
 		public static bool TryParseHtmlString(string htmlString, out Color color)
@@ -35,7 +35,5 @@ namespace UnityEngine
 				default: return false;
 			}
 		}
-		public static string ToHtmlStringRGB(Color color) { Color32 c = color; return string.Format("{0:X2}{1:X2}{2:X2}", c.r, c.g, c.b); }
-		public static string ToHtmlStringRGBA(Color color) { Color32 c = color; return string.Format("{0:X2}{1:X2}{2:X2}{3:X2}", c.r, c.g, c.b, c.a); }
 	}
 }

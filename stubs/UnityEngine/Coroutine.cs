@@ -27,7 +27,7 @@ namespace UnityEngine
 		bool Ready(PlayerLoop.Phase phase)
 		{
 			if (m_Wait is WaitForEndOfFrame) return phase == PlayerLoop.Phase.EndOfFrame;
-			if (phase != PlayerLoop.Phase.Update || Time.frameCount <= m_WaitFrame) return false;
+			if (phase != PlayerLoop.Phase.Update || Time.s_FrameCount <= m_WaitFrame) return false;
 			switch (m_Wait)
 			{
 				case WaitForSeconds _: return Time.time >= m_WaitUntil;
@@ -53,7 +53,7 @@ namespace UnityEngine
 				var y = top.Current;
 				if (y is IEnumerator nested && !(y is CustomYieldInstruction)) { m_Stack.Push(nested); continue; }
 				m_Wait = y;
-				m_WaitFrame = Time.frameCount;
+				m_WaitFrame = Time.s_FrameCount;
 				if (y is WaitForSeconds w) m_WaitUntil = Time.time + w.m_Seconds;
 				return;
 			}

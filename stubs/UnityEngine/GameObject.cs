@@ -2,7 +2,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 
 namespace UnityEngine
 {
@@ -14,7 +13,6 @@ namespace UnityEngine
 		[NonSerialized] internal bool m_ActiveCache;
 		bool m_ActiveSelf = true;
 
-		public GameObject() : this("New Game Object") { }
 		public GameObject(string name) : this(name, new Type[0]) { }
 		public GameObject(string name, params Type[] components)
 		{
@@ -70,8 +68,8 @@ namespace UnityEngine
 		{
 			if (!typeof(Component).IsAssignableFrom(componentType) || componentType.IsAbstract) { Debug.LogError("AddComponent with type " + componentType + " failed"); return null; }
 			foreach (RequireComponent req in componentType.GetCustomAttributes(typeof(RequireComponent), true))
-				foreach (var r in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
-					if (r != null && r != componentType && GetComponent(r) == null) AddComponent(r == typeof(Component) ? typeof(Transform) : r);
+				foreach (var r in req.m_Types)
+					if (r != componentType && GetComponent(r) == null) AddComponent(r);
 			if (NeedsRect(componentType) && !(m_Transform is RectTransform)) SwapToRectTransform();
 			if (componentType == typeof(RectTransform)) return m_Transform;
 			if (componentType == typeof(Transform)) return m_Transform;

@@ -9,20 +9,18 @@ namespace UnityEngine
 	{
 		[NonSerialized] internal readonly List<Coroutine> m_Coroutines = new List<Coroutine>();
 		[NonSerialized] internal readonly List<PlayerLoop.Timer> m_Invokes = new List<PlayerLoop.Timer>();
-		public bool useGUILayout { get; set; } = true;
 
 		public Coroutine StartCoroutine(IEnumerator routine) { return StartCoroutine(routine, null); }
-		public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
-		public Coroutine StartCoroutine(string methodName, object value)
+		public Coroutine StartCoroutine(string methodName)
 		{
-			var m = FindMessage(GetType(), methodName, value == null ? 0 : 1) ?? FindMessage(GetType(), methodName, 1);
+			var m = FindMessage(GetType(), methodName, 0);
 			if (m == null || !typeof(IEnumerator).IsAssignableFrom(m.ReturnType)) { Debug.LogError("Coroutine '" + methodName + "' couldn't be started!"); return null; }
-			return StartCoroutine((IEnumerator)m.Invoke(this, m.GetParameters().Length == 0 ? null : new[] { value }), methodName);
+			return StartCoroutine((IEnumerator)m.Invoke(this, null), methodName);
 		}
 		Coroutine StartCoroutine(IEnumerator routine, string methodName)
 		{
 			if (routine == null) throw new NullReferenceException("routine is null");
-			if (!isActiveAndEnabled && m_GameObject != null && !m_GameObject.activeInHierarchy)
+			if (m_GameObject != null && !m_GameObject.activeInHierarchy)
 			{
 				Debug.LogError("Coroutine couldn't be started because the the game object '" + name + "' is inactive!");
 				return null;
@@ -37,18 +35,12 @@ namespace UnityEngine
 		public void StopCoroutine(string methodName) { foreach (var c in m_Coroutines.ToArray()) if (c.m_MethodName == methodName) StopCoroutine(c); }
 		public void StopAllCoroutines() { foreach (var c in m_Coroutines.ToArray()) c.Stop(); m_Coroutines.Clear(); }
 
-		public void Invoke(string methodName, float time) { InvokeRepeating(methodName, time, 0f); }
-		public void InvokeRepeating(string methodName, float time, float repeatRate)
+		public void Invoke(string methodName, float time)
 		{
 			var m = FindMessage(GetType(), methodName, 0);
 			if (m == null) { Debug.LogError("Trying to Invoke method: " + GetType().Name + "." + methodName + " couldn't be called."); return; }
-			m_Invokes.Add(new PlayerLoop.Timer { due = Time.time + time, repeat = repeatRate, name = methodName, action = () => Call(this, m, null) });
+			m_Invokes.Add(new PlayerLoop.Timer { due = Time.time + time, action = () => Call(this, m, null) });
 		}
 		public void CancelInvoke() { m_Invokes.Clear(); }
-		public void CancelInvoke(string methodName) { m_Invokes.RemoveAll(t => t.name == methodName); }
-		public bool IsInvoking() { return m_Invokes.Count > 0; }
-		public bool IsInvoking(string methodName) { return m_Invokes.Exists(t => t.name == methodName); }
-
-		public static void print(object message) { Debug.Log(message); }
 	}
 }

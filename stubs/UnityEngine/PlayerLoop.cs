@@ -13,15 +13,15 @@ namespace UnityEngine
 	public static class PlayerLoop
 	{
 		internal enum Phase { Start, Update, EndOfFrame }
-		internal sealed class Timer { public float due, repeat; public string name; public Action action; }
+		internal sealed class Timer { public float due; public Action action; }
 
 		internal static readonly List<Component> s_Components = new List<Component>();
 		internal static readonly List<Component> s_PendingRemoval = new List<Component>();
-		static readonly List<Timer> s_Timers = new List<Timer>();
 		static readonly ConcurrentQueue<Action> s_Posted = new ConcurrentQueue<Action>();
 		static int s_PendingIO;
 		static double s_AudioCarry;
 		static float s_FixedCarry;
+		const float FixedDeltaTime = 0.02f;
 
 		public static readonly List<string> OpenedUrls = new List<string>();
 		public static bool QuitRequested { get; internal set; }
@@ -34,17 +34,14 @@ namespace UnityEngine
 			task.ContinueWith(_ => Interlocked.Decrement(ref s_PendingIO), TaskContinuationOptions.ExecuteSynchronously);
 			return task;
 		}
-		internal static void After(float seconds, Action a) { s_Timers.Add(new Timer { due = Time.time + seconds, action = a }); }
 
 		static IEnumerable<MonoBehaviour> Behaviours { get { return s_Components.OfType<MonoBehaviour>().ToArray(); } }
 
 		public static void Frame(float deltaTime = 1f / 60f)
 		{
 			Time.s_FrameCount++;
-			Time.s_UnscaledDeltaTime = deltaTime;
-			Time.s_UnscaledTime += deltaTime;
-			Time.s_DeltaTime = deltaTime * Time.timeScale;
-			Time.s_Time += Time.s_DeltaTime;
+			Time.s_DeltaTime = deltaTime;
+			Time.s_Time += deltaTime;
 
 			while (s_Posted.TryDequeue(out var action)) Guard(action);
 
@@ -54,15 +51,14 @@ namespace UnityEngine
 					b.m_Started = true;
 					if (b.Message("Start") is IEnumerator routine && b.isActiveAndEnabled) b.StartCoroutine(routine);
 				}
-			for (s_FixedCarry += Time.s_DeltaTime; s_FixedCarry >= Time.fixedDeltaTime && Time.fixedDeltaTime > 0f; s_FixedCarry -= Time.fixedDeltaTime)
+			for (s_FixedCarry += deltaTime; s_FixedCarry >= FixedDeltaTime; s_FixedCarry -= FixedDeltaTime)
 				foreach (var b in Behaviours) if (b.m_Started && b.isActiveAndEnabled) b.Message("FixedUpdate");
 			foreach (var b in Behaviours) if (b.m_Started && b.isActiveAndEnabled) b.Message("Update");
 
-			foreach (var t in s_Timers.Where(t => t.due <= Time.time).ToArray()) { s_Timers.Remove(t); Guard(t.action); }
 			foreach (var b in Behaviours)
 				foreach (var t in b.m_Invokes.Where(t => t.due <= Time.time).ToArray())
 				{
-					if (t.repeat > 0f) t.due += t.repeat; else b.m_Invokes.Remove(t);
+					b.m_Invokes.Remove(t);
 					if (!b.m_Destroyed) t.action();
 				}
 
@@ -136,15 +132,13 @@ namespace UnityEngine
 			GameObject.s_All.Clear();
 			s_Components.Clear();
 			s_PendingRemoval.Clear();
-			s_Timers.Clear();
 			while (s_Posted.TryDequeue(out _)) { }
 			OpenedUrls.Clear();
 			QuitRequested = false;
 			s_AudioCarry = 0;
 			s_FixedCarry = 0f;
-			Time.s_Time = Time.s_DeltaTime = Time.s_UnscaledTime = Time.s_UnscaledDeltaTime = 0f;
+			Time.s_Time = Time.s_DeltaTime = 0f;
 			Time.s_FrameCount = 0;
-			Time.timeScale = 1f;
 		}
 	}
 }

@@ -4,7 +4,5 @@ namespace UnityEngine
 	public sealed class TextMesh : Component
 	{
 		public string text { get; set; } = "";
-		public Color color { get; set; } = Color.white;
-		public int fontSize { get; set; }
 	}
 }

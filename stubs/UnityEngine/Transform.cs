@@ -36,7 +36,7 @@ namespace UnityEngine
 			var w = m_LocalRotation * Vector3.Scale(m_LocalScale, p) + localPosition;
 			return m_Parent == null ? w : m_Parent.TransformPoint(w);
 		}
-		Vector3 InverseTransformPoint(Vector3 p)
+		public Vector3 InverseTransformPoint(Vector3 p)
 		{
 			if (m_Parent != null) p = m_Parent.InverseTransformPoint(p);
 			p = Quaternion.Inverse(m_LocalRotation) * (p - localPosition);

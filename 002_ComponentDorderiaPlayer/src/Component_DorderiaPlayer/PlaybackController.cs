@@ -8,6 +8,7 @@ using Component_MusicView.Notation;
 using Component_MusicView.Viewer;
 using JetBrains.Annotations;
 using Ongaku.Data;
+using Ongaku.IO;
 using UnityEngine;
 using Debug = UnityEngine.Debug;
 

@@ -8,6 +8,7 @@ using Component_MusicView.Notation;
 using Component_MusicXml;
 using JetBrains.Annotations;
 using Ongaku.Data;
+using Ongaku.IO;
 using UnityEngine;
 
 namespace Component_DorderiaPlayer

@@ -7,6 +7,7 @@ using UnityEngine.UI;
 using JetBrains.Annotations;
 using Component_MusicView.Viewer;
 using Ongaku.Data;
+using Ongaku.IO;
 
 namespace Component_DorderiaPlayer
 {

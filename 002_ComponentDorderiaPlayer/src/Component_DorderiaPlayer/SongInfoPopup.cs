@@ -1,5 +1,6 @@
 using System;
 using Ongaku.Data;
+using Ongaku.IO;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -3,6 +3,7 @@ using System.Collections;
 using Component_SongPlayer;
 using JetBrains.Annotations;
 using Ongaku.Data;
+using Ongaku.IO;
 using UnityEngine;
 
 namespace Component_DorderiaPlayer

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using System;
-using MusicViewMeasure;
 using Component_MusicView.Notation;
 using System.Collections.Generic;
 

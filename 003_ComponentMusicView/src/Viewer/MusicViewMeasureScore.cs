@@ -359,7 +359,7 @@ namespace Component_MusicView.Viewer
 				float x0 = CalculatePositionX(firstChord.Displacement);
 				float x1 = CalculatePositionX(lastChord.Displacement);
 
-				foreach (var chord in beamGroup) {
+				foreach (var chord in beamGroup.Chords) {
 					if (chord.Duration.FlagCount == 0 || (chord.BeamNext == null && chord.BeamPrevious == null)) {
 						continue;
 					}

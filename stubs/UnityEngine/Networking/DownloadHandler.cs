@@ -1,24 +1,16 @@
 // Stand-ins for Unity's UnityEngine.Networking download handlers: the received body.
-using System;
 using System.Text;
 
 namespace UnityEngine.Networking
 {
-	public abstract class DownloadHandler : IDisposable
+	public abstract class DownloadHandler
 	{
-		byte[] m_Data;
-
-		internal virtual void Receive(byte[] data) { m_Data = data; isDone = true; }
-		public bool isDone { get; private set; }
-		public byte[] data { get { return GetData(); } }
-		public string text { get { return GetText(); } }
-		protected virtual byte[] GetData() { return m_Data; }
-		protected virtual string GetText() { var d = GetData(); return d == null ? "" : Encoding.UTF8.GetString(d); }
-		public virtual void Dispose() { }
+		internal void Receive(byte[] data) { this.data = data; }
+		public byte[] data { get; private set; }
+		public string text { get { return data == null ? "" : Encoding.UTF8.GetString(data); } }
 	}
 
 	public sealed class DownloadHandlerBuffer : DownloadHandler
 	{
-		public static string GetContent(UnityWebRequest www) { return www.downloadHandler?.text; }
 	}
 }

@@ -1,15 +1,11 @@
 // Stand-ins for Unity's UnityEngine.Networking upload handlers: the body to send and its content type.
-using System;
-
 namespace UnityEngine.Networking
 {
-	public abstract class UploadHandler : IDisposable
+	public abstract class UploadHandler
 	{
 		internal byte[] m_Data;
 		public byte[] data { get { return m_Data; } }
 		public string contentType { get; set; }
-		public float progress { get { return 1f; } }
-		public virtual void Dispose() { }
 	}
 
 	public sealed class UploadHandlerRaw : UploadHandler

@@ -80,7 +80,7 @@ namespace Ongaku.Data
 
             // Runs after the replacements, so only an exact "NC" (or "nc", upper-cased first)
             // matches.
-            if(chord == "NC")
+            if(chord.ToUpperInvariant() == "NC")
             {
                 chord = "N.C.";
             }

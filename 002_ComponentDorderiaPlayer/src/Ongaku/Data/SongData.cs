@@ -426,8 +426,7 @@ namespace Ongaku.Data
             public void TabClear(SongData songData)
             {
                 this.tab.Clear();
-                // The clear raises the same name as an add.
-                songData.OnChanged("notation.musicXml.tab.add");
+                songData.OnChanged("notation.musicXml.tab.clear");
             }
 
             #endregion

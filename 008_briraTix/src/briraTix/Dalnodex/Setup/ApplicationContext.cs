@@ -79,6 +79,7 @@ namespace briraTix.Dalnodex.Setup
 
             AddEvent<OnRequestLegalTextId>();
             AddEvent<OnSendLegalText>();
+            AddEvent<OnUserImageDownloaded>();
             AddEvent<OnRequestSyncData>();
             AddEvent<OnVersionUpdateAvailable>();
             AddEvent<OnUserLoginSuccessOpenMainPanel>();

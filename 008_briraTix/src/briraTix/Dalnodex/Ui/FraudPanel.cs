@@ -95,8 +95,7 @@ namespace briraTix.Dalnodex.Ui
         {
             if (isHiding)
             {
-                // The panel type passed here is ModalPanel, not Fraud as in Show.
-                MonoBehaviourSingleton<GuiManager>.Instance.ActivatePanel(false, PanelType.ModalPanel);
+                MonoBehaviourSingleton<GuiManager>.Instance.ActivatePanel(false, PanelType.Fraud);
                 isHiding = false;
                 TriggerCallback();
             }

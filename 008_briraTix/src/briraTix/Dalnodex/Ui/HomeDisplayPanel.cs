@@ -93,7 +93,7 @@ namespace briraTix.Dalnodex.Ui
             CreateGroupWithHeader("Home", "Explore Genres", 2, HeaderDisplayGroup.AxisType.HORIZONTAL, delegate
             {
                 EventBus.Instance.PostEvent(new OnRequestGenres());
-            }, 0, srollToPositionAfterDisplay: true).IsSeeAllButtonVisible = false;
+            }, 0, isGenreGroup: true).IsSeeAllButtonVisible = false;
             // Only the first 12 albums are requested here. The hidden "All Albums" group passes 0
             // to fetch the full list.
             CreateGroupWithHeader("Home", "Albums", 3, HeaderDisplayGroup.AxisType.HORIZONTAL, delegate
@@ -213,7 +213,7 @@ namespace briraTix.Dalnodex.Ui
                         }
                         else
                         {
-                            GetGroupByID(message.SearchType.ToString()).DownloadState = DownloadState.NOT_STARTED;
+                            GetGroupByID("All Popular Songs").DownloadState = DownloadState.NOT_STARTED;
                         }
                         break;
                     case SearchTypes.AllRecentlyAdded:
@@ -224,7 +224,7 @@ namespace briraTix.Dalnodex.Ui
                         }
                         else
                         {
-                            GetGroupByID(message.SearchType.ToString()).DownloadState = DownloadState.NOT_STARTED;
+                            GetGroupByID("All Recently Added Songs").DownloadState = DownloadState.NOT_STARTED;
                         }
                         break;
                     case SearchTypes.GenresSongs:

@@ -48,7 +48,7 @@ namespace briraTix.Dalnodex.Ui
             // before the dialog closes.
             onSelectionAction?.Invoke(pressed, isCheckBoxMarked);
 
-			GuiManager.Instance.ActivatePanel(false, PanelType.ModalYesNoPanel);
+			GuiManager.Instance.ActivatePanel(false, Type);
         }
 
 		public void Setup(string title, string body, string checkboxText, string noText, string yesText, Action<bool,bool> onSelectionActionCallback)

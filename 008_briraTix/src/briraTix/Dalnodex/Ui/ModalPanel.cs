@@ -90,7 +90,7 @@ namespace briraTix.Dalnodex.Ui
       // with new content.
       if (isHiding)
       {
-        Utilities.MonoBehaviourSingleton<GuiManager>.Instance.ActivatePanel(false, PanelType.ModalPanel);
+        Utilities.MonoBehaviourSingleton<GuiManager>.Instance.ActivatePanel(false, Type);
         isHiding = false;
         TriggerCallback();
       }

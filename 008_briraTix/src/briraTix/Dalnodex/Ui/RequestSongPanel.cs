@@ -166,7 +166,7 @@ namespace briraTix.Dalnodex.Ui
         public override void HandleBackButton(bool p_usedBackButton)
         {
             ChangeRequestSongPanelState(PanelState.WAITING);
-            GuiManager.Instance.GetPanel<MainPanel>(PanelType.MainPanel).ActiveBottomBar(true);
+            GuiManager.Instance.GetPanel<MainPanel>(Enum.PanelType.MainPanel).ActiveBottomBar(true);
             mainPanel.ChangeDisplayState(PreviousMainPanelState, false, PreviousGroupID);
         }
 
@@ -313,8 +313,8 @@ namespace briraTix.Dalnodex.Ui
             base.UpdateMenuPanelHeaderForCurrentGroupDisplay();
 
             gameObjectRequestSongPanel.gameObject.transform.SetAsFirstSibling();
-            GuiManager.Instance.GetPanel<MenuPanel>(PanelType.MenuPanel).EnableBackButton(true);
-            GuiManager.Instance.GetPanel<MenuPanel>(PanelType.MenuPanel).AdjustHeading(NewRequest);
+            GuiManager.Instance.GetPanel<MenuPanel>(Enum.PanelType.MenuPanel).EnableBackButton(true);
+            GuiManager.Instance.GetPanel<MenuPanel>(Enum.PanelType.MenuPanel).AdjustHeading(NewRequest);
         }
 
         /// <summary>
@@ -722,7 +722,7 @@ namespace briraTix.Dalnodex.Ui
         {
             if (isDisplaying)
             {
-                GuiManager.Instance.GetPanel<MainPanel>(PanelType.MainPanel).ActiveBottomBar(true);
+                GuiManager.Instance.GetPanel<MainPanel>(Enum.PanelType.MainPanel).ActiveBottomBar(true);
                 mainPanel.ChangeDisplayState(PreviousMainPanelState, false, PreviousGroupID);
             }
         }

@@ -1,0 +1,8 @@
+using briraTix.Dalnodex.Ui;
+
+namespace Component_DorderiaPlayer
+{
+	public class InfoDialog : ModalPanel
+	{
+	}
+}

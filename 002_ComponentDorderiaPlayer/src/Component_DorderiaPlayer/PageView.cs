@@ -1,0 +1,95 @@
+using System;
+using Component_Gakufu;
+using Component_MusicView.Viewer;
+using JetBrains.Annotations;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Component_DorderiaPlayer
+{
+	public class PageView : MonoBehaviour
+	{
+		[SerializeField]
+		private RectTransform content;
+
+		[SerializeField]
+		private MusicFont musicFont;
+
+		[SerializeField]
+		private ScoreView scoreView;
+
+		[SerializeField]
+		private Text watermark;
+
+		private PlaybackController controller;
+
+		public event Action RequestGotoPlayback;
+
+		public float HeaderHeight
+		{
+			set => content.offsetMax = new Vector2(content.offsetMax.x, -value);
+		}
+
+		public Action<bool> OnOpenOrClose { get; set; }
+
+		public ScoreView ScoreView => scoreView;
+
+		[UsedImplicitly]
+		public void ButtonBackPressed()
+		{
+			Sounds.Tap();
+			RequestGotoPlayback?.Invoke();
+		}
+
+		public void Close()
+		{
+			if (!gameObject.activeSelf)
+			{
+				return;
+			}
+			gameObject.SetActive(false);
+			OnOpenOrClose?.Invoke(false);
+		}
+
+		public bool Escape()
+		{
+			ButtonBackPressed();
+			return true;
+		}
+
+		public void Initialize(PlaybackController controller)
+		{
+			this.controller = controller;
+			scoreView.Layout = ScoreView.LayoutMode.Vertical;
+		}
+
+		public void Open()
+		{
+			gameObject.SetActive(true);
+			MusicView musicView = controller.MusicView;
+			ScoreData scoreData = MusicViewModeHelper.IsTab(musicView.CurrentMode)
+				? musicView.Notation.GetTab(musicView.Channel)
+				: musicView.Notation.GetScore(musicView.Channel);
+			scoreView.Load(musicFont, scoreData, controller.DalnodexPlayer.Transpose, GetScoreViewMode((ScoreNoteNameMode)controller.NoteNameMode));
+			OnOpenOrClose?.Invoke(true);
+		}
+
+		public void SetWatermarkText(string value)
+		{
+			watermark.text = value;
+		}
+
+		private static ScoreViewMode GetScoreViewMode(ScoreNoteNameMode mode)
+		{
+			switch (mode)
+			{
+				case ScoreNoteNameMode.Indian:
+					return ScoreViewMode.Indian;
+				case ScoreNoteNameMode.Western:
+					return ScoreViewMode.Western;
+				default:
+					return ScoreViewMode.Normal;
+			}
+		}
+	}
+}
