@@ -1,27 +1,176 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
+using System.Reflection;
 using System.Text;
 using System.Threading;
+using briraTix.Dalnodex.Enum;
+using briraTix.Dalnodex.Ui;
 using Component_DorderiaPlayer;
+using Component_Ongaku;
 using NAudio.Midi;
+using NAudio.Wave;
 using Ongaku.Data;
 using Ongaku.IO;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
+using Object = UnityEngine.Object;
 
 namespace briraTix.Tests
 {
 	[Collection("PlayerLoop")]
 	public class PlayerTests : IDisposable
 	{
+		private const int Rate = 48000;
 		private readonly string dir = Directory.CreateTempSubdirectory("player-tests").FullName;
+		private readonly GameObject prefabs = new GameObject("Prefabs");
+		private readonly List<PlaybackEvents.Events> events = new List<PlaybackEvents.Events>();
+
+		public PlayerTests()
+		{
+			prefabs.SetActive(false);
+			Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", dir);
+			PlaybackEvents.Event += OnEvent;
+		}
 
 		public void Dispose()
 		{
+			PlaybackEvents.Event -= OnEvent;
+			Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", null);
+			Environment.SetEnvironmentVariable("UNITY_MICROPHONE", null);
 			PlayerLoop.Reset();
 			Directory.Delete(dir, true);
+		}
+
+		private void OnEvent(PlaybackEvents.Events type, object value) => events.Add(type);
+
+		private static Sprite Blank() => Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), Vector2.zero);
+
+		private static T Get<T>(object target, string field) => (T)target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(target);
+
+		/// <summary>
+		/// What a scene or prefab would hold: every empty serialized reference gets a child object of its type (an ancestor
+		/// of that type when there is one; prefabs under an inactive holder), sprites get blank sprites, and popups an Animator.
+		/// </summary>
+		private Component Build(Type type, string name, Transform parent)
+		{
+			var gameObject = new GameObject(name, typeof(RectTransform));
+			gameObject.SetActive(false);
+			gameObject.transform.SetParent(parent, false);
+			((RectTransform)gameObject.transform).sizeDelta = new Vector2(600, 100);
+			var component = gameObject.GetComponent(type) ?? gameObject.AddComponent(type);
+			if (component is Selectable selectable)
+			{
+				selectable.targetGraphic = (Graphic)Build(typeof(Image), "image", gameObject.transform);
+			}
+			for (var t = type; t.Assembly != typeof(Component).Assembly; t = t.BaseType)
+			{
+				foreach (var field in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				{
+					var current = field.GetValue(component);
+					if (!(field.IsPublic || field.IsDefined(typeof(SerializeField))) || (current is Object o ? o != null : current != null))
+					{
+						continue;
+					}
+					var fieldType = field.FieldType;
+					var element = fieldType.GetElementType();
+					object value = null;
+					if (fieldType == typeof(Sprite))
+					{
+						value = Blank();
+					}
+					else if (fieldType == typeof(Sprite[]))
+					{
+						value = Enumerable.Range(0, 16).Select(_ => Blank()).ToArray();
+					}
+					else if (fieldType == typeof(GameObject))
+					{
+						value = Build(typeof(Transform), field.Name, gameObject.transform).gameObject;
+					}
+					else if (fieldType.IsArray && typeof(Component).IsAssignableFrom(element))
+					{
+						var array = Array.CreateInstance(element, 3);
+						for (var i = 0; i < 3; i++)
+						{
+							array.SetValue(Build(element, field.Name + i, gameObject.transform), i);
+						}
+						value = array;
+					}
+					else if (typeof(Component).IsAssignableFrom(fieldType))
+					{
+						value = (fieldType.Assembly != typeof(Component).Assembly && parent != null ? parent.GetComponentInParent(fieldType) : null)
+						        ?? Build(fieldType, field.Name, field.Name.EndsWith("Prefab") ? prefabs.transform : gameObject.transform);
+					}
+					if (value != null)
+					{
+						field.SetValue(component, value);
+					}
+				}
+			}
+			if (type.GetMethod("OnAnimationClosed") != null)
+			{
+				gameObject.AddComponent<Animator>();
+			}
+			gameObject.SetActive(true);
+			return component;
+		}
+
+		/// <summary>
+		/// The player as the app holds it: under the GuiManager that knows the player's dialogs as the app's modal panels.
+		/// </summary>
+		private SongPackagePlayer Player()
+		{
+			AudioSettings.outputSampleRate = Rate;
+			Bundles(Path.Combine(dir, "Instruments", "Windows"));
+			var root = new GameObject("Gui");
+			var player = (SongPackagePlayer)Build(typeof(SongPackagePlayer), "Player", root.transform);
+			player.Controller.Info.Type = PanelType.ModalPanel;
+			player.Controller.Progress.Type = PanelType.ModalProgress;
+			player.Controller.Question.Type = PanelType.ModalYesNoPanel;
+			root.AddComponent<GuiManager>().enabled = false;
+			player.Initialize(false, PlaybackLoader.Local(false));
+			return player;
+		}
+
+		private const string Sfz = "<group> ampeg_release=0.05 loop_mode=loop_continuous\n<region> sample=samples\\tone.wav pitch_keycenter=a4\n";
+
+		private static void Bundles(string folder)
+		{
+			Directory.CreateDirectory(folder);
+			var tone = Enumerable.Range(0, Rate / 10).Select(i => (float)Math.Sin(2 * Math.PI * 440 * i / Rate) * 0.5f).ToArray();
+			foreach (var name in new[] { "0-0 Piano", "d127-127 Metronome" })
+			{
+				using (var zip = ZipFile.Open(Path.Combine(folder, name + ".bundle"), ZipArchiveMode.Create))
+				{
+					using (var text = new StreamWriter(zip.CreateEntry("piano/piano.txt").Open()))
+					{
+						text.Write(Sfz);
+					}
+					var wave = new MemoryStream();
+					new AudioData(tone, 1, Rate).ToWave(wave);
+					using (var entry = zip.CreateEntry("piano/samples/tone.wav").Open())
+					{
+						entry.Write(wave.ToArray());
+					}
+				}
+			}
+		}
+
+		private string Song() => Package(
+			Text("info.json", "{\"artist\":\"Singer\",\"songName\":\"Test\",\"year\":\"1999\"}"),
+			Text("song.json", "{\"channels\":[{\"channel\":1,\"label\":\"Lead\",\"notation\":\"Keys\"}]}"),
+			("song.mid", Midi(60, 62, 64, 65, 67, 69, 71, 72)),
+			Text("readme.txt", "Read me"));
+
+		private static SongPackagePlayer Loaded(SongPackagePlayer player, SongPackage package)
+		{
+			bool? loaded = null;
+			player.LoadSong(package, ok => loaded = ok);
+			Assert.True(PlayerLoop.RunUntil(() => loaded != null) && loaded.Value);
+			return player;
 		}
 
 		private static byte[] Midi(params int[] notes)
@@ -63,6 +212,24 @@ namespace briraTix.Tests
 			{
 				return SongPackage.Open(reader);
 			}
+		}
+
+		[Fact]
+		public void PackageOpensLoadsAndPlaysInThePlaybackView()
+		{
+			var player = Loaded(Player(), Open(Song()));
+			var controller = player.Controller;
+			var processed = 0;
+			controller.DalnodexPlayer.Processed += () => processed++;
+
+			Assert.Equal(3, controller.MusicView.Notation.Count);
+			Assert.Equal("Read me", controller.ReadmeText);
+			Assert.Contains(PlaybackEvents.Events.SongLoaded, events);
+			player.View.OnPlayButtonPressed();
+			Assert.True(PlayerLoop.RunUntil(() => controller.DalnodexPlayer.IsPlaying));
+			PlayerLoop.Run(0.5f);
+			Assert.True(processed > 0 && controller.DalnodexPlayer.GetPeak(1) > 0f);
+			Assert.False(Get<ToggleButton>(player.View, "playButton").Toggled);
 		}
 
 		[Fact]

@@ -167,7 +167,6 @@ namespace briraTix.Tests
 		{
 			var profile = Panel<BasePanel>(gui.transform, PanelType.UserPanel);
 			var password = Panel<ChangePasswordPanel>(gui.transform, PanelType.ChangePasswordPanel);
-			password.GetComponent<ChangePasswordPanel>();
 			Get<GameObject>(password, "ErrorGO").AddComponent<Text>();
 			var progress = Panel<ModalProgressPanel>(gui.transform, PanelType.ModalProgress, PanelExibitionType.ADDITIVE);
 			Start();
@@ -265,7 +264,6 @@ namespace briraTix.Tests
 			gui.ShowLanguagePopup(new Dictionary<string, bool> { { "All", true }, { "Hindi", false }, { "Tamil", false } }, d => chosen = d);
 			var hindi = popup.GetComponentsInChildren<LanguageButton>().Single(b => b.SongLanguage == "Hindi");
 			Assert.Equal(LanguageButton.ButtonStateType.FORCED_SELECTED, hindi.ButtonState);
-			hindi.GetComponent<Button>().onClick.Invoke();
 			hindi.GetComponent<Button>().onClick.Invoke();
 			popup.ButtonPressed();
 			CloseClipEnds(popup);

@@ -56,7 +56,7 @@ public static class PlayerPreferencesManager
     static readonly string PlayerRatedAppKey = "PlayerRatedApp";
     static readonly bool PlayerRatedAppDefault = false;
     
-    static readonly string MaxStoredSongsKey;
+    static readonly string MaxStoredSongsKey = "MaxStoredSongs";
 
     static readonly string SubscriptionsFreeEndDateKey = "SubscriptionsFreeEndDate"; 
     static readonly string LastRegionKey = "LastRegion";

@@ -132,6 +132,15 @@ namespace UnityEngine
 		public T[] GetComponentsInChildren<T>(bool includeInactive) { return Descendants(includeInactive).SelectMany(g => g.Live.OfType<T>()).ToArray(); }
 		public Component GetComponentInParent(Type type) { return Ancestors().SelectMany(g => g.Live.Where(type.IsInstanceOfType)).FirstOrDefault(); }
 
+		public void SendMessage(string methodName)
+		{
+			foreach (var c in Live.ToArray())
+			{
+				var m = Component.FindMessage(c.GetType(), methodName, 0);
+				if (m != null) Component.Call(c, m, null);
+			}
+		}
+
 		internal override void DestroyCore(bool immediate)
 		{
 			if (m_Destroyed) return;

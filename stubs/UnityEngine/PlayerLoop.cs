@@ -63,6 +63,8 @@ namespace UnityEngine
 				}
 
 			StepCoroutines(Phase.Update);
+			foreach (var b in s_Components.OfType<Behaviour>().ToArray())
+				if (b.isActiveAndEnabled) (b is Animator a ? a.m_Playback : (b as Animation)?.m_Playback)?.Tick(b.gameObject);
 			foreach (var b in Behaviours) if (b.m_Started && b.isActiveAndEnabled) b.Message("LateUpdate");
 			Canvas.ForceUpdateCanvases();
 			PumpAudio(deltaTime);

@@ -10,7 +10,7 @@ namespace Component_DorderiaPlayer
 	public class PageView : MonoBehaviour
 	{
 		[SerializeField]
-		private RectTransform content;
+		private HeaderAdjustment header;
 
 		[SerializeField]
 		private MusicFont musicFont;
@@ -27,7 +27,7 @@ namespace Component_DorderiaPlayer
 
 		public float HeaderHeight
 		{
-			set => content.offsetMax = new Vector2(content.offsetMax.x, -value);
+			set => header.SetHeight(value);
 		}
 
 		public Action<bool> OnOpenOrClose { get; set; }

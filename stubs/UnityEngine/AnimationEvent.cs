@@ -1,0 +1,12 @@
+// Stand-in for Unity's UnityEngine.AnimationEvent: a message sent to the animated GameObject once the clip reaches its time.
+namespace UnityEngine
+{
+	public sealed class AnimationEvent
+	{
+		public string functionName { get; set; }
+		public float time { get; set; }
+		public string stringParameter { get; set; }
+		public float floatParameter { get; set; }
+		public int intParameter { get; set; }
+	}
+}
