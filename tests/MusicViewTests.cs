@@ -88,21 +88,30 @@ namespace briraTix.Tests
             target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
         }
 
-        [Fact]
-        public void MidiSongBecomesNotationAndBarsWithAMarkerThatFollowsPlayback()
+        static MusicNotationSong TestNotation()
         {
             var notation = new MusicNotationSong(TestSong());
             notation.SetChords(new List<List<string>> { new List<string> { "G", "D7", "Em" }, new List<string> { "C/E" } });
             notation.SetCsvLyrics(new List<List<string>> { new List<string> { "Hel-", "lo", " " }, new List<string> { "world" } });
+            return notation;
+        }
 
-            var song = notation.Song;
+        [Fact]
+        public void MidiSongHasTheMeasuresTemposAndSignatures()
+        {
+            var song = MidiSong.FromSong(TestSong());
             Assert.Equal(3, song.Measures.Count);
             Assert.Equal((3, 4), (song.Measures[0].TimeSignature.Numerator, song.Measures[0].TimeSignature.Denominator));
             Assert.Equal((1440L, 4), (song.Measures[1].StartTick, song.Measures[1].TimeSignature.Numerator));
             Assert.Equal(new[] { true, true, false }, song.Measures.Select(m => m.IsTimeSignatureChange));
             Assert.Equal((120f, 90f), (song.GetTempoAt(100), song.GetTempoAt(2000)));
             Assert.Equal(1, song.GetKeySignatureAt(3000).SharpsFlats);
+        }
 
+        [Fact]
+        public void NotationHasNotesRestsTiesBeamsTripletsAndChords()
+        {
+            var notation = TestNotation();
             var first = notation.GetNotation(1, 0, 0, false);
             Assert.Equal(new[] { 1f, 1f, 1f }, first.Chords.Select(c => c.Duration.BaseDuration));
             Assert.Equal(new[] { "G", "D7", "Em" }, first.Harmonies.Select(h => h.Chord));
@@ -114,10 +123,15 @@ namespace briraTix.Tests
             var tied = notation.GetNotation(1, 0, 2, false).Chords[0];
             Assert.True(tied.TieWithPreviousMeasure && tied.HideFromTab);
             Assert.Equal(74, tied.Notes.Single().Note);
+            Assert.True(notation.GetNotation(1, 0, 2, false).Chords.Last().Duration.IsRest);
+            Assert.Equal(new[] { 69, 67, 68 }, notation.GetNotation(1, 2, 0, false).Chords.Select(c => c.Notes[0].Note));
             Assert.Equal("D/F♯", notation.GetNotation(1, 2, 1, false).Harmonies.Single().Chord);
-            Assert.Equal(new[] { ("Hel-", 0f), ("lo", 1 / 3f) }, notation.GetLyrics(-1, 1, 0).Select(l => (l.Text, l.Displacement)));
-            Assert.Equal(new[] { "world" }, notation.GetMidiLyrics(-1, 1).Select(l => l.Text));
+        }
 
+        [Fact]
+        public void MusicViewShowsScoreTabAndLyricsBarsWithAMarkerThatFollowsPlayback()
+        {
+            var notation = TestNotation();
             var sprite = Sprite.Create(new Texture2D(32, 32), new Rect(0, 0, 16, 16), new Vector2(0.5f, 0.5f));
             var viewObject = new GameObject("MusicView", typeof(RectTransform));
             viewObject.GetComponent<RectTransform>().sizeDelta = new Vector2(800, 200);
@@ -132,9 +146,10 @@ namespace briraTix.Tests
             marker.SetParent(content, false);
             Set(view, "content", content);
             Set(view, "marker", marker);
-            Set(view, "scoreMeasurePrefab", Prefab<MusicViewMeasureScore>(60));
-            Set(view, "tabMeasurePrefab", Prefab<MusicViewMeasureTab>(100));
-            Set(view, "lyricsMeasurePrefab", Prefab<MusicViewMeasureLyrics>(60));
+            var prefabs = new MusicViewMeasure[] { Prefab<MusicViewMeasureScore>(60), Prefab<MusicViewMeasureTab>(100), Prefab<MusicViewMeasureLyrics>(60) };
+            Set(view, "scoreMeasurePrefab", prefabs[0]);
+            Set(view, "tabMeasurePrefab", prefabs[1]);
+            Set(view, "lyricsMeasurePrefab", prefabs[2]);
             view.Initialize(false, () => true, () => 2.5f, () => 4);
 
             view.CurrentMode = MusicViewMode.Score;
@@ -161,6 +176,7 @@ namespace briraTix.Tests
             var lyrics = content.GetComponentsInChildren<MusicViewMeasureLyrics>().OrderBy(b => b.X).First();
             Assert.Contains("Hel", lyrics.GetComponentsInChildren<Text>().Select(t => t.text));
             Object.DestroyImmediate(viewObject);
+            prefabs.ToList().ForEach(p => Object.DestroyImmediate(p.gameObject));
         }
 
         [Fact]

@@ -51,6 +51,20 @@ namespace briraTix.Tests
 
 		private static T Get<T>(object target, string field) => (T)target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(target);
 
+		private static bool Engine(Type type) => (type.Namespace ?? "").StartsWith("UnityEngine");
+
+		private static Component Ancestor(Type type, Transform transform)
+		{
+			for (; transform != null && !Engine(type); transform = transform.parent)
+			{
+				if (transform.gameObject.GetComponent(type) is Component component)
+				{
+					return component;
+				}
+			}
+			return null;
+		}
+
 		/// <summary>
 		/// What a scene or prefab would hold: every empty serialized reference gets a child object of its type (an ancestor
 		/// of that type when there is one; prefabs under an inactive holder), sprites get blank sprites, and popups an Animator.
@@ -66,7 +80,7 @@ namespace briraTix.Tests
 			{
 				selectable.targetGraphic = (Graphic)Build(typeof(Image), "image", gameObject.transform);
 			}
-			for (var t = type; t.Assembly != typeof(Component).Assembly; t = t.BaseType)
+			for (var t = type; !Engine(t); t = t.BaseType)
 			{
 				foreach (var field in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
@@ -101,8 +115,7 @@ namespace briraTix.Tests
 					}
 					else if (typeof(Component).IsAssignableFrom(fieldType))
 					{
-						value = (fieldType.Assembly != typeof(Component).Assembly && parent != null ? parent.GetComponentInParent(fieldType) : null)
-						        ?? Build(fieldType, field.Name, field.Name.EndsWith("Prefab") ? prefabs.transform : gameObject.transform);
+						value = Ancestor(fieldType, parent) ?? Build(fieldType, field.Name, field.Name.EndsWith("Prefab") ? prefabs.transform : gameObject.transform);
 					}
 					if (value != null)
 					{
@@ -131,6 +144,7 @@ namespace briraTix.Tests
 			player.Controller.Progress.Type = PanelType.ModalProgress;
 			player.Controller.Question.Type = PanelType.ModalYesNoPanel;
 			root.AddComponent<GuiManager>().enabled = false;
+			Build(typeof(Text), "label", Get<ToggleButton>(Get<ChannelToggle>(player.View, "instrumentButtons"), "prototype").transform);
 			player.Initialize(false, PlaybackLoader.Local(false));
 			return player;
 		}

@@ -19,6 +19,7 @@ namespace UnityEngine
 		public T[] GetComponentsInChildren<T>() { return m_GameObject.GetComponentsInChildren<T>(false); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive) { return m_GameObject.GetComponentsInChildren<T>(includeInactive); }
 		public Component GetComponentInParent(Type type) { return m_GameObject.GetComponentInParent(type); }
+		public void SendMessage(string methodName, object value) { m_GameObject.SendMessage(methodName, value); }
 
 		internal override void DestroyCore(bool immediate)
 		{

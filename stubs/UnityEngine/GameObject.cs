@@ -132,12 +132,13 @@ namespace UnityEngine
 		public T[] GetComponentsInChildren<T>(bool includeInactive) { return Descendants(includeInactive).SelectMany(g => g.Live.OfType<T>()).ToArray(); }
 		public Component GetComponentInParent(Type type) { return Ancestors().SelectMany(g => g.Live.Where(type.IsInstanceOfType)).FirstOrDefault(); }
 
-		public void SendMessage(string methodName)
+		public void SendMessage(string methodName) { SendMessage(methodName, null); }
+		public void SendMessage(string methodName, object value)
 		{
 			foreach (var c in Live.ToArray())
 			{
-				var m = Component.FindMessage(c.GetType(), methodName, 0);
-				if (m != null) Component.Call(c, m, null);
+				var m = Component.FindMessage(c.GetType(), methodName, value == null ? 0 : 1) ?? Component.FindMessage(c.GetType(), methodName, value == null ? 1 : 0);
+				if (m != null) Component.Call(c, m, m.GetParameters().Length == 0 ? null : new[] { value });
 			}
 		}
 

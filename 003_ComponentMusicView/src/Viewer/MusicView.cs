@@ -83,6 +83,11 @@ namespace Component_MusicView.Viewer
             set
             {
                 noteNameMode = value;
+                if (scoreView != null && scoreView.gameObject.activeSelf)
+                {
+                    Rebuild();
+                }
+
                 foreach (var measure in measures)
                 {
                     (measure as MusicViewMeasureScore)?.SetNoteNameMode(value);
@@ -348,7 +353,7 @@ namespace Component_MusicView.Viewer
 
         void Update()
         {
-            if (Notation == null || currentPosition == null)
+            if (Notation == null || Notation.Count == 0 || currentPosition == null)
             {
                 return;
             }

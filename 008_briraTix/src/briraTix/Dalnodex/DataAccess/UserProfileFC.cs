@@ -87,7 +87,7 @@ namespace briraTix.Dalnodex.DataAccess
         private void GetUserFromDatabase(string p_email, Action<UserProfile> p_callbackSuccessFinish,Action<bool> p_callbackFailed)
         {
             UserProfile newUser = DataManager.Instance.GetLocallyRegisteredUserProfile(p_email);
-            if (!DataManager.Instance.IsInternetConnected && newUser.activeFlag!=0)
+            if (!DataManager.Instance.IsInternetConnected && newUser != null && newUser.activeFlag!=0)
             {
                 if (p_callbackSuccessFinish != null)
                 {

@@ -152,7 +152,7 @@ namespace briraTix.Dalnodex.Internal
 
                             if (userData.ShouldUpdateVersion)
                             {
-                                PostEvent(new OnRequestCheckVersionUpdateAvailable());
+                                PostEvent(new OnRequestCheckVersionUpdateAvailable { UserEmail = userData.Email });
                             }
                         }
                     }

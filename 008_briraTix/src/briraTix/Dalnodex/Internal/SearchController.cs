@@ -163,7 +163,7 @@ namespace briraTix.Dalnodex.Internal
 
         /// <summary>
         /// Same category search as the world search, but the result is reduced to songs in the
-        /// USERSONGS subcategory and posted as EXISTING matching requests.
+        /// SongName subcategory and posted as EXISTING matching requests.
         /// </summary>
         public void SearchForExistingSongsOnServer(UserProfile p_userProfile, string p_searchString)
         {
@@ -176,11 +176,11 @@ namespace briraTix.Dalnodex.Internal
             Action<Dictionary<WorldSearchSubCategories, List<UserSong>>, List<AlbumInfo>> dataFound = (Dictionary<WorldSearchSubCategories, List<UserSong>> p_responseDictionary, List<AlbumInfo> albums) =>
             {
                 List<UserSong> existingSongs = new List<UserSong>();
-                // Songs in every other subcategory are dropped, so a response with no USERSONGS
+                // Songs in every other subcategory are dropped, so a response with no SongName
                 // entry gives an empty list with Sucess still true.
                 foreach (var pair in p_responseDictionary)
                 {
-                    if (pair.Key == WorldSearchSubCategories.USERSONGS)
+                    if (pair.Key == WorldSearchSubCategories.SongName)
                     {
                         existingSongs.AddRange(pair.Value);
                     }

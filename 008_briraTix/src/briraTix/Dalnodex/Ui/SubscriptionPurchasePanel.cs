@@ -44,6 +44,7 @@ namespace briraTix.Dalnodex.Ui
         /// </summary>
         public override void Setup()
         {
+            base.Setup();
             EventBus.Instance.Subscribe(this);
         }
 
