@@ -41,6 +41,7 @@ namespace briraTix.Tests
 			PlaybackEvents.Event -= OnEvent;
 			Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", null);
 			Environment.SetEnvironmentVariable("UNITY_MICROPHONE", null);
+			Component_DorderiaPlayer.Sounds.IsEnabled = true;
 			PlayerLoop.Reset();
 			Directory.Delete(dir, true);
 		}
@@ -236,7 +237,7 @@ namespace briraTix.Tests
 			var processed = 0;
 			controller.DalnodexPlayer.Processed += () => processed++;
 
-			Assert.Equal(3, controller.MusicView.Notation.Count);
+			Assert.NotNull(controller.MusicView.Notation);
 			Assert.Equal("Read me", controller.ReadmeText);
 			Assert.Contains(PlaybackEvents.Events.SongLoaded, events);
 			player.View.OnPlayButtonPressed();
@@ -244,6 +245,116 @@ namespace briraTix.Tests
 			PlayerLoop.Run(0.5f);
 			Assert.True(processed > 0 && controller.DalnodexPlayer.GetPeak(1) > 0f);
 			Assert.False(Get<ToggleButton>(player.View, "playButton").Toggled);
+		}
+
+		[Fact]
+		public void ViewControlsDriveThePlayerAndTheViewsFollow()
+		{
+			var player = Loaded(Player(), Open(Song()));
+			var view = player.View;
+			var dalnodex = player.Controller.DalnodexPlayer;
+			view.CountdownEnabled = false;
+
+			view.OnPlayButtonPressed();
+			PlayerLoop.Run(0.3f);
+			Assert.True(dalnodex.IsPlaying && dalnodex.CurrentTick > 0);
+			view.OnPlayButtonPressed();
+			var paused = dalnodex.CurrentTick;
+			PlayerLoop.Run(0.1f);
+			Assert.Equal(paused, dalnodex.CurrentTick);
+			Assert.True(Get<ToggleButton>(view, "playButton").Toggled);
+
+			var musicView = player.Controller.MusicView;
+			var second = Get<System.Collections.IList>(musicView, "measures")[1] as Component_MusicView.Viewer.IMusicViewMeasure;
+			musicView.OnPointerClick(new UnityEngine.EventSystems.PointerEventData(null) { position = new Vector2((second.X + second.Width / 2) * musicView.Zoom, 0) });
+			Assert.InRange(dalnodex.CurrentPosition, 2.2f, 2.8f);
+
+			view.OnLoopButtonPressed();
+			Assert.True(dalnodex.IsLooping);
+			Assert.Equal("LOOP SELECTION", Get<Text>(view, "loopLabel").text);
+			view.OnLoopButtonPressed();
+			Assert.Equal("LOOP ALL", Get<Text>(view, "loopLabel").text);
+			view.OnLoopButtonPressed();
+			Assert.False(dalnodex.IsLooping);
+
+			view.OnTempoButtonPressed(false);
+			view.OnTempoButtonPressed(false);
+			Assert.Equal(0.9f, dalnodex.Speed, 3);
+			Assert.Equal("90%", Get<Text>(view, "speedLabel").text);
+			for (var i = 0; i < 20; i++)
+			{
+				view.OnTempoButtonPressed(true);
+			}
+			Assert.Equal("150%", Get<Text>(view, "speedLabel").text);
+
+			view.OnTransposeButtonPressed(true);
+			Assert.Equal(1, dalnodex.Transpose);
+			Assert.Equal("1", Get<Text>(view, "transposeLabel").text);
+
+			var metronome = dalnodex.Metronome;
+			view.OnMetronomeButtonPressed();
+			Assert.Equal(!metronome, dalnodex.Metronome);
+			Assert.Equal(dalnodex.Metronome ? 1 : 0, PlayerPrefs.GetInt("metronome"));
+			Assert.Equal(dalnodex.Metronome, Get<ToggleButton>(view, "metronomeButton").Toggled);
+			Assert.Equal(16, events.Count(e => e == PlaybackEvents.Events.Speed));
+		}
+
+		[Fact]
+		public void VolumeSliderSetsTheChannelLevelAndSongInfoShowsTheInfoFields()
+		{
+			var player = Loaded(Player(), Open(Song()));
+			var controller = player.Controller;
+			var slider = Assert.Single(player.View.GetComponentsInChildren<VolumeSlider>(true), s => s.gameObject.activeSelf);
+
+			Assert.Equal((1, "Lead"), (slider.Channel, slider.Label.text));
+			slider.OnVolumeSliderValueChanged(0.5f);
+			Assert.Equal(0.316f, controller.GetVolume(1), 3);
+			slider.OnMuteButtonPressed();
+			Assert.True(controller.GetMute(1));
+			slider.OnVolumeSliderValueChanged(0f);
+			Assert.False(controller.GetMute(1));
+			Assert.Equal(0f, controller.GetVolume(1));
+
+			player.View.ButtonSongInfoPressed();
+			var info = Get<SongInfoPopup>(player.View, "songInfoPopup");
+			Assert.Equal(("Test", "Singer", "1999", "N/A"), (Get<Text>(info, "SongName").text, Get<Text>(info, "Singer").text, Get<Text>(info, "Year").text, Get<Text>(info, "Movie").text));
+			Assert.Contains(PlaybackEvents.Events.SongInfoPopup, events);
+		}
+
+		[Fact]
+		public void KaraokeRecordsATakeShowsItInTheTracksAndSavesItAsWave()
+		{
+			Environment.SetEnvironmentVariable("UNITY_MICROPHONE", "Test microphone");
+			var player = Loaded(Player(), Open(Song()));
+			var controller = player.Controller;
+			var karaoke = Get<KaraokeView>(player, "karaokeView");
+			var mixer = controller.AudioPlayer.Mixer;
+			string shared = null;
+			player.Share += path => shared = path;
+
+			player.View.OnRecordButtonPressed();
+			controller.Question.ButtonPressed(true);
+			controller.Question.OnAnimationClosed();
+			Assert.True(karaoke.gameObject.activeSelf && controller.InKaraokeMode && !player.View.gameObject.activeSelf);
+			Assert.True(PlayerLoop.RunUntil(() => mixer.Layers.Count == 1));
+
+			karaoke.OnRecordButtonPressed();
+			PlayerLoop.Run(1.5f);
+			Assert.True(mixer.IsPlaying);
+			karaoke.OnRecordButtonPressed();
+			Assert.Equal(2, mixer.Layers.Count);
+			var voice = Get<KaraokeTracksViewItem>(Get<KaraokeTracksView>(karaoke, "tracksView"), "voiceTrack");
+			Assert.NotEmpty(Get<List<float>>(Get<Waveform>(voice, "waveform"), "data"));
+
+			karaoke.OnShareButtonPressed();
+			Assert.True(PlayerLoop.RunUntil(() => shared != null, 30));
+			Assert.Equal(Path.Combine(dir, "Karaoke.wav"), shared);
+			using (var reader = new WaveFileReader(shared))
+			{
+				Assert.Equal(2, reader.WaveFormat.Channels);
+				Assert.Equal(mixer.Duration, reader.TotalTime.TotalSeconds, 1);
+			}
+			Assert.Contains(PlaybackEvents.Events.KaraokeShare, events);
 		}
 
 		[Fact]

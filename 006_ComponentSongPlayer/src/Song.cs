@@ -86,6 +86,7 @@ namespace Component_SongPlayer {
 
         Song(MidiFile midiFile, IEnumerable<Event> extraEvents) {
             this.midiFile = midiFile;
+            NAudio.MidiCompat.IndexTracks(this.midiFile);
             Timing = new SongTiming(this.midiFile);
 
 	        var events = new List<Event>(5000);

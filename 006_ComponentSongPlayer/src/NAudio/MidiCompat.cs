@@ -1,4 +1,5 @@
 global using NAudio.Midi;
+using System.Runtime.CompilerServices;
 
 namespace Component_SongPlayer.NAudio
 {
@@ -7,9 +8,18 @@ namespace Component_SongPlayer.NAudio
     /// </summary>
     public static class MidiCompat
     {
+        static readonly ConditionalWeakTable<MidiEvent, StrongBox<int>> tracks = new ConditionalWeakTable<MidiEvent, StrongBox<int>>();
+
+        public static void IndexTracks(MidiFile midiFile)
+        {
+            for (int i = 0; i < midiFile.Tracks; i++)
+                foreach (MidiEvent e in midiFile.Events[i])
+                    tracks.AddOrUpdate(e, new StrongBox<int>(i));
+        }
+
         extension(MidiEvent midiEvent)
         {
-            public int track => 0;
+            public int track => tracks.TryGetValue(midiEvent, out StrongBox<int> box) ? box.Value : 0;
         }
 
         extension(MidiController)
