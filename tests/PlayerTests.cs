@@ -145,6 +145,7 @@ namespace briraTix.Tests
 			player.Controller.Progress.Type = PanelType.ModalProgress;
 			player.Controller.Question.Type = PanelType.ModalYesNoPanel;
 			root.AddComponent<GuiManager>().enabled = false;
+			Array.ForEach(root.GetComponentsInChildren<BasePanel>(true), panel => panel.Setup());
 			Build(typeof(Text), "label", Get<ToggleButton>(Get<ChannelToggle>(player.View, "instrumentButtons"), "prototype").transform);
 			player.Initialize(false, PlaybackLoader.Local(false));
 			return player;
@@ -297,6 +298,14 @@ namespace briraTix.Tests
 			Assert.Equal(dalnodex.Metronome ? 1 : 0, PlayerPrefs.GetInt("metronome"));
 			Assert.Equal(dalnodex.Metronome, Get<ToggleButton>(view, "metronomeButton").Toggled);
 			Assert.Equal(16, events.Count(e => e == PlaybackEvents.Events.Speed));
+
+			var hook = "";
+			player.SetPageViewHook(open => hook += open);
+			view.OnPageButtonPressed();
+			Assert.True(Get<PageView>(player, "pageView").gameObject.activeSelf && !view.gameObject.activeSelf);
+			Assert.True(player.Escape());
+			Assert.True(view.gameObject.activeSelf);
+			Assert.Equal("TrueFalse", hook);
 		}
 
 		[Fact]

@@ -67,10 +67,10 @@ namespace Component_DorderiaPlayer
 		{
 			gameObject.SetActive(true);
 			MusicView musicView = controller.MusicView;
-			ScoreData scoreData = MusicViewModeHelper.IsTab(musicView.CurrentMode)
-				? musicView.Notation.GetTab(musicView.Channel)
-				: musicView.Notation.GetScore(musicView.Channel);
-			scoreView.Load(musicFont, scoreData, controller.DalnodexPlayer.Transpose, GetScoreViewMode((ScoreNoteNameMode)controller.NoteNameMode));
+			bool isTab = MusicViewModeHelper.IsTab(musicView.CurrentMode);
+			ScoreData scoreData = isTab ? musicView.Notation.GetTab(musicView.Channel) : musicView.Notation.GetScore(musicView.Channel);
+			int transpose = controller.DalnodexPlayer.Transpose + (isTab ? musicView.Notation.GetTabTranspose(musicView.Channel) : 0);
+			scoreView.Load(musicFont, scoreData, transpose, GetScoreViewMode((ScoreNoteNameMode)controller.NoteNameMode));
 			OnOpenOrClose?.Invoke(true);
 		}
 
