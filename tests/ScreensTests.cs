@@ -37,6 +37,8 @@ namespace briraTix.Tests
 		public ScreensTests()
 		{
 			Console.SetError(logged);
+			// Listeners that earlier tests left on the shared bus (the app's Orchestrator, their panels) stay out of these screens.
+			((System.Collections.IDictionary)typeof(EventBus).GetField("listeners", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(EventBus.Instance)).Clear();
 			System.Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Path.Combine(Path.GetTempPath(), "briraTix-screens-" + System.Environment.ProcessId));
 			if (!File.Exists(Path.Combine(Application.streamingAssetsPath, "Tabs3.sqdb")))
 			{
