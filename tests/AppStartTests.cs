@@ -41,6 +41,7 @@ namespace briraTix.Tests
 			readonly Process server;
 			readonly string data = Path.Combine(Path.GetTempPath(), "briraTix-app-" + Guid.NewGuid().ToString("N"));
 			readonly string previousData = System.Environment.GetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH");
+			readonly string previousSite = EnvironmentVariables.URLbaseSite, previousBase = EnvironmentVariables.URLBase;
 			readonly List<string> served = new List<string>();
 
 			public App()
@@ -94,6 +95,8 @@ namespace briraTix.Tests
 				server.WaitForExit();
 				PlayerLoop.Reset();
 				System.Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", previousData);
+				EnvironmentVariables.URLbaseSite = previousSite;
+				EnvironmentVariables.URLBase = previousBase;
 				typeof(DataManager).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 				Directory.Delete(data, true);
 			}
@@ -554,6 +557,28 @@ namespace briraTix.Tests
 			Assert.Equal(SubscriptionPurchaseResponseType.ERROR, response);
 			Assert.False(restored);
 			Assert.False(Gui.UserProfile.HasAcessToPremiumSongs(true));
+		}
+
+		[Fact]
+		public void PaidPurchaseIsValidatedByTheServer()
+		{
+			LogIn("tara@example.com");
+			Until(() => InAppConnector.Instance.IsInitialized());
+			UserSubscription bought = null;
+			SubscriptionPurchaseResponseType? response = null;
+			UnityEngine.Purchasing.TestStore.SetPaid("premium_yearly", true);
+			try
+			{
+				Post(new OnRequestSubscriptionPurchase { subscriptionInfo = new SubscriptionProductInfo { id = "2", productID = "premium_yearly" }, finishCallback = (ok, subscription, type) => { bought = subscription; response = type; } });
+				Until(() => response != null);
+			}
+			finally
+			{
+				UnityEngine.Purchasing.TestStore.SetPaid("premium_yearly", false);
+			}
+
+			Assert.Equal(SubscriptionPurchaseResponseType.PURCHASED, response);
+			Assert.Equal("premium", bought.reference);
 		}
 
 		// ---- practice sessions, notifications ----
