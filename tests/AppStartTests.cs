@@ -73,9 +73,16 @@ namespace briraTix.Tests
 				canvas.SetActive(false);
 				Build<Blocker>(canvas, ("content", new GameObject("Content")), ("label", Build<Text>(canvas)), ("cancelButton", Build<Button>(canvas)));
 				Build<LoadingOverlay>(canvas, ("content", new GameObject("Content")), ("label", Build<Text>(canvas)));
-				Build<GuiManager>(canvas);
+				Scene(Build<GuiManager>(canvas).transform);
 				canvas.SetActive(true);
 				PlayerLoop.Frame();
+			}
+
+			/// <summary>
+			/// What a test class adds to the scene under the GuiManager before the scene starts.
+			/// </summary>
+			protected virtual void Scene(Transform gui)
+			{
 			}
 
 			public int Count(string text)
@@ -141,17 +148,17 @@ namespace briraTix.Tests
 			this.app = app;
 		}
 
-		static GuiManager Gui
+		internal static GuiManager Gui
 		{
 			get { return MonoBehaviourSingleton<GuiManager>.Instance; }
 		}
 
-		static void Post<T>(T message) where T : class
+		internal static void Post<T>(T message) where T : class
 		{
 			EventBus.Instance.PostEvent(message);
 		}
 
-		static T Wait<T>(Action act, Func<T, bool> match = null) where T : class
+		internal static T Wait<T>(Action act, Func<T, bool> match = null) where T : class
 		{
 			var seen = new Seen<T>(match);
 			EventBus.Instance.Subscribe(seen);
@@ -167,14 +174,14 @@ namespace briraTix.Tests
 			}
 		}
 
-		static List<T> Results<T, TRequest>(TRequest request, SearchTypes type, DisplayObjectType items) where TRequest : class
+		internal static List<T> Results<T, TRequest>(TRequest request, SearchTypes type, DisplayObjectType items) where TRequest : class
 		{
 			OnSendDisplayResults results = Wait<OnSendDisplayResults>(() => Post(request), r => r.SearchType == type);
 			Assert.True(results.Successfull);
 			return results.DictOfDisplayDatas[items].Cast<T>().ToList();
 		}
 
-		static void Until(Func<bool> done)
+		internal static void Until(Func<bool> done)
 		{
 			Assert.True(PlayerLoop.RunUntil(done, 60f));
 		}
@@ -184,7 +191,7 @@ namespace briraTix.Tests
 			Assert.True(SpinWait.SpinUntil(() => app.Count(request) > before, 5000), request + " was not served");
 		}
 
-		static void LogIn(string email = Asha)
+		internal static void LogIn(string email = Asha)
 		{
 			if (Gui.UserProfile != null && Gui.UserProfile.Email == email)
 				return;

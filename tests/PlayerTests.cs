@@ -70,7 +70,7 @@ namespace briraTix.Tests
 		/// What a scene or prefab would hold: every empty serialized reference gets a child object of its type (an ancestor
 		/// of that type when there is one; prefabs under an inactive holder), sprites get blank sprites, and popups an Animator.
 		/// </summary>
-		private Component Build(Type type, string name, Transform parent)
+		internal static Component Build(Type type, string name, Transform parent, Transform prefabs)
 		{
 			var gameObject = new GameObject(name, typeof(RectTransform));
 			gameObject.SetActive(false);
@@ -79,7 +79,7 @@ namespace briraTix.Tests
 			var component = gameObject.GetComponent(type) ?? gameObject.AddComponent(type);
 			if (component is Selectable selectable)
 			{
-				selectable.targetGraphic = (Graphic)Build(typeof(Image), "image", gameObject.transform);
+				selectable.targetGraphic = (Graphic)Build(typeof(Image), "image", gameObject.transform, prefabs);
 			}
 			for (var t = type; !Engine(t); t = t.BaseType)
 			{
@@ -103,20 +103,20 @@ namespace briraTix.Tests
 					}
 					else if (fieldType == typeof(GameObject))
 					{
-						value = Build(typeof(Transform), field.Name, gameObject.transform).gameObject;
+						value = Build(typeof(Transform), field.Name, gameObject.transform, prefabs).gameObject;
 					}
 					else if (fieldType.IsArray && typeof(Component).IsAssignableFrom(element))
 					{
 						var array = Array.CreateInstance(element, 3);
 						for (var i = 0; i < 3; i++)
 						{
-							array.SetValue(Build(element, field.Name + i, gameObject.transform), i);
+							array.SetValue(Build(element, field.Name + i, gameObject.transform, prefabs), i);
 						}
 						value = array;
 					}
 					else if (typeof(Component).IsAssignableFrom(fieldType))
 					{
-						value = Ancestor(fieldType, parent) ?? Build(fieldType, field.Name, field.Name.EndsWith("Prefab") ? prefabs.transform : gameObject.transform);
+						value = Ancestor(fieldType, parent) ?? Build(fieldType, field.Name, field.Name.EndsWith("Prefab") ? prefabs : gameObject.transform, prefabs);
 					}
 					if (value != null)
 					{
@@ -133,6 +133,20 @@ namespace briraTix.Tests
 		}
 
 		/// <summary>
+		/// A T holding the player as a scene holds it: the player's dialogs are the app's modal panels.
+		/// </summary>
+		internal static T Scene<T>(Transform parent, Transform prefabs) where T : Component
+		{
+			var built = (T)Build(typeof(T), typeof(T).Name, parent, prefabs);
+			var player = built.GetComponentInChildren<SongPackagePlayer>(true);
+			player.Controller.Info.Type = PanelType.ModalPanel;
+			player.Controller.Progress.Type = PanelType.ModalProgress;
+			player.Controller.Question.Type = PanelType.ModalYesNoPanel;
+			Build(typeof(Text), "label", Get<ToggleButton>(Get<ChannelToggle>(player.View, "instrumentButtons"), "prototype").transform, prefabs);
+			return built;
+		}
+
+		/// <summary>
 		/// The player as the app holds it: under the GuiManager that knows the player's dialogs as the app's modal panels.
 		/// </summary>
 		private SongPackagePlayer Player()
@@ -140,13 +154,9 @@ namespace briraTix.Tests
 			AudioSettings.outputSampleRate = Rate;
 			Bundles(Path.Combine(dir, "Instruments", "Windows"));
 			var root = new GameObject("Gui");
-			var player = (SongPackagePlayer)Build(typeof(SongPackagePlayer), "Player", root.transform);
-			player.Controller.Info.Type = PanelType.ModalPanel;
-			player.Controller.Progress.Type = PanelType.ModalProgress;
-			player.Controller.Question.Type = PanelType.ModalYesNoPanel;
+			var player = Scene<SongPackagePlayer>(root.transform, prefabs.transform);
 			root.AddComponent<GuiManager>().enabled = false;
 			Array.ForEach(root.GetComponentsInChildren<BasePanel>(true), panel => panel.Setup());
-			Build(typeof(Text), "label", Get<ToggleButton>(Get<ChannelToggle>(player.View, "instrumentButtons"), "prototype").transform);
 			player.Initialize(false, PlaybackLoader.Local(false));
 			return player;
 		}

@@ -485,6 +485,21 @@ namespace briraTix.Tests
 			Assert.True(login.IsActive);
 		}
 
+		[Fact]
+		public void LoginPageDropsTheTextAnimationOfAKeyboardThatHidAgain()
+		{
+			var page = Add<LoginSlidingPage>(scene.transform);
+			Start();
+			page.Open();
+			PlayerLoop.Run(0.3f);
+
+			page.gameObject.SendMessage("OnKeyboardChanged", true);
+			PlayerLoop.Run(0.1f);
+			page.gameObject.SendMessage("OnKeyboardChanged", false);
+			PlayerLoop.Run(0.3f);
+			Assert.False(Get<bool>(page, "isTextOpen"));
+		}
+
 		// ---- main menu ----
 
 		[Fact]

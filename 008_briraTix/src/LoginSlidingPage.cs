@@ -14,6 +14,7 @@ public class LoginSlidingPage : MonoBehaviour
   [SerializeField] private KeyboardHelper keyboardHelper;
   private bool isOpen;
   private bool isTextOpen;
+  private Coroutine textDelay;
 
   public bool IsOpen
   {
@@ -91,13 +92,13 @@ public class LoginSlidingPage : MonoBehaviour
     }
 
     // Stops the delayed text animation when the keyboard changes quickly.
-    StopCoroutine("RunDelayed");
+    if (textDelay != null) StopCoroutine(textDelay);
 
     if (value)
     {
       if (!isTextOpen)
       {
-        StartCoroutine(RunDelayed((() =>
+        textDelay = StartCoroutine(RunDelayed((() =>
         {
           isTextOpen = true;
           animator.Play("TextOpen");
@@ -108,7 +109,7 @@ public class LoginSlidingPage : MonoBehaviour
     {
       if (isTextOpen)
       {
-        StartCoroutine(RunDelayed((() =>
+        textDelay = StartCoroutine(RunDelayed((() =>
         {
           isTextOpen = false;
           animator.Play("TextClose");

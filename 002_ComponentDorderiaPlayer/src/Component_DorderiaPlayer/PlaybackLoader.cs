@@ -157,7 +157,7 @@ namespace Component_DorderiaPlayer
 		}
 
 		[NotNull]
-		static string GetPlatformName()
+		internal static string GetPlatformName()
 		{
 			return "Windows";
 		}

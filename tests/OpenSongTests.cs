@@ -1,0 +1,72 @@
+using System.IO;
+using System.Linq;
+using briraTix.Dalnodex.Enum;
+using briraTix.Dalnodex.Enum.Search;
+using briraTix.Dalnodex.Events.Models;
+using briraTix.Dalnodex.Models;
+using briraTix.Dalnodex.Ui;
+using Component_DorderiaPlayer;
+using UnityEngine;
+using Xunit;
+using static briraTix.Tests.AppStartTests;
+
+namespace briraTix.Tests
+{
+	[Collection("PlayerLoop")]
+	public class OpenSongTests : IClassFixture<OpenSongTests.PlaybackScene>
+	{
+		/// <summary>
+		/// The app's start scene (see AppStartTests.App) with the screen fade and the playback screen holding the player.
+		/// </summary>
+		public class PlaybackScene : App
+		{
+			protected override void Scene(Transform gui)
+			{
+				var prefabs = new GameObject("Prefabs");
+				prefabs.SetActive(false);
+				PlayerTests.Build(typeof(ScreenTransition), "ScreenTransition", gui.parent, prefabs.transform).gameObject.AddComponent<Animator>();
+				var panel = PlayerTests.Scene<PlaybackPanel>(gui, prefabs.transform);
+				panel.Type = PanelType.Playback;
+				panel.exibitionType = PanelExibitionType.EXCLUSIVE;
+			}
+		}
+
+		readonly PlaybackScene app;
+
+		public OpenSongTests(PlaybackScene app)
+		{
+			this.app = app;
+		}
+
+		static PlaybackPanel Panel
+		{
+			get { return Gui.GetPanel<PlaybackPanel>(PanelType.Playback); }
+		}
+
+		static void Open(UserSong song)
+		{
+			SongSelectionManager.Instance.SelectUserSong(song);
+			Until(() => Panel.IsActive && Panel.Player.Controller.SongData != null);
+		}
+
+		[Fact]
+		public void SelectedSongIsDownloadedOpenedAndPlaysInThePlaybackPanel()
+		{
+			LogIn();
+			SongInfo rain = Results<SongInfo, OnRequestRecentlyAdded>(new OnRequestRecentlyAdded(), SearchTypes.RecentlyAdded, DisplayObjectType.SONG_INFO).First(s => s.SongName == "Rain Song");
+			int played = app.Count("POST /api/history/add 200");
+			PlaybackController controller = Panel.Player.Controller;
+
+			SongSelectionManager.Instance.SelectSongInfo(rain);
+			Until(() => Panel.IsActive && controller.SongData != null);
+			OnSendPlayEnabled enabled = Wait<OnSendPlayEnabled>(() => Panel.Player.View.OnPlayButtonPressed());
+			Until(() => controller.DalnodexPlayer.IsPlaying);
+			PlayerLoop.Run(0.5f);
+
+			Assert.True(enabled.Enabled && controller.DalnodexPlayer.GetPeak(1) > 0f);
+			Assert.NotNull(controller.MusicView.Notation.GetScore(1));
+			Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "Instruments", "Windows", "0-0.zip")));
+			Until(() => app.Count("POST /api/history/add 200") > played);
+		}
+	}
+}
