@@ -607,6 +607,7 @@ namespace briraTix.Tests
 		public void DeviceIsRegisteredForNotificationsOnce()
 		{
 			LogIn();
+			Post(new RegisterForNotification());
 			Until(() => PlayerPreferencesManager.HasUserRegisteredForNotifications(Asha));
 			int before = app.Count("POST /api/user/notifications");
 

@@ -58,7 +58,7 @@ namespace briraTix.Tests
 		/// Every sprite of the font (nested sets too) is a 37 x 32 box, every text font one glyph
 		/// font, every engraving thickness 0.15 spaces.
 		/// </summary>
-		static MusicFont NewMusicFont()
+		internal static MusicFont NewMusicFont()
 		{
 			var glyphs = ScriptableObject.CreateInstance<VectorFont>();
 			glyphs.entries = " 0123456789abcdefghijklmnopqrstuvwxyzABCDEFGHIJKLMNOPQRSTUVWXYZ♯♭.:=".Select(c => new VectorFont.Entry { Character = c, Sprite = NewSprite(20, 30) }).ToArray();

@@ -1,5 +1,7 @@
+using System;
 using System.IO;
 using System.Linq;
+using briraTix.Dalnodex.DataAccess;
 using briraTix.Dalnodex.Enum;
 using briraTix.Dalnodex.Enum.Search;
 using briraTix.Dalnodex.Events.Models;
@@ -43,10 +45,15 @@ namespace briraTix.Tests
 			get { return Gui.GetPanel<PlaybackPanel>(PanelType.Playback); }
 		}
 
-		static void Open(UserSong song)
+		/// <summary>
+		/// From the main screen, selects a song and waits until it is loaded in the playback screen's player.
+		/// </summary>
+		static PlaybackController Open(Action select)
 		{
-			SongSelectionManager.Instance.SelectUserSong(song);
+			Gui.ActivateExclusivePanel(PanelType.MainPanel, PanelType.MenuPanel);
+			select();
 			Until(() => Panel.IsActive && Panel.Player.Controller.SongData != null);
+			return Panel.Player.Controller;
 		}
 
 		[Fact]
@@ -55,10 +62,8 @@ namespace briraTix.Tests
 			LogIn();
 			SongInfo rain = Results<SongInfo, OnRequestRecentlyAdded>(new OnRequestRecentlyAdded(), SearchTypes.RecentlyAdded, DisplayObjectType.SONG_INFO).First(s => s.SongName == "Rain Song");
 			int played = app.Count("POST /api/history/add 200");
-			PlaybackController controller = Panel.Player.Controller;
 
-			SongSelectionManager.Instance.SelectSongInfo(rain);
-			Until(() => Panel.IsActive && controller.SongData != null);
+			PlaybackController controller = Open(() => SongSelectionManager.Instance.SelectSongInfo(rain));
 			OnSendPlayEnabled enabled = Wait<OnSendPlayEnabled>(() => Panel.Player.View.OnPlayButtonPressed());
 			Until(() => controller.DalnodexPlayer.IsPlaying);
 			PlayerLoop.Run(0.5f);
@@ -67,6 +72,21 @@ namespace briraTix.Tests
 			Assert.NotNull(controller.MusicView.Notation.GetScore(1));
 			Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "Instruments", "Windows", "0-0.zip")));
 			Until(() => app.Count("POST /api/history/add 200") > played);
+		}
+
+		[Fact]
+		public void LessonPlayedToTheEndIsMarkedCompleted()
+		{
+			LogIn();
+			UserSong lesson = DataManager.Instance.MyLocalSongs(Gui.UserProfile).First(s => s.SongInfo.ServerGUID == "107");
+			lesson.SongInfo.LessonServerGUID = 1;
+			int before = app.Count("POST /api/lessons/complete 200");
+
+			Open(() => SongSelectionManager.Instance.SelectUserSong(lesson));
+			Panel.Player.View.OnPlayButtonPressed();
+			Until(() => app.Count("POST /api/lessons/complete 200") > before);
+
+			Assert.True(DataManager.Instance.MyLocalSongs(Gui.UserProfile).First(s => s.SongInfo.ServerGUID == "107").isCompleted);
 		}
 	}
 }

@@ -68,7 +68,8 @@ namespace briraTix.Tests
 
 		/// <summary>
 		/// What a scene or prefab would hold: every empty serialized reference gets a child object of its type (an ancestor
-		/// of that type when there is one; prefabs under an inactive holder), sprites get blank sprites, and popups an Animator.
+		/// of that type when there is one; prefabs under an inactive holder), sprites get blank sprites, music fonts
+		/// a test font, and popups an Animator.
 		/// </summary>
 		internal static Component Build(Type type, string name, Transform parent, Transform prefabs)
 		{
@@ -100,6 +101,10 @@ namespace briraTix.Tests
 					else if (fieldType == typeof(Sprite[]))
 					{
 						value = Enumerable.Range(0, 16).Select(_ => Blank()).ToArray();
+					}
+					else if (fieldType == typeof(Component_Gakufu.MusicFont))
+					{
+						value = GakufuTests.NewMusicFont();
 					}
 					else if (fieldType == typeof(GameObject))
 					{
