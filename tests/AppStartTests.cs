@@ -209,7 +209,7 @@ namespace briraTix.Tests
 			}
 		}
 
-		static void Offline(Action job)
+		internal static void Offline(Action job)
 		{
 			string host = EnvironmentVariables.ConnectivityHost;
 			EnvironmentVariables.ConnectivityHost = "offline.invalid";
@@ -498,6 +498,7 @@ namespace briraTix.Tests
 			Assert.True(finished);
 			Assert.Equal(new[] { "Keyboard Basics" }, classes.Select(c => c.title));
 			Assert.Equal(new[] { "107", "108" }, lessonSongs.Select(s => s.SongInfo.ServerGUID).OrderBy(id => id));
+			Assert.All(lessonSongs, s => Assert.True(s.SongInfo.IsLessonFlag));
 			Assert.Equal(2, producerClasses.Count);
 		}
 

@@ -25,7 +25,7 @@ namespace briraTix.Tests
             Directory.Delete(dir, true);
         }
 
-        private static byte[] Midi(bool timeSignature, params int[] notes)
+        internal static byte[] Midi(bool timeSignature, params int[] notes)
         {
             var events = new MidiEventCollection(1, 480);
             if (timeSignature)

@@ -228,5 +228,16 @@ namespace briraTix.Tests
             Assert.Empty(notation.GetLyrics(-1, 1, 1));
             Assert.Empty(notation.GetLyrics(-1, 1, 5));
         }
+
+        [Fact]
+        public void LyricsOnTwoTracksAreMultiTrackAndFollowTheTrackOfTheChannelsNotes()
+        {
+            var lyrics = new (int, MidiEvent)[] { (1, new TextEvent("one", MetaEventType.Lyric, 0)), (2, new TextEvent("two", MetaEventType.Lyric, 0)) };
+            var notation = new MusicNotationSong(Midi(0, lyrics, Note(1, 0, 1, 60, 480), Note(1, 480, 2, 62, 480), Note(2, 960, 2, 64, 480), Note(2, 1440, 2, 65, 480)));
+            Assert.True(notation.HasMultiTrackLyrics);
+            Assert.Equal((1, 2), (notation.GetTrackWithMostEventsFromChannel(1), notation.GetTrackWithMostEventsFromChannel(2)));
+            Assert.Equal("two", notation.GetLyrics(notation.GetTrackWithMostEventsFromChannel(2), 2, 0).Single().Text);
+            Assert.Equal("one", notation.GetLyrics(-1, 2, 0).Single().Text);
+        }
     }
 }

@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using briraTix.Dalnodex.DataAccess;
 using briraTix.Dalnodex.Enum;
 using briraTix.Dalnodex.Enum.Search;
@@ -30,6 +32,15 @@ namespace briraTix.Tests
 				var panel = PlayerTests.Scene<PlaybackPanel>(gui, prefabs.transform);
 				panel.Type = PanelType.Playback;
 				panel.exibitionType = PanelExibitionType.EXCLUSIVE;
+				var purchase = (SubscriptionPurchasePanel)PlayerTests.Build(typeof(SubscriptionPurchasePanel), "PurchaseSubscription", gui, prefabs.transform);
+				purchase.Type = PanelType.PurchaseSubscription;
+				purchase.exibitionType = PanelExibitionType.ADDITIVE;
+				var pool = new GameObject("Pool").AddComponent<PoolManager>();
+				((List<PoolManager.PoolPrefab>)typeof(PoolManager).GetField("prefabs", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(pool)).Add(new PoolManager.PoolPrefab
+				{
+					type = PoolManager.PoolType.SUBSCRIPTION_PURCHASE_BUTTON,
+					prefab = PlayerTests.Build(typeof(SubscriptionPurchaseButton), "SubscriptionPurchaseButton", prefabs.transform, prefabs.transform).gameObject
+				});
 			}
 		}
 
@@ -87,6 +98,42 @@ namespace briraTix.Tests
 			Until(() => app.Count("POST /api/lessons/complete 200") > before);
 
 			Assert.True(DataManager.Instance.MyLocalSongs(Gui.UserProfile).First(s => s.SongInfo.ServerGUID == "107").isCompleted);
+		}
+
+		[Fact]
+		public void PremiumSongOfAnUnpaidUserOpensTheSubscriptionPanelInsteadOfThePlayer()
+		{
+			LogIn();
+			SongInfo premium = Results<SongInfo, OnRequestPopular>(new OnRequestPopular(), SearchTypes.Popular, DisplayObjectType.SONG_INFO).First(s => s.IsPremium);
+			SubscriptionPurchasePanel subscriptions = Gui.GetPanel<SubscriptionPurchasePanel>(PanelType.PurchaseSubscription);
+			Gui.ActivateExclusivePanel(PanelType.MainPanel, PanelType.MenuPanel);
+
+			SongSelectionManager.Instance.SelectSongInfo(premium);
+			Until(() => subscriptions.IsActive);
+			subscriptions.Cancel();
+			PlayerLoop.Run(1f);
+
+			Assert.False(Panel.IsActive);
+		}
+
+		[Fact]
+		public void StoredSongOpensFromItsFileAndPlaysOffline()
+		{
+			LogIn();
+			UserSong stored = null;
+			Until(() => (stored = DataManager.Instance.MyLocalSongs(Gui.UserProfile).FirstOrDefault(s => !s.SongInfo.IsPremium && File.Exists(s.LocalFilePath))) != null);
+			Open(() => SongSelectionManager.Instance.SelectUserSong(stored));
+
+			Offline(() =>
+			{
+				PlaybackController controller = Open(() => SongSelectionManager.Instance.SelectUserSong(stored));
+				Panel.Player.View.OnPlayButtonPressed();
+				Until(() => controller.DalnodexPlayer.IsPlaying);
+				PlayerLoop.Run(0.5f);
+
+				Assert.False(DataManager.Instance.IsInternetConnected);
+				Assert.True(controller.DalnodexPlayer.GetPeak(1) > 0f);
+			});
 		}
 	}
 }

@@ -10,7 +10,6 @@ using briraTix.Dalnodex.Enum;
 using briraTix.Dalnodex.Ui;
 using Component_DorderiaPlayer;
 using Component_Ongaku;
-using NAudio.Midi;
 using NAudio.Wave;
 using Ongaku.Data;
 using Ongaku.IO;
@@ -204,20 +203,7 @@ namespace briraTix.Tests
 			return player;
 		}
 
-		private static byte[] Midi(params int[] notes)
-		{
-			var events = new MidiEventCollection(1, 480);
-			for (var i = 0; i < notes.Length; i++)
-			{
-				events.AddEvent(new NoteOnEvent(i * 480, 1, notes[i], 100, 480), 0);
-				events.AddEvent(new NoteEvent(i * 480 + 480, 1, MidiCommandCode.NoteOff, notes[i], 0), 0);
-			}
-			events.AddEvent(new MetaEvent(MetaEventType.EndTrack, 0, notes.Length * 480), 0);
-			events.PrepareForExport();
-			var stream = new MemoryStream();
-			MidiFile.Export(stream, events);
-			return stream.ToArray();
-		}
+		private static byte[] Midi(params int[] notes) => AudioTests.Midi(false, notes);
 
 		private string Package(params (string name, byte[] data)[] entries)
 		{

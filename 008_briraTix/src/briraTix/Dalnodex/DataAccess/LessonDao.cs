@@ -30,6 +30,7 @@ namespace briraTix.Dalnodex.DataAccess
 					dbCommand.Parameters.Clear();
 					AddParameters(lessonSong.SongInfo.ServerGUID);
 					dbCommand.ExecuteNonQuery();
+					lessonSong.SongInfo.IsLessonFlag = true;
 				}
 				dbTransaction.Commit();
 			}
