@@ -34,7 +34,7 @@ namespace UnityEngine
 		readonly List<AnimationEvent> m_Events = new List<AnimationEvent>();
 
 		public float length { get; set; }
-		public AnimationEvent[] events { get { return m_Events.ToArray(); } set { m_Events.Clear(); m_Events.AddRange(value); } }
+		public AnimationEvent[] events { get { return m_Events.ToArray(); } }
 		public void AddEvent(AnimationEvent evt) { m_Events.Add(evt); }
 	}
 
@@ -64,13 +64,10 @@ namespace UnityEngine
 			bool received = false;
 			foreach (var c in go.GetComponents<MonoBehaviour>())
 			{
-				var m = Component.FindMessage(c.GetType(), e.functionName, 0) ?? Component.FindMessage(c.GetType(), e.functionName, 1);
+				var m = Component.FindMessage(c.GetType(), e.functionName, 0);
 				if (m == null) continue;
 				received = true;
-				var p = m.GetParameters();
-				object arg = p.Length == 0 ? null : p[0].ParameterType == typeof(string) ? e.stringParameter : p[0].ParameterType == typeof(float) ? e.floatParameter
-					: p[0].ParameterType == typeof(int) ? e.intParameter : (object)e;
-				Component.Call(c, m, p.Length == 0 ? null : new[] { arg });
+				Component.Call(c, m, null);
 			}
 			if (!received) Debug.LogError("'" + go.name + "' AnimationEvent '" + e.functionName + "' has no receiver!");
 		}

@@ -5,8 +5,5 @@ namespace UnityEngine
 	{
 		public string functionName { get; set; }
 		public float time { get; set; }
-		public string stringParameter { get; set; }
-		public float floatParameter { get; set; }
-		public int intParameter { get; set; }
 	}
 }

@@ -9,13 +9,6 @@ namespace UnityEngine
 {
 	internal static class Cloner
 	{
-		internal static Object CloneFields(Object original)
-		{
-			var copy = (Object)Activator.CreateInstance(original.GetType(), true);
-			CopyFields(original, copy, new Dictionary<Object, Object>(), 0);
-			return copy;
-		}
-
 		internal static Object Clone(Object originalObject, Transform parent, bool worldSpace)
 		{
 			var original = originalObject is Component oc ? oc.gameObject : (GameObject)originalObject;

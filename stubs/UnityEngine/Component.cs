@@ -19,14 +19,13 @@ namespace UnityEngine
 		public T[] GetComponentsInChildren<T>() { return m_GameObject.GetComponentsInChildren<T>(false); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive) { return m_GameObject.GetComponentsInChildren<T>(includeInactive); }
 		public Component GetComponentInParent(Type type) { return m_GameObject.GetComponentInParent(type); }
-		public void SendMessage(string methodName, object value) { m_GameObject.SendMessage(methodName, value); }
 
 		internal override void DestroyCore(bool immediate)
 		{
 			if (m_Destroyed) return;
 			if (this is Transform && m_GameObject != null && !m_GameObject.m_Destroyed) { Debug.LogError("Destroying the Transform component is not permitted."); return; }
 			if (this is Behaviour b && b.m_Awoken && b.m_EnabledCalled) { b.m_EnabledCalled = false; b.Message("OnDisable"); }
-			if (this is MonoBehaviour mb) { mb.StopAllCoroutines(); mb.CancelInvoke(); }
+			if (this is MonoBehaviour mb) mb.StopAllCoroutines();
 			if (this is Behaviour b2 && b2.m_Awoken) b2.Message("OnDestroy");
 			m_Destroyed = true;
 			PlayerLoop.s_Components.Remove(this);
@@ -52,11 +51,6 @@ namespace UnityEngine
 		{
 			try { return m.Invoke(target, args); }
 			catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e); return null; }
-		}
-		internal object Message(string method, params object[] args)
-		{
-			var m = FindMessage(GetType(), method, args.Length);
-			return m == null ? null : Call(this, m, args);
 		}
 	}
 }

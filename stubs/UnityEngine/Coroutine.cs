@@ -8,7 +8,6 @@ namespace UnityEngine
 	public sealed class Coroutine : YieldInstruction
 	{
 		internal readonly MonoBehaviour m_Owner;
-		internal readonly IEnumerator m_Root;
 		internal readonly string m_MethodName;
 		readonly Stack<IEnumerator> m_Stack = new Stack<IEnumerator>();
 		object m_Wait;
@@ -18,7 +17,7 @@ namespace UnityEngine
 
 		internal Coroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
 		{
-			m_Owner = owner; m_Root = routine; m_MethodName = methodName;
+			m_Owner = owner; m_MethodName = methodName;
 			m_Stack.Push(routine);
 		}
 

@@ -12,11 +12,8 @@ namespace UnityEngine
 			else Console.Error.WriteLine(kind + ": " + text);
 		}
 		public static void Log(object message) { Write(null, message); }
-		public static void Log(object message, Object context) { Write(null, message); }
 		public static void LogWarning(object message) { Write("Warning", message); }
-		public static void LogWarning(object message, Object context) { Write("Warning", message); }
 		public static void LogError(object message) { Write("Error", message); }
-		public static void LogError(object message, Object context) { Write("Error", message); }
 		public static void LogException(Exception exception) { Write("Exception", exception); }
 	}
 }

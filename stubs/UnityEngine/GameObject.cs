@@ -79,13 +79,7 @@ namespace UnityEngine
 			return c;
 		}
 
-		static bool NeedsRect(Type t)
-		{
-			if (t == typeof(RectTransform)) return true;
-			for (; t != null; t = t.BaseType)
-				if (t.FullName == "UnityEngine.EventSystems.UIBehaviour" || t.FullName == "UnityEngine.Canvas") return true;
-			return false;
-		}
+		static bool NeedsRect(Type t) { return t == typeof(RectTransform) || t == typeof(Canvas) || typeof(EventSystems.UIBehaviour).IsAssignableFrom(t); }
 
 		void SwapToRectTransform()
 		{
@@ -126,13 +120,11 @@ namespace UnityEngine
 				if (t.gameObject.activeInHierarchy) yield return t.gameObject;
 		}
 
-		public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
 		public T GetComponentInChildren<T>(bool includeInactive) { return GetComponentsInChildren<T>(includeInactive).FirstOrDefault(); }
 		public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive) { return Descendants(includeInactive).SelectMany(g => g.Live.OfType<T>()).ToArray(); }
 		public Component GetComponentInParent(Type type) { return Ancestors().SelectMany(g => g.Live.Where(type.IsInstanceOfType)).FirstOrDefault(); }
 
-		public void SendMessage(string methodName) { SendMessage(methodName, null); }
 		public void SendMessage(string methodName, object value)
 		{
 			foreach (var c in Live.ToArray())

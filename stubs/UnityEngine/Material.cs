@@ -3,8 +3,5 @@ namespace UnityEngine
 {
 	public class Material : Object
 	{
-		public Material(Shader shader) { this.shader = shader; }
-
-		public Shader shader { get; set; }
 	}
 }

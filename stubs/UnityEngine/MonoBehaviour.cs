@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.MonoBehaviour: coroutines and Invoke, run by PlayerLoop.
+// Stand-in for Unity's UnityEngine.MonoBehaviour: coroutines, run by PlayerLoop.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -8,7 +8,6 @@ namespace UnityEngine
 	public class MonoBehaviour : Behaviour
 	{
 		[NonSerialized] internal readonly List<Coroutine> m_Coroutines = new List<Coroutine>();
-		[NonSerialized] internal readonly List<PlayerLoop.Timer> m_Invokes = new List<PlayerLoop.Timer>();
 
 		public Coroutine StartCoroutine(IEnumerator routine) { return StartCoroutine(routine, null); }
 		public Coroutine StartCoroutine(string methodName)
@@ -31,16 +30,7 @@ namespace UnityEngine
 			return c;
 		}
 		public void StopCoroutine(Coroutine routine) { if (routine != null) { routine.Stop(); m_Coroutines.Remove(routine); } }
-		public void StopCoroutine(IEnumerator routine) { foreach (var c in m_Coroutines.ToArray()) if (c.m_Root == routine) StopCoroutine(c); }
 		public void StopCoroutine(string methodName) { foreach (var c in m_Coroutines.ToArray()) if (c.m_MethodName == methodName) StopCoroutine(c); }
 		public void StopAllCoroutines() { foreach (var c in m_Coroutines.ToArray()) c.Stop(); m_Coroutines.Clear(); }
-
-		public void Invoke(string methodName, float time)
-		{
-			var m = FindMessage(GetType(), methodName, 0);
-			if (m == null) { Debug.LogError("Trying to Invoke method: " + GetType().Name + "." + methodName + " couldn't be called."); return; }
-			m_Invokes.Add(new PlayerLoop.Timer { due = Time.time + time, action = () => Call(this, m, null) });
-		}
-		public void CancelInvoke() { m_Invokes.Clear(); }
 	}
 }

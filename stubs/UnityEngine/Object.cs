@@ -25,6 +25,11 @@ namespace UnityEngine
 		public static void Destroy(Object obj) { if (!IsNull(obj)) obj.DestroyCore(false); }
 		public static void DestroyImmediate(Object obj) { if (!IsNull(obj)) obj.DestroyCore(true); }
 		internal virtual void DestroyCore(bool immediate) { m_Destroyed = true; }
+		internal object Message(string method, params object[] args)
+		{
+			var m = Component.FindMessage(GetType(), method, args.Length);
+			return m == null ? null : Component.Call(this, m, args);
+		}
 		public static void DontDestroyOnLoad(Object target) { }
 
 		public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
@@ -48,12 +53,7 @@ namespace UnityEngine
 		static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace)
 		{
 			if (IsNull(original)) throw new ArgumentException("The Object you want to instantiate is null.");
-			if (original is GameObject || original is Component) return Cloner.Clone(original, parent, instantiateInWorldSpace);
-			var copy = original is ScriptableObject ? Cloner.CloneFields(original) : original.ShallowClone();
-			copy.name = original.name + "(Clone)";
-			if (copy is ScriptableObject so) so.Created();
-			return copy;
+			return Cloner.Clone(original, parent, instantiateInWorldSpace);
 		}
-		internal virtual Object ShallowClone() { var c = (Object)MemberwiseClone(); c.m_Destroyed = false; c.m_InstanceId = System.Threading.Interlocked.Increment(ref s_NextId); return c; }
 	}
 }

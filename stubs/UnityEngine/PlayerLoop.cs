@@ -1,4 +1,4 @@
-// The engine's part at run time (Unity's player loop, headless): frames with Start/Update/coroutines/Invoke/LateUpdate,
+// The engine's part at run time (Unity's player loop, headless): frames with Start/Update/coroutines/LateUpdate,
 // the audio filter callback, and a thread-safe queue of actions run on the main thread.
 using System;
 using System.Collections;
@@ -13,7 +13,6 @@ namespace UnityEngine
 	public static class PlayerLoop
 	{
 		internal enum Phase { Start, Update, EndOfFrame }
-		internal sealed class Timer { public float due; public Action action; }
 
 		internal static readonly List<Component> s_Components = new List<Component>();
 		internal static readonly List<Component> s_PendingRemoval = new List<Component>();
@@ -25,7 +24,6 @@ namespace UnityEngine
 
 		public static readonly List<string> OpenedUrls = new List<string>();
 		public static bool QuitRequested { get; internal set; }
-		public static int PendingIO { get { return Volatile.Read(ref s_PendingIO); } }
 
 		public static void Post(Action a) { s_Posted.Enqueue(a); }
 		public static Task TrackIO(Task task)
@@ -54,13 +52,6 @@ namespace UnityEngine
 			for (s_FixedCarry += deltaTime; s_FixedCarry >= FixedDeltaTime; s_FixedCarry -= FixedDeltaTime)
 				foreach (var b in Behaviours) if (b.m_Started && b.isActiveAndEnabled) b.Message("FixedUpdate");
 			foreach (var b in Behaviours) if (b.m_Started && b.isActiveAndEnabled) b.Message("Update");
-
-			foreach (var b in Behaviours)
-				foreach (var t in b.m_Invokes.Where(t => t.due <= Time.time).ToArray())
-				{
-					b.m_Invokes.Remove(t);
-					if (!b.m_Destroyed) t.action();
-				}
 
 			StepCoroutines(Phase.Update);
 			foreach (var b in s_Components.OfType<Behaviour>().ToArray())
@@ -122,7 +113,7 @@ namespace UnityEngine
 			while (!done())
 			{
 				if (Time.time >= end) return false;
-				if (PendingIO > 0) Thread.Sleep(16);
+				if (Volatile.Read(ref s_PendingIO) > 0) Thread.Sleep(16);
 				Frame();
 			}
 			return true;

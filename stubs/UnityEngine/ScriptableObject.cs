@@ -9,22 +9,10 @@ namespace UnityEngine
 		public static ScriptableObject CreateInstance(Type type)
 		{
 			var so = (ScriptableObject)Activator.CreateInstance(type, true);
-			so.Created();
+			so.Message("Awake");
+			so.Message("OnEnable");
 			return so;
 		}
-		public static ScriptableObject CreateInstance(string className)
-		{
-			foreach (var asm in AppDomain.CurrentDomain.GetAssemblies())
-				foreach (var t in asm.GetTypes())
-					if (t.Name == className && typeof(ScriptableObject).IsAssignableFrom(t)) return CreateInstance(t);
-			return null;
-		}
-		internal void Created() { Send("Awake"); Send("OnEnable"); }
-		internal override void DestroyCore(bool immediate) { if (m_Destroyed) return; Send("OnDisable"); Send("OnDestroy"); base.DestroyCore(immediate); }
-		void Send(string message)
-		{
-			var m = Component.FindMessage(GetType(), message, 0);
-			if (m != null) Component.Call(this, m, null);
-		}
+		internal override void DestroyCore(bool immediate) { if (m_Destroyed) return; Message("OnDisable"); Message("OnDestroy"); base.DestroyCore(immediate); }
 	}
 }

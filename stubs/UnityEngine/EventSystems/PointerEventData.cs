@@ -20,8 +20,6 @@ namespace UnityEngine.EventSystems
 
 		public Vector2 pressPosition { get; set; }
 
-		public Vector2 scrollDelta { get; set; }
-
 		public int clickCount { get; set; }
 
 		public InputButton button { get; set; }

@@ -1,5 +1,5 @@
 // Stand-in for Unity's UnityEngine.Networking.UnityWebRequest: sent for real through HttpClient on a worker thread
-// (timeout: the request's timeout, else 60 s); the coroutine that yields SendWebRequest() goes on when the answer is in.
+// (timeout 60 s); the coroutine that yields SendWebRequest() goes on when the answer is in.
 using System;
 using System.Collections.Generic;
 using System.Net.Http;
@@ -33,12 +33,10 @@ namespace UnityEngine.Networking
 
 		public string url { get; set; }
 		public string method { get; set; }
-		public int timeout { get; set; }
 		public UploadHandler uploadHandler { get; set; }
 		public DownloadHandler downloadHandler { get; set; }
 		public bool isDone { get { return m_Done; } }
 		public bool isNetworkError { get { return m_Done && m_NetworkError; } }
-		public bool isHttpError { get { return m_Done && !m_NetworkError && responseCode >= 400; } }
 		public string error { get; private set; }
 		public long responseCode { get; private set; }
 
@@ -56,7 +54,7 @@ namespace UnityEngine.Networking
 		{
 			try
 			{
-				using (var cancel = new CancellationTokenSource(TimeSpan.FromSeconds(timeout > 0 ? timeout : 60)))
+				using (var cancel = new CancellationTokenSource(TimeSpan.FromSeconds(60)))
 				using (var msg = new HttpRequestMessage(new HttpMethod(method), url))
 				{
 					string contentType = null;

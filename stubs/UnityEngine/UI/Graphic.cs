@@ -64,9 +64,9 @@ namespace UnityEngine.UI
 
 		internal static void RebuildDirty()
 		{
-			foreach (Graphic graphic in FindObjectsOfType<Graphic>())
+			foreach (Component component in PlayerLoop.s_Components.ToArray())
 			{
-				if (graphic.m_Dirty)
+				if (component is Graphic graphic && graphic.m_Dirty)
 				{
 					graphic.SetAllDirty();
 				}

@@ -20,7 +20,5 @@ namespace UnityEngine.UI
 		public Type type { get { return m_Type; } set { m_Type = value; } }
 
 		public float fillAmount { get { return m_FillAmount; } set { m_FillAmount = Mathf.Clamp01(value); } }
-
-		public override Texture mainTexture { get { return m_Sprite != null ? m_Sprite.texture : s_WhiteTexture; } }
 	}
 }

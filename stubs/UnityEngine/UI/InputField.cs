@@ -49,11 +49,7 @@ namespace UnityEngine.UI
 
 		public bool isFocused { get; private set; }
 
-		public int caretPosition
-		{
-			get { return m_FocusPosition; }
-			set { selectionAnchorPosition = value; selectionFocusPosition = value; }
-		}
+		public int caretPosition { get { return m_FocusPosition; } }
 
 		public int selectionAnchorPosition { get { return m_AnchorPosition; } set { m_AnchorPosition = Mathf.Clamp(value, 0, m_Text.Length); } }
 

@@ -6,7 +6,5 @@ namespace UnityEngine.UI
 		[SerializeField] Texture m_Texture;
 
 		public Texture texture { get { return m_Texture; } set { m_Texture = value; } }
-
-		public override Texture mainTexture { get { return m_Texture != null ? m_Texture : s_WhiteTexture; } }
 	}
 }

@@ -34,16 +34,9 @@ namespace UnityEngine.UI
 			for (Transform t = transform; t != null; t = t.parent)
 			{
 				CanvasGroup group = t.GetComponent<CanvasGroup>();
-				if (group != null && group.enabled)
+				if (group != null && group.enabled && !group.interactable)
 				{
-					if (!group.interactable)
-					{
-						return false;
-					}
-					if (group.ignoreParentGroups)
-					{
-						break;
-					}
+					return false;
 				}
 			}
 			return true;

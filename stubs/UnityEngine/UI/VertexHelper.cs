@@ -34,14 +34,5 @@ namespace UnityEngine.UI
 		{
 			vertex = m_Vertices[i];
 		}
-
-		public void GetUIVertexStream(List<UIVertex> stream)
-		{
-			stream.Clear();
-			foreach (int i in m_Indices)
-			{
-				stream.Add(m_Vertices[i]);
-			}
-		}
 	}
 }
