@@ -42,7 +42,8 @@ bool Authorized(string header)
 string Envelope(object result)
 {
 	var reply = result as Reply ?? new Reply(result);
-	var response = reply.Direct ? JsonSerializer.SerializeToNode(reply.Data, Store.Json).AsObject() : new JsonObject { ["data"] = JsonSerializer.SerializeToNode(reply.Data, Store.Json) };
+	var data = JsonSerializer.SerializeToNode(reply.Data, Store.Json);
+	var response = reply.Direct ? data.AsObject() : new JsonObject { ["data"] = data };
 	response["dateTime"] = D(DateTime.Now);
 	response["type"] = reply.Type;
 	return new JsonObject { ["response"] = response }.ToJsonString();
@@ -79,6 +80,7 @@ void Post(string path, Func<Req, object> handler) => app.MapPost("/api" + path, 
 string D(DateTime? d) => d?.ToString(F, CultureInfo.InvariantCulture) ?? "";
 string Img(Req r, string name) => $"{r.Base}/api/files/images/{name}.png";
 User U(string email) => db.ByEmail(email) ?? throw new Fail(404);
+User UserById(string id) => db.users.FirstOrDefault(u => u.id == id) ?? throw new Fail(404);
 Song S(string id) => db.Song(id) ?? throw new Fail(404);
 bool Has(string text, params string[] fields) => fields.Any(f => f != null && f.Contains(text.Trim(), StringComparison.OrdinalIgnoreCase));
 bool Same(string a, string b) => string.Equals((a ?? "").Trim(), (b ?? "").Trim(), StringComparison.OrdinalIgnoreCase);
@@ -191,7 +193,7 @@ object Weeks(User u, int count)
 		{
 			dat_start = start.ToString("yyyy-MM-dd"), dat_end = start.AddDays(6).ToString("yyyy-MM-dd"), badge = total > 0 && total >= Best(start) ? 1 : 0,
 			days = Enumerable.Range(0, 7).Select(j => new { sessions = sessions.Where(s => s.at.Date == start.AddDays(6 - j)).Select(s => new { duration = Minutes(s.seconds) }) }),
-			topics = sessions.Where(s => db.TopicOf(s.lesson) != null).GroupBy(s => db.TopicOf(s.lesson))
+			topics = sessions.GroupBy(s => db.TopicOf(s.lesson)).Where(g => g.Key != null)
 				.Select(g => new { topic_id = g.Key.id, topic_name = g.Key.title, topic_time = g.Sum(s => Minutes(s.seconds)) })
 		};
 	}).ToList();
@@ -200,14 +202,15 @@ object Weeks(User u, int count)
 
 object Analyse(Req r)
 {
-	var u = db.users.FirstOrDefault(x => x.id == r.B("id_student")) ?? throw new Fail(404);
+	var u = UserById(r.B("id_student"));
 	var song = S(r.B("id_song"));
 	var audio = Convert.FromBase64String(r.B("file") ?? "");
 	int start = audio.Length > 44 && Encoding.ASCII.GetString(audio, 0, 4) == "RIFF" ? 44 : 0, bars = Math.Max(1, song.chords.Count);
 	var samples = Enumerable.Range(0, (audio.Length - start) / 2).Select(i => BitConverter.ToInt16(audio, start + 2 * i) / 32768.0).ToArray();
 	int size = Math.Max(1, samples.Length / bars);
-	var level = Enumerable.Range(0, bars).Select(b => samples.Skip(b * size).Take(size).DefaultIfEmpty(0).Select(v => v * v).Average()).Select(Math.Sqrt).ToArray();
-	var played = Enumerable.Range(0, bars).Select(b => samples.Skip(b * size).Take(size).DefaultIfEmpty(0).Count(v => Math.Abs(v) > 0.02) / (double)size).ToArray();
+	var chunks = Enumerable.Range(0, bars).Select(b => samples.Skip(b * size).Take(size).DefaultIfEmpty(0).ToArray()).ToArray();
+	var level = chunks.Select(c => Math.Sqrt(c.Average(v => v * v))).ToArray();
+	var played = chunks.Select(c => c.Count(v => Math.Abs(v) > 0.02) / (double)size).ToArray();
 	string Color(double v) => v >= 0.66 ? "green" : v >= 0.33 ? "yellow" : "red";
 	double loudest = level.Max() > 0 ? level.Max() : 1;
 	u.recordings++;
@@ -270,7 +273,7 @@ Get("/languages", r => db.Public().Select(s => s.language).Distinct().Select((l,
 Get("/subscriptions", r => db.products);
 Post("/subscriptions/subscribe", r =>
 {
-	var u = db.users.FirstOrDefault(x => x.id == r.B("id_user")) ?? throw new Fail(404);
+	var u = UserById(r.B("id_user"));
 	var product = db.products.FirstOrDefault(p => p.id == r.B("id_subscription") && p.active != "0" && p.type != "points") ?? throw new Fail(404);
 	var receipt = r.B("receipt");
 	if (string.IsNullOrEmpty(receipt) || db.users.Any(x => x.subscriptions.Any(s => s.receipt == receipt)))
@@ -361,8 +364,7 @@ Post("/favorites/remove", r =>
 	return new { favorites = u.favorites.Count };
 });
 
-Get("/albums", r => db.albums.OrderByDescending(a => a.added).Select(a => AlbumJson(r, a)));
-Get("/albums/{n:int}", r => Take(db.albums.OrderByDescending(a => a.added), r["n"]).Select(a => AlbumJson(r, a)));
+Get("/albums/{n:int?}", r => Take(db.albums.OrderByDescending(a => a.added), r["n"] ?? "0").Select(a => AlbumJson(r, a)));
 Get("/albums/user/{email}", r =>
 {
 	var library = db.Library(U(r["email"]));
@@ -459,7 +461,7 @@ Get("/stats/csv/{email}", r => new FileReply(Encoding.UTF8.GetBytes("date,song,l
 Post("/recordings/analyse", Analyse);
 Post("/recordings/save", r =>
 {
-	var u = db.users.FirstOrDefault(x => x.id == r.B("id_student")) ?? throw new Fail(404);
+	var u = UserById(r.B("id_student"));
 	S(r.B("id_song"));
 	u.recordings++;
 	return new { size = Convert.FromBase64String(r.B("file") ?? "").Length, recordings = u.recordings };

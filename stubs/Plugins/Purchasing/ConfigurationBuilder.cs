@@ -13,14 +13,9 @@ namespace UnityEngine.Purchasing
 			return new ConfigurationBuilder();
 		}
 
-		public ConfigurationBuilder AddProduct(string id, ProductType type)
-		{
-			return AddProduct(id, type, null);
-		}
-
 		public ConfigurationBuilder AddProduct(string id, ProductType type, IDs storeIDs)
 		{
-			products.Add(new ProductDefinition(id, type));
+			products.Add(new ProductDefinition(id));
 			return this;
 		}
 	}

@@ -19,8 +19,6 @@ namespace UnityEngine.Purchasing
 		ProductCollection products { get; }
 
 		void InitiatePurchase(Product product);
-
-		void InitiatePurchase(string productId);
 	}
 
 	public interface IExtensionProvider

@@ -7,7 +7,7 @@ namespace UnityEngine.Purchasing
 		internal Product(ProductDefinition definition)
 		{
 			this.definition = definition;
-			metadata = new ProductMetadata(string.Empty, definition.id, string.Empty);
+			metadata = new ProductMetadata();
 		}
 
 		public ProductDefinition definition { get; private set; }
@@ -19,42 +19,29 @@ namespace UnityEngine.Purchasing
 			get { return true; }
 		}
 
-		public bool hasReceipt
-		{
-			get { return receipt != null; }
-		}
-
 		public string receipt { get; internal set; }
-
-		public string transactionID { get; internal set; }
 	}
 
 	public class ProductDefinition
 	{
-		public ProductDefinition(string id, ProductType type)
+		public ProductDefinition(string id)
 		{
 			this.id = id;
-			this.type = type;
 		}
 
 		public string id { get; private set; }
-
-		public ProductType type { get; private set; }
 	}
 
 	public class ProductMetadata
 	{
-		public ProductMetadata(string priceString, string title, string description)
+		public string localizedPriceString
 		{
-			localizedPriceString = priceString;
-			localizedTitle = title;
-			localizedDescription = description;
+			get { return string.Empty; }
 		}
 
-		public string localizedPriceString { get; private set; }
-
-		public string localizedTitle { get; private set; }
-
-		public string localizedDescription { get; private set; }
+		public string localizedDescription
+		{
+			get { return string.Empty; }
+		}
 	}
 }

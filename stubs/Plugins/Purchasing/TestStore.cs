@@ -25,8 +25,7 @@ namespace UnityEngine.Purchasing
 
 		internal static void GiveReceipt(Product product)
 		{
-			product.transactionID = Guid.NewGuid().ToString();
-			product.receipt = JsonConvert.SerializeObject(new { Store = "TestStore", TransactionID = product.transactionID, Payload = string.Empty });
+			product.receipt = JsonConvert.SerializeObject(new { Store = "TestStore", TransactionID = Guid.NewGuid().ToString(), Payload = string.Empty });
 		}
 	}
 }

@@ -47,11 +47,6 @@ namespace UnityEngine.Purchasing
 				}
 			}
 
-			public void InitiatePurchase(string productId)
-			{
-				InitiatePurchase(products.WithID(productId));
-			}
-
 			public T GetExtension<T>() where T : IStoreExtension
 			{
 				return this is T extension ? extension : default(T);

@@ -1,5 +1,5 @@
-// Stand-in for the SimpleJSON plug-in: the JSONNode the app reads and builds, parsed and written through
-// Newtonsoft.Json. The class SimpleJSON.JSON is the app's own (008).
+// Stand-in for the SimpleJSON plug-in: the JSONNode the app reads, parsed through Newtonsoft.Json.
+// The class SimpleJSON.JSON is the app's own (008).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -30,16 +30,7 @@ namespace SimpleJSON
 
 		internal static JSONNode Wrap(JToken t)
 		{
-			if (t is JObject o)
-				return new JSONObject(o);
-			if (t is JArray a)
-				return new JSONArray(a);
-			return new JSONNode(t);
-		}
-
-		private static JToken TokenOf(JSONNode n)
-		{
-			return ReferenceEquals(n, null) || n.token == null ? JValue.CreateNull() : n.token;
+			return t is JObject o ? new JSONObject(o) : new JSONNode(t);
 		}
 
 		private static bool IsNull(JSONNode n)
@@ -72,19 +63,10 @@ namespace SimpleJSON
 
 		public int AsInt { get { return (int)AsDouble; } }
 
-		public long AsLong
-		{
-			get { return long.TryParse(Value, NumberStyles.Integer, CultureInfo.InvariantCulture, out long l) ? l : (long)AsDouble; }
-		}
-
 		public bool AsBool
 		{
 			get { return bool.TryParse(Value, out bool b) ? b : AsDouble != 0; }
 		}
-
-		public JSONArray AsArray { get { return this as JSONArray; } }
-
-		public JSONObject AsObject { get { return this as JSONObject; } }
 
 		public int Count
 		{
@@ -94,7 +76,6 @@ namespace SimpleJSON
 		public JSONNode this[string aKey]
 		{
 			get { return Wrap((token as JObject)?[aKey]); }
-			set { ((JObject)token)[aKey] = TokenOf(value); }
 		}
 
 		public JSONNode this[int aIndex]
@@ -106,41 +87,6 @@ namespace SimpleJSON
 				JArray a = token as JArray;
 				return Wrap(a != null && aIndex >= 0 && aIndex < a.Count ? a[aIndex] : null);
 			}
-			set
-			{
-				JArray a = (JArray)token;
-				if (aIndex >= 0 && aIndex < a.Count)
-					a[aIndex] = TokenOf(value);
-				else
-					a.Add(TokenOf(value));
-			}
-		}
-
-		public IEnumerable<JSONNode> Children
-		{
-			get { return this.Select(kv => kv.Value); }
-		}
-
-		public IEnumerable<string> Keys
-		{
-			get { return token is JObject o ? o.Properties().Select(p => p.Name) : Enumerable.Empty<string>(); }
-		}
-
-		public void Add(JSONNode aItem)
-		{
-			((JArray)token).Add(TokenOf(aItem));
-		}
-
-		public void Add(string aKey, JSONNode aItem)
-		{
-			this[aKey] = aItem;
-		}
-
-		public JSONNode Remove(string aKey)
-		{
-			JSONNode removed = this[aKey];
-			(token as JObject)?.Remove(aKey);
-			return removed;
 		}
 
 		public IEnumerator<KeyValuePair<string, JSONNode>> GetEnumerator()
@@ -170,36 +116,6 @@ namespace SimpleJSON
 		public static implicit operator int(JSONNode d)
 		{
 			return ReferenceEquals(d, null) ? 0 : d.AsInt;
-		}
-
-		public static implicit operator JSONNode(string s)
-		{
-			return new JSONNode(s == null ? JValue.CreateNull() : new JValue(s));
-		}
-
-		public static implicit operator JSONNode(int n)
-		{
-			return new JSONNode(new JValue(n));
-		}
-
-		public static implicit operator JSONNode(long n)
-		{
-			return new JSONNode(new JValue(n));
-		}
-
-		public static implicit operator JSONNode(float n)
-		{
-			return new JSONNode(new JValue(n));
-		}
-
-		public static implicit operator JSONNode(double n)
-		{
-			return new JSONNode(new JValue(n));
-		}
-
-		public static implicit operator JSONNode(bool b)
-		{
-			return new JSONNode(new JValue(b));
 		}
 
 		public static bool operator ==(JSONNode a, object b)

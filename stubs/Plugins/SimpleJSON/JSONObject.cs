@@ -5,10 +5,6 @@ namespace SimpleJSON
 {
 	public class JSONObject : JSONNode
 	{
-		public JSONObject() : base(new JObject())
-		{
-		}
-
 		internal JSONObject(JObject o) : base(o)
 		{
 		}
