@@ -6,24 +6,13 @@ namespace Component_SongPlayer
     /// Bank and program of an instrument. Instrument files are named "bank-program Name", with a leading "d" for drum
     /// kits, e.g. "0-0 Piano" or "d127-127 Metronome".
     /// </summary>
-    public readonly struct BankProgramIndex : IEquatable<BankProgramIndex>
+    public readonly record struct BankProgramIndex(bool IsDrum, int Bank, int Program)
     {
         private static readonly string[] Categories =
         {
             "Piano", "Chromatic Percussion", "Organ", "Guitar", "Bass", "Strings", "Ensemble", "Brass", "Reed", "Pipe",
             "Synth Lead", "Synth Pad", "Synth Effects", "Ethnic", "Percussive", "Sound Effects"
         };
-
-        public readonly bool IsDrum;
-        public readonly int Bank;
-        public readonly int Program;
-
-        public BankProgramIndex(bool isDrum, int bank, int program)
-        {
-            IsDrum = isDrum;
-            Bank = bank;
-            Program = program;
-        }
 
         /// <summary>
         /// A name that does not start with a bank and program gives bank and program -1, which no song asks for.
@@ -44,21 +33,6 @@ namespace Component_SongPlayer
         public string GetCategoryName()
         {
             return IsDrum ? "Drums" : Categories[Math.Clamp(Program, 0, 127) / 8];
-        }
-
-        public bool Equals(BankProgramIndex other)
-        {
-            return IsDrum == other.IsDrum && Bank == other.Bank && Program == other.Program;
-        }
-
-        public override bool Equals(object obj)
-        {
-            return obj is BankProgramIndex other && Equals(other);
-        }
-
-        public override int GetHashCode()
-        {
-            return HashCode.Combine(IsDrum, Bank, Program);
         }
     }
 }

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using System.Text.RegularExpressions;
 
 namespace Component_SongPlayer
@@ -36,22 +37,11 @@ namespace Component_SongPlayer
         public void Initialize(Action<Action<Stream>> loadSfz, Action<string, Action<float[], int, int>> loadSample)
         {
             loadSfz(Parse);
-            var regionsBySample = new Dictionary<string, List<Region>>();
-            foreach (var region in Regions)
-            {
-                if (!regionsBySample.TryGetValue(region.Sample, out var list))
-                {
-                    regionsBySample[region.Sample] = list = new List<Region>();
-                }
-
-                list.Add(region);
-            }
-
+            var regionsBySample = Regions.GroupBy(region => region.Sample).ToList();
             pendingSamples = regionsBySample.Count + 1;
-            foreach (var pair in regionsBySample)
+            foreach (var regions in regionsBySample)
             {
-                var regions = pair.Value;
-                loadSample(pair.Key, (data, channels, sampleRate) =>
+                loadSample(regions.Key, (data, channels, sampleRate) =>
                 {
                     foreach (var region in regions)
                     {

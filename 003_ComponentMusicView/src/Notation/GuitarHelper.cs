@@ -8,10 +8,6 @@ namespace Component_MusicView.Notation
         public static readonly int[] StandardTuning = { 40, 45, 50, 55, 59, 64 };
         public static readonly int[] BassTuning = { 28, 33, 38, 43 };
 
-        static readonly string[] Sharps = { "C", "C♯", "D", "D♯", "E", "F", "F♯", "G", "G♯", "A", "A♯", "B" };
-        static readonly string[] Flats = { "C", "D♭", "D", "E♭", "E", "F", "G♭", "G", "A♭", "A", "B♭", "B" };
-        static readonly string[] Mixed = { "C", "C♯", "D", "E♭", "E", "F", "F♯", "G", "G♯", "A", "B♭", "B" };
-
         /// <summary>
         /// A chord symbol starts with its root letter; placeholders such as "-", "%" or "N.C." are not chords.
         /// </summary>
@@ -65,8 +61,7 @@ namespace Component_MusicView.Notation
                 note += "♯#".IndexOf(chord[length]) >= 0 ? 1 : -1;
             }
 
-            var names = preferFlats.HasValue ? (preferFlats.Value ? Flats : Sharps) : Mixed;
-            return names[((note + transpose) % 12 + 12) % 12] + chord.Substring(length);
+            return MusicNotationHelper.GetNoteName(note + transpose, preferFlats) + chord.Substring(length);
         }
     }
 }

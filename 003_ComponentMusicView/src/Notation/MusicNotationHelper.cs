@@ -13,7 +13,6 @@ namespace Component_MusicView.Notation
         static readonly int[] StepInOctave = { 0, 0, 1, 1, 2, 3, 3, 4, 4, 5, 5, 6 };
         static readonly int[] NormalUnits = { 96, 48, 24, 12, 6, 3 };
         static readonly int[] TripletUnits = { 64, 32, 16, 8, 4, 2 };
-        static readonly string[] NoteNames = { "C", "C♯", "D", "D♯", "E", "F", "F♯", "G", "G♯", "A", "A♯", "B" };
 
         /// <summary>
         /// Sharp spelling: a black key sits on the line of the white key below it. Treble E4 and bass G2
@@ -89,9 +88,12 @@ namespace Component_MusicView.Notation
             }
         }
 
-        public static string GetNoteName(int note)
+        /// <summary>
+        /// Name of the note's pitch class without octave; null preferFlats mixes, as NoteNameHelper does.
+        /// </summary>
+        public static string GetNoteName(int note, bool? preferFlats = false)
         {
-            return NoteNames[(note % 12 + 12) % 12];
+            return NoteNameHelper.MidiToWesternName(60 + (note % 12 + 12) % 12, preferFlats).TrimEnd('4');
         }
 
         public static bool IsEightNoteMultiple(float beats)

@@ -343,7 +343,7 @@ namespace Component_MusicView.Viewer
             if (keyNameLabel != null && Notation != null)
             {
                 var key = Songs.KeySignature.Transpose(Notation.Song.GetKeySignatureAt(0), transpose);
-                keyNameLabel.text = NoteNameHelper.MidiToWesternName(60 + key.BaseNote, key.SharpsFlats < 0).TrimEnd('4') + (key.MajorMinor == 1 ? "m" : "");
+                keyNameLabel.text = MusicNotationHelper.GetNoteName(key.BaseNote, key.SharpsFlats < 0) + (key.MajorMinor == 1 ? "m" : "");
             }
 
             UpdateLoopArea();
@@ -358,7 +358,8 @@ namespace Component_MusicView.Viewer
                 return;
             }
 
-            if (isPlaying())
+            var playing = isPlaying();
+            if (playing)
             {
                 if (reported)
                 {
@@ -378,7 +379,7 @@ namespace Component_MusicView.Viewer
             }
 
             UpdateMarker();
-            if (isPlaying() && autoScroll)
+            if (playing && autoScroll)
             {
                 scroll = PositionToX(position) - ViewWidth * 0.25f;
             }
