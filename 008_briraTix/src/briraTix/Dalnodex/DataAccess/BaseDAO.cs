@@ -140,5 +140,16 @@ namespace briraTix.Dalnodex.DataAccess
                 dbCommand.Parameters.Add (new SqliteParameter { Value = value });
             }
         }
+
+        /// <summary>
+        /// Runs one statement on dbCommand, inside whatever transaction the caller has begun.
+        /// </summary>
+        protected void Execute (string sql, params object[] values)
+        {
+            dbCommand.CommandText = sql;
+            dbCommand.Parameters.Clear ();
+            AddParameters (values);
+            dbCommand.ExecuteNonQuery ();
+        }
     }
 }

@@ -24,12 +24,9 @@ namespace briraTix.Dalnodex.DataAccess
 			{
 				dbCommand.Connection = dbConnection;
 				dbTransaction = dbConnection.BeginTransaction();
-				dbCommand.CommandText = "Update SongInfo SET lessonFlag = 1 Where ServerGUID = ?;";
 				foreach (UserSong lessonSong in lessonSongs)
 				{
-					dbCommand.Parameters.Clear();
-					AddParameters(lessonSong.SongInfo.ServerGUID);
-					dbCommand.ExecuteNonQuery();
+					Execute("Update SongInfo SET lessonFlag = 1 Where ServerGUID = ?;", lessonSong.SongInfo.ServerGUID);
 					lessonSong.SongInfo.IsLessonFlag = true;
 				}
 				dbTransaction.Commit();
@@ -219,14 +216,6 @@ namespace briraTix.Dalnodex.DataAccess
 		private static ModuleInfo FindModule(List<ClassInfo> classes, int classServerID, int moduleID)
 		{
 			return FindClass(classes, classServerID).moduleList.Find(module => module.ID == moduleID);
-		}
-
-		private void Execute(string sql, params object[] values)
-		{
-			dbCommand.CommandText = sql;
-			dbCommand.Parameters.Clear();
-			AddParameters(values);
-			dbCommand.ExecuteNonQuery();
 		}
 	}
 }

@@ -46,16 +46,12 @@ namespace briraTix.Dalnodex.DataAccess
 			{
 				dbCommand.Connection = dbConnection;
 				dbTransaction = dbConnection.BeginTransaction();
-				dbCommand.CommandText = "DELETE FROM UserSubscription;";
-				dbCommand.ExecuteNonQuery();
-				dbCommand.CommandText = "INSERT INTO UserSubscription (UserProfileGuid, IdSubscription, Store, EffectiveDate, ExpirationDate, Reference, Status) " +
-					"VALUES (?,?,?,?,?,?,?);";
+				Execute("DELETE FROM UserSubscription;");
 				foreach (UserSubscription subscription in subscriptions)
 				{
-					dbCommand.Parameters.Clear();
-					AddParameters(subscription.userProfileGUID, subscription.id_subscription, subscription.store, subscription.effective_date,
+					Execute("INSERT INTO UserSubscription (UserProfileGuid, IdSubscription, Store, EffectiveDate, ExpirationDate, Reference, Status) " +
+						"VALUES (?,?,?,?,?,?,?);", subscription.userProfileGUID, subscription.id_subscription, subscription.store, subscription.effective_date,
 						subscription.expiration_date, subscription.reference, subscription.status);
-					dbCommand.ExecuteNonQuery();
 				}
 				dbTransaction.Commit();
 			}

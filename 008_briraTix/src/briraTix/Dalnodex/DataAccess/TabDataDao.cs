@@ -32,15 +32,13 @@ namespace briraTix.Dalnodex.DataAccess
 			{
 				dbCommand.Connection = dbConnection;
 				dbTransaction = dbConnection.BeginTransaction();
-				dbCommand.CommandText = "INSERT or REPLACE INTO SongInfo (ServerGUID, TabCreator, SongName, Artist, MovieName, MusicDirector, Year, " +
-					"AlbumArtUrl, Lyricist, Language, MidiAvailable, AlbumArtUrlThumb, lessonFlag, Version, IsPremium) VALUES (?,?,?,?,?,?,?,?,?,?,?,?,?,?,?);";
 				foreach (SongInfo songInfo in songInfos)
 				{
-					dbCommand.Parameters.Clear();
-					AddParameters(songInfo.ServerGUID, songInfo.TabCreator ?? "", songInfo.SongName ?? "", songInfo.Artist ?? "", songInfo.MovieName ?? "",
+					Execute("INSERT or REPLACE INTO SongInfo (ServerGUID, TabCreator, SongName, Artist, MovieName, MusicDirector, Year, " +
+						"AlbumArtUrl, Lyricist, Language, MidiAvailable, AlbumArtUrlThumb, lessonFlag, Version, IsPremium) VALUES (?,?,?,?,?,?,?,?,?,?,?,?,?,?,?);",
+						songInfo.ServerGUID, songInfo.TabCreator ?? "", songInfo.SongName ?? "", songInfo.Artist ?? "", songInfo.MovieName ?? "",
 						songInfo.MusicDirector ?? "", songInfo.Year, songInfo.AlbumArtUrl, songInfo.Lyricist ?? "", songInfo.Language ?? "",
 						songInfo.MidiAvailable, songInfo.AlbumArtThumbnailURI, songInfo.IsLessonFlag, songInfo.Version ?? "", songInfo.IsPremium);
-					dbCommand.ExecuteNonQuery();
 				}
 				dbTransaction.Commit();
 			}
