@@ -1,11 +1,10 @@
 namespace Component_Gakufu
 {
     /// <summary>
-    /// Stem directions as NoteView.Direction gives them.
+    /// NoteView.Direction for an up stem (down is -1).
     /// </summary>
     public static class NoteDirection
     {
         public const int Up = 1;
-        public const int Down = -1;
     }
 }

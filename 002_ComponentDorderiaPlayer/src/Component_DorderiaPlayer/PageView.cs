@@ -70,7 +70,7 @@ namespace Component_DorderiaPlayer
 			bool isTab = MusicViewModeHelper.IsTab(musicView.CurrentMode);
 			ScoreData scoreData = isTab ? musicView.Notation.GetTab(musicView.Channel) : musicView.Notation.GetScore(musicView.Channel);
 			int transpose = controller.DalnodexPlayer.Transpose + (isTab ? musicView.Notation.GetTabTranspose(musicView.Channel) : 0);
-			scoreView.Load(musicFont, scoreData, transpose, GetScoreViewMode((ScoreNoteNameMode)controller.NoteNameMode));
+			scoreView.Load(musicFont, scoreData, transpose, GetScoreViewMode(musicView.NoteNameMode));
 			OnOpenOrClose?.Invoke(true);
 		}
 
