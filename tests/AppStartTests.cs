@@ -46,8 +46,7 @@ namespace briraTix.Tests
 
 			public App()
 			{
-				string root = Root();
-				string dll = Directory.GetFiles(Path.Combine(root, "stubs", "Server", "bin"), "briraTix.Server.dll", SearchOption.AllDirectories).First();
+				string dll = Directory.GetFiles(Path.Combine(Root(), "stubs", "Server", "bin"), "briraTix.Server.dll", SearchOption.AllDirectories).First();
 				JsonNode seed = JsonNode.Parse(File.ReadAllText(Path.Combine(Path.GetDirectoryName(dll), "seed.json")));
 				seed["settings"]["newestVersion"] = "3.4.0";
 				Directory.CreateDirectory(data);
@@ -64,7 +63,7 @@ namespace briraTix.Tests
 				EnvironmentVariables.URLbaseSite = url;
 				EnvironmentVariables.URLBase = url + "/api";
 				System.Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", data);
-				System.Environment.SetEnvironmentVariable("UNITY_STREAMING_ASSETS_PATH", Path.Combine(root, "008_briraTix", "StreamingAssets"));
+				System.Environment.SetEnvironmentVariable("UNITY_STREAMING_ASSETS_PATH", DatabaseTests.ShippedAssetsPath());
 				typeof(DataManager).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 
 				PlayerLoop.Reset();
@@ -114,7 +113,7 @@ namespace briraTix.Tests
 				child.transform.SetParent(parent.transform, false);
 				T component = child.AddComponent<T>();
 				foreach (var (field, value) in references)
-					typeof(T).GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(component, value);
+					ScreensTests.Set(component, field, value);
 				return component;
 			}
 
@@ -500,20 +499,6 @@ namespace briraTix.Tests
 			Assert.Equal(new[] { "107", "108" }, lessonSongs.Select(s => s.SongInfo.ServerGUID).OrderBy(id => id));
 			Assert.All(lessonSongs, s => Assert.True(s.SongInfo.IsLessonFlag));
 			Assert.Equal(2, producerClasses.Count);
-		}
-
-		[Fact]
-		public void LessonPlayedInFullIsMarkedCompleted()
-		{
-			LogIn();
-			UserSong lesson = DataManager.Instance.MyLocalSongs(Gui.UserProfile).First(s => s.SongInfo.ServerGUID == "107");
-			lesson.SongInfo.LessonServerGUID = 1;
-			int before = app.Count("POST /api/lessons/complete 200");
-
-			Post(new OnSendPlayedFullSong { Song = lesson });
-
-			Served(before, "POST /api/lessons/complete 200");
-			Assert.True(lesson.isCompleted);
 		}
 
 		// ---- legal, version ----

@@ -57,28 +57,33 @@ namespace briraTix.Tests
         /// <summary>
         /// Instrument bundles as the loader finds them: one archive a program holding the SFZ text and its sample.
         /// </summary>
-        private string Bundles()
+        internal static string Bundles(string folder, params string[] names)
         {
-            var folder = Directory.CreateDirectory(Path.Combine(dir, "Instruments")).FullName;
-            foreach (var name in new[] { "0-0 Piano", "d0-0 Drums", "d127-127 Metronome" })
+            Directory.CreateDirectory(folder);
+            var wave = new MemoryStream();
+            new AudioData(Tone(Rate / 10, 1), 1, Rate).ToWave(wave);
+            foreach (var name in names)
             {
-                using (var zip = ZipFile.Open(Path.Combine(folder, name + ".bundle"), ZipArchiveMode.Create))
-                {
-                    using (var text = new StreamWriter(zip.CreateEntry("piano/piano.txt").Open()))
-                    {
-                        text.Write(Sfz);
-                    }
+                Zip(Path.Combine(folder, name + ".bundle"), ("piano/piano.txt", Encoding.UTF8.GetBytes(Sfz)), ("piano/samples/tone.wav", wave.ToArray()));
+            }
 
-                    var wave = new MemoryStream();
-                    new AudioData(Tone(Rate / 10, 1), 1, Rate).ToWave(wave);
-                    using (var entry = zip.CreateEntry("piano/samples/tone.wav").Open())
+            return folder;
+        }
+
+        internal static string Zip(string path, params (string name, byte[] data)[] entries)
+        {
+            using (var zip = ZipFile.Open(path, ZipArchiveMode.Create))
+            {
+                foreach (var (name, data) in entries)
+                {
+                    using (var stream = zip.CreateEntry(name).Open())
                     {
-                        entry.Write(wave.ToArray());
+                        stream.Write(data);
                     }
                 }
             }
 
-            return folder;
+            return path;
         }
 
         private class ToneLoader : InstrumentLoader
@@ -216,7 +221,7 @@ namespace briraTix.Tests
             AudioSettings.outputSampleRate = Rate;
             var gameObject = new GameObject("player");
             var player = gameObject.AddComponent<DalnodexPlayer>();
-            player.Initialize(new LocalAssetBundleLoader(player, Bundles()));
+            player.Initialize(new LocalAssetBundleLoader(player, Bundles(Path.Combine(dir, "Instruments"), "0-0 Piano", "d0-0 Drums", "d127-127 Metronome")));
             var song = Song.FromData(Midi(false, 60, 62, 64, 65, 67));
             Assert.Empty(player.CheckForMissingInstruments(song));
             bool? loaded = null;

@@ -19,10 +19,7 @@ namespace briraTix.Tests
 		public DatabaseTests()
 		{
 			System.Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", persistentPath);
-			if (!File.Exists(Path.Combine(Application.streamingAssetsPath, "Tabs3.sqdb")))
-			{
-				System.Environment.SetEnvironmentVariable("UNITY_STREAMING_ASSETS_PATH", ShippedAssetsPath());
-			}
+			UseShippedAssets();
 		}
 
 		public void Dispose()
@@ -32,9 +29,17 @@ namespace briraTix.Tests
 			Directory.Delete(persistentPath, true);
 		}
 
-		static string ShippedAssetsPath([CallerFilePath] string testFile = "")
+		internal static string ShippedAssetsPath([CallerFilePath] string testFile = "")
 		{
 			return Path.Combine(Path.GetDirectoryName(testFile), "..", "008_briraTix", "StreamingAssets");
+		}
+
+		internal static void UseShippedAssets()
+		{
+			if (!File.Exists(Path.Combine(Application.streamingAssetsPath, "Tabs3.sqdb")))
+			{
+				System.Environment.SetEnvironmentVariable("UNITY_STREAMING_ASSETS_PATH", ShippedAssetsPath());
+			}
 		}
 
 		static UserProfile Profile(string email = "ana@example.com")

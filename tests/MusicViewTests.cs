@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using Component_MusicView.Notation;
 using Component_MusicView.Songs;
 using Component_MusicView.Viewer;
@@ -10,14 +9,13 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 using Song = Component_SongPlayer.Song;
+using static briraTix.Tests.ScreensTests;
 
 namespace briraTix.Tests
 {
     [Collection("PlayerLoop")]
     public class MusicViewTests
     {
-        const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
-
         static IEnumerable<(int, MidiEvent)> Note(int track, long tick, int channel, int note, int length)
         {
             var on = new NoteOnEvent(tick, channel, note, 100, length);
@@ -74,18 +72,12 @@ namespace briraTix.Tests
             var measure = gameObject.AddComponent<T>();
             foreach (var field in typeof(T).GetFields(Fields).Where(f => f.FieldType == typeof(Text) || f.FieldType == typeof(GameObject)))
             {
-                var child = new GameObject(field.Name, typeof(RectTransform));
-                child.transform.SetParent(gameObject.transform, false);
+                var child = Child(gameObject.transform, field.Name);
                 var text = child.AddComponent<Text>();
                 field.SetValue(measure, field.FieldType == typeof(Text) ? text : child);
             }
 
             return measure;
-        }
-
-        static void Set(object target, string name, object value)
-        {
-            target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
         }
 
         static MusicNotationSong TestNotation()
@@ -140,10 +132,8 @@ namespace briraTix.Tests
             view.TabSprites = viewObject.AddComponent<TabSprites>();
             Fill(view.ScoreSprites, sprite);
             Fill(view.TabSprites, sprite);
-            var content = new GameObject("Content", typeof(RectTransform)).GetComponent<RectTransform>();
-            content.SetParent(viewObject.transform, false);
-            var marker = new GameObject("Marker", typeof(RectTransform)).GetComponent<RectTransform>();
-            marker.SetParent(content, false);
+            var content = Child(viewObject.transform, "Content").GetComponent<RectTransform>();
+            var marker = Child(content, "Marker").GetComponent<RectTransform>();
             Set(view, "content", content);
             Set(view, "marker", marker);
             var prefabs = new MusicViewMeasure[] { Prefab<MusicViewMeasureScore>(60), Prefab<MusicViewMeasureTab>(100), Prefab<MusicViewMeasureLyrics>(60) };
@@ -161,7 +151,7 @@ namespace briraTix.Tests
             Assert.Equal(bars[0].X + bars[0].Width, bars[1].X);
 
             view.OnAudioProcessed();
-            typeof(MusicView).GetMethod("Update", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(view, null);
+            Call(view, "Update");
             Assert.Equal(bars[1].X + bars[1].CalculatePositionX(0.5f), marker.anchoredPosition.x, 3);
 
             view.CurrentMode = MusicViewMode.GuitarTab;

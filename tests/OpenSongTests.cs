@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using briraTix.Dalnodex.DataAccess;
 using briraTix.Dalnodex.Enum;
 using briraTix.Dalnodex.Enum.Search;
@@ -13,6 +12,7 @@ using Component_DorderiaPlayer;
 using UnityEngine;
 using Xunit;
 using static briraTix.Tests.AppStartTests;
+using static briraTix.Tests.ScreensTests;
 
 namespace briraTix.Tests
 {
@@ -36,7 +36,7 @@ namespace briraTix.Tests
 				purchase.Type = PanelType.PurchaseSubscription;
 				purchase.exibitionType = PanelExibitionType.ADDITIVE;
 				var pool = new GameObject("Pool").AddComponent<PoolManager>();
-				((List<PoolManager.PoolPrefab>)typeof(PoolManager).GetField("prefabs", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(pool)).Add(new PoolManager.PoolPrefab
+				Get<List<PoolManager.PoolPrefab>>(pool, "prefabs").Add(new PoolManager.PoolPrefab
 				{
 					type = PoolManager.PoolType.SUBSCRIPTION_PURCHASE_BUTTON,
 					prefab = PlayerTests.Build(typeof(SubscriptionPurchaseButton), "SubscriptionPurchaseButton", prefabs.transform, prefabs.transform).gameObject

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.IO.Compression;
 using System.Linq;
 using System.Reflection;
 using System.Text;
@@ -17,6 +16,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 using Object = UnityEngine.Object;
+using static briraTix.Tests.ScreensTests;
 
 namespace briraTix.Tests
 {
@@ -48,8 +48,6 @@ namespace briraTix.Tests
 		private void OnEvent(PlaybackEvents.Events type, object value) => events.Add(type);
 
 		private static Sprite Blank() => Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), Vector2.zero);
-
-		private static T Get<T>(object target, string field) => (T)target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(target);
 
 		private static bool Engine(Type type) => (type.Namespace ?? "").StartsWith("UnityEngine");
 
@@ -83,7 +81,7 @@ namespace briraTix.Tests
 			}
 			for (var t = type; !Engine(t); t = t.BaseType)
 			{
-				foreach (var field in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				foreach (var field in t.GetFields(Fields))
 				{
 					var current = field.GetValue(component);
 					if (!(field.IsPublic || field.IsDefined(typeof(SerializeField))) || (current is Object o ? o != null : current != null))
@@ -156,37 +154,13 @@ namespace briraTix.Tests
 		private SongPackagePlayer Player()
 		{
 			AudioSettings.outputSampleRate = Rate;
-			Bundles(Path.Combine(dir, "Instruments", "Windows"));
+			AudioTests.Bundles(Path.Combine(dir, "Instruments", "Windows"), "0-0 Piano", "d127-127 Metronome");
 			var root = new GameObject("Gui");
 			var player = Scene<SongPackagePlayer>(root.transform, prefabs.transform);
 			root.AddComponent<GuiManager>().enabled = false;
 			Array.ForEach(root.GetComponentsInChildren<BasePanel>(true), panel => panel.Setup());
 			player.Initialize(false, PlaybackLoader.Local(false));
 			return player;
-		}
-
-		private const string Sfz = "<group> ampeg_release=0.05 loop_mode=loop_continuous\n<region> sample=samples\\tone.wav pitch_keycenter=a4\n";
-
-		private static void Bundles(string folder)
-		{
-			Directory.CreateDirectory(folder);
-			var tone = Enumerable.Range(0, Rate / 10).Select(i => (float)Math.Sin(2 * Math.PI * 440 * i / Rate) * 0.5f).ToArray();
-			foreach (var name in new[] { "0-0 Piano", "d127-127 Metronome" })
-			{
-				using (var zip = ZipFile.Open(Path.Combine(folder, name + ".bundle"), ZipArchiveMode.Create))
-				{
-					using (var text = new StreamWriter(zip.CreateEntry("piano/piano.txt").Open()))
-					{
-						text.Write(Sfz);
-					}
-					var wave = new MemoryStream();
-					new AudioData(tone, 1, Rate).ToWave(wave);
-					using (var entry = zip.CreateEntry("piano/samples/tone.wav").Open())
-					{
-						entry.Write(wave.ToArray());
-					}
-				}
-			}
 		}
 
 		private string Song() => Package(
@@ -205,21 +179,7 @@ namespace briraTix.Tests
 
 		private static byte[] Midi(params int[] notes) => AudioTests.Midi(false, notes);
 
-		private string Package(params (string name, byte[] data)[] entries)
-		{
-			var path = Path.Combine(dir, Guid.NewGuid() + ".zip");
-			using (var zip = ZipFile.Open(path, ZipArchiveMode.Create))
-			{
-				foreach (var (name, data) in entries)
-				{
-					using (var stream = zip.CreateEntry(name).Open())
-					{
-						stream.Write(data);
-					}
-				}
-			}
-			return path;
-		}
+		private string Package(params (string name, byte[] data)[] entries) => AudioTests.Zip(Path.Combine(dir, Guid.NewGuid() + ".zip"), entries);
 
 		private static (string, byte[]) Text(string name, string text) => (name, Encoding.UTF8.GetBytes(text));
 

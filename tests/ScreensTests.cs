@@ -6,7 +6,6 @@ using System.Net;
 using System.Reflection;
 using System.Text;
 using System.Threading.Tasks;
-using System.Runtime.CompilerServices;
 using briraTix.Dalnodex.Enum;
 using briraTix.Dalnodex.Enum.Search;
 using briraTix.Dalnodex.Environment;
@@ -18,6 +17,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 using Object = UnityEngine.Object;
+using static briraTix.Tests.AppStartTests;
 
 namespace briraTix.Tests
 {
@@ -26,7 +26,7 @@ namespace briraTix.Tests
 	/// </summary>
 	public class ScreensTests : IDisposable
 	{
-		const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+		internal const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 		static readonly Assembly App = typeof(GuiManager).Assembly;
 		readonly GameObject scene = new GameObject("Scene");
 		readonly GuiManager gui;
@@ -38,12 +38,9 @@ namespace briraTix.Tests
 		{
 			Console.SetError(logged);
 			// Listeners that earlier tests left on the shared bus (the app's Orchestrator, their panels) stay out of these screens.
-			((System.Collections.IDictionary)typeof(EventBus).GetField("listeners", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(EventBus.Instance)).Clear();
+			Get<System.Collections.IDictionary>(EventBus.Instance, "listeners").Clear();
 			System.Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Path.Combine(Path.GetTempPath(), "briraTix-screens-" + System.Environment.ProcessId));
-			if (!File.Exists(Path.Combine(Application.streamingAssetsPath, "Tabs3.sqdb")))
-			{
-				System.Environment.SetEnvironmentVariable("UNITY_STREAMING_ASSETS_PATH", ShippedAssetsPath());
-			}
+			DatabaseTests.UseShippedAssets();
 			scene.SetActive(false);
 			gui = Add<GuiManager>(scene.transform);
 		}
@@ -59,14 +56,9 @@ namespace briraTix.Tests
 			Assert.DoesNotContain("Exception: ", logged.ToString());
 		}
 
-		static string ShippedAssetsPath([CallerFilePath] string testFile = "")
-		{
-			return Path.Combine(Path.GetDirectoryName(testFile), "..", "008_briraTix", "StreamingAssets");
-		}
-
 		// ---- scene building ----
 
-		static GameObject Child(Transform parent, string name)
+		internal static GameObject Child(Transform parent, string name)
 		{
 			var go = new GameObject(name, typeof(RectTransform));
 			go.transform.SetParent(parent, false);
@@ -140,11 +132,11 @@ namespace briraTix.Tests
 			throw new MissingFieldException(o.GetType().Name, name);
 		}
 
-		static void Set(object o, string name, object value) { Field(o, name).SetValue(o, value); }
+		internal static void Set(object o, string name, object value) { Field(o, name).SetValue(o, value); }
 
-		static T Get<T>(object o, string name) { return (T)Field(o, name).GetValue(o); }
+		internal static T Get<T>(object o, string name) { return (T)Field(o, name).GetValue(o); }
 
-		static object Call(object o, string name, params object[] args)
+		internal static object Call(object o, string name, params object[] args)
 		{
 			for (var t = o.GetType(); t != null; t = t.BaseType)
 			{
@@ -233,8 +225,6 @@ namespace briraTix.Tests
 		static DisplayGroup Group(DisplayPanel tab, string id) { return (DisplayGroup)Call(tab, "GetGroupByID", id); }
 
 		static string Current(DisplayPanel tab) { return Get<string>(tab, "currentGroupID"); }
-
-		static void Post<T>(T message) where T : class { EventBus.Instance.PostEvent(message); }
 
 		class Recorder<T> : IEventListener<T>
 		{
