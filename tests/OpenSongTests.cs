@@ -51,7 +51,7 @@ namespace briraTix.Tests
 			this.app = app;
 		}
 
-		static PlaybackPanel Panel
+		internal static PlaybackPanel Panel
 		{
 			get { return Gui.GetPanel<PlaybackPanel>(PanelType.Playback); }
 		}
@@ -59,7 +59,7 @@ namespace briraTix.Tests
 		/// <summary>
 		/// From the main screen, selects a song and waits until it is loaded in the playback screen's player.
 		/// </summary>
-		static PlaybackController Open(Action select)
+		internal static PlaybackController Open(Action select)
 		{
 			Gui.ActivateExclusivePanel(PanelType.MainPanel, PanelType.MenuPanel);
 			select();

@@ -163,6 +163,28 @@ namespace briraTix.Tests
 			return player;
 		}
 
+		/// <summary>
+		/// Opens the karaoke view from the playback view and records a take over the backing track (needs UNITY_MICROPHONE).
+		/// </summary>
+		internal static KaraokeView RecordTake(SongPackagePlayer player)
+		{
+			var controller = player.Controller;
+			var karaoke = Get<KaraokeView>(player, "karaokeView");
+			var mixer = controller.AudioPlayer.Mixer;
+			player.View.OnRecordButtonPressed();
+			controller.Question.ButtonPressed(true);
+			controller.Question.OnAnimationClosed();
+			Assert.True(karaoke.gameObject.activeSelf && controller.InKaraokeMode && !player.View.gameObject.activeSelf);
+			Assert.True(PlayerLoop.RunUntil(() => mixer.Layers.Count == 1));
+
+			karaoke.OnRecordButtonPressed();
+			PlayerLoop.Run(1.5f);
+			Assert.True(mixer.IsPlaying);
+			karaoke.OnRecordButtonPressed();
+			Assert.Equal(2, mixer.Layers.Count);
+			return karaoke;
+		}
+
 		private string Song() => Package(
 			Text("info.json", "{\"artist\":\"Singer\",\"songName\":\"Test\",\"year\":\"1999\"}"),
 			Text("song.json", "{\"channels\":[{\"channel\":1,\"label\":\"Lead\",\"notation\":\"Keys\"}]}"),
@@ -296,23 +318,11 @@ namespace briraTix.Tests
 		{
 			Environment.SetEnvironmentVariable("UNITY_MICROPHONE", "Test microphone");
 			var player = Loaded(Player(), Open(Song()));
-			var controller = player.Controller;
-			var karaoke = Get<KaraokeView>(player, "karaokeView");
-			var mixer = controller.AudioPlayer.Mixer;
+			var mixer = player.Controller.AudioPlayer.Mixer;
 			string shared = null;
 			player.Share += path => shared = path;
 
-			player.View.OnRecordButtonPressed();
-			controller.Question.ButtonPressed(true);
-			controller.Question.OnAnimationClosed();
-			Assert.True(karaoke.gameObject.activeSelf && controller.InKaraokeMode && !player.View.gameObject.activeSelf);
-			Assert.True(PlayerLoop.RunUntil(() => mixer.Layers.Count == 1));
-
-			karaoke.OnRecordButtonPressed();
-			PlayerLoop.Run(1.5f);
-			Assert.True(mixer.IsPlaying);
-			karaoke.OnRecordButtonPressed();
-			Assert.Equal(2, mixer.Layers.Count);
+			var karaoke = RecordTake(player);
 			var voice = Get<KaraokeTracksViewItem>(Get<KaraokeTracksView>(karaoke, "tracksView"), "voiceTrack");
 			Assert.NotEmpty(Get<List<float>>(Get<Waveform>(voice, "waveform"), "data"));
 

@@ -11,6 +11,7 @@ namespace Component_DorderiaPlayer
 	public class KaraokeView : MonoBehaviour
 	{
 		private const string FileName = "Karaoke.mp3";
+		private const string TakeFileName = "Take.wav";
 
 		[SerializeField]
 		private GameObject analysisButton;
@@ -33,6 +34,7 @@ namespace Component_DorderiaPlayer
 		private PlaybackController controller;
 		private bool isRecording;
 
+		public event Action<string, float> Analyse;
 		public event Action RequestGotoPlayback;
 		public event Action<string> Share;
 
@@ -107,6 +109,20 @@ namespace Component_DorderiaPlayer
 				Karaoke.SetBackingTrack(controller.AudioPlayer, backingTrack, new AudioMixerEffect[0]);
 				tracksView.SetBackingTrack(0, 0, 1);
 			}, ModalProgressPanel.SetProgressFromAnotherThread);
+		}
+
+		[UsedImplicitly]
+		public void OnAnalysisButtonPressed()
+		{
+			if (isRecording || Mixer.Layers.Count < 2)
+			{
+				return;
+			}
+			Sounds.Tap();
+			AudioData take = Mixer.Layers[1].AudioData;
+			string path = Path.Combine(Application.persistentDataPath, TakeFileName);
+			take.ToWave(path);
+			Analyse?.Invoke(path, take.Duration);
 		}
 
 		[UsedImplicitly]

@@ -34,6 +34,12 @@ namespace Component_DorderiaPlayer
 			remove => karaokeView.Share -= value;
 		}
 
+		public event Action<string, float> Analyse
+		{
+			add => karaokeView.Analyse += value;
+			remove => karaokeView.Analyse -= value;
+		}
+
 		public PlaybackController Controller => playbackController;
 
 		public Color ThemeColor

@@ -1,4 +1,5 @@
 using System;
+using briraTix.Dalnodex.DataAccess;
 using briraTix.Dalnodex.Enum;
 using briraTix.Dalnodex.Events.Models;
 using briraTix.Dalnodex.Models;
@@ -29,6 +30,7 @@ namespace briraTix.Dalnodex.Ui
 		{
 			songPackagePlayer.Initialize(ScreenHelper.IsTablet(), PlaybackLoader.Local(true), PlaybackLoader.Local(false));
 			songPackagePlayer.Controller.DalnodexPlayer.PlaybackEnded += () => PostEvent(new OnSendPlayedFullSong { Song = song });
+			songPackagePlayer.Analyse += Analyse;
 			base.Setup();
 		}
 
@@ -67,7 +69,30 @@ namespace briraTix.Dalnodex.Ui
 			song = userSong;
 			openedTime = DateTime.Now;
 			PostEvent(new OnSendPlaybackPanelOpenedOrClosed { Opened = true, Song = song, DateTime = openedTime });
+			songPackagePlayer.EnableSongAnalysis(userSong.SongInfo.IsLessonFlag);
 			songPackagePlayer.LoadSong(songPackage);
+		}
+
+		private void Analyse(string path, float duration)
+		{
+			string user = GuiManager.Instance.UserProfile.ProfileGuid;
+			SongInfo info = song.SongInfo;
+			int seconds = Mathf.RoundToInt(duration);
+			DataManager.Instance.SendRecordingForAnalysis(user, info.LessonServerGUID, info.ServerGUID, seconds, "0", path, (success, performance) =>
+			{
+				if (!success)
+				{
+					PostEvent(new OnSendDisplayableMessage { TheMessage = DisplayableMessage.ServerError });
+					return;
+				}
+				AnalysisPanel.Show(performance, save =>
+				{
+					if (save)
+					{
+						DataManager.Instance.SaveRecording(user, info.LessonServerGUID, info.ServerGUID, seconds, "0", path, null);
+					}
+				});
+			});
 		}
 
 		public void AutoShowHelp()
