@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using Component_Gakufu;
 using Component_MusicView.Notation;
 using Component_MusicView.Songs;
 using Component_MusicView.Viewer;
@@ -65,9 +66,9 @@ namespace briraTix.Tests
             }
         }
 
-        static T Prefab<T>(float height) where T : MusicViewMeasure
+        static T Prefab<T>(Transform parent, float height) where T : MusicViewMeasure
         {
-            var gameObject = new GameObject(typeof(T).Name, typeof(RectTransform));
+            var gameObject = Child(parent, typeof(T).Name);
             gameObject.GetComponent<RectTransform>().sizeDelta = new Vector2(100, height);
             var measure = gameObject.AddComponent<T>();
             foreach (var field in typeof(T).GetFields(Fields).Where(f => f.FieldType == typeof(Text) || f.FieldType == typeof(GameObject)))
@@ -78,6 +79,34 @@ namespace briraTix.Tests
             }
 
             return measure;
+        }
+
+        static MusicView View(MusicNotationSong notation, MusicViewMode mode, int transpose)
+        {
+            var sprite = Sprite.Create(new Texture2D(32, 32), new Rect(0, 0, 16, 16), new Vector2(0.5f, 0.5f));
+            var viewObject = new GameObject("MusicView", typeof(RectTransform));
+            viewObject.GetComponent<RectTransform>().sizeDelta = new Vector2(800, 200);
+            var view = viewObject.AddComponent<MusicView>();
+            view.ScoreSprites = viewObject.AddComponent<ScoreSprites>();
+            view.TabSprites = viewObject.AddComponent<TabSprites>();
+            Fill(view.ScoreSprites, sprite);
+            Fill(view.TabSprites, sprite);
+            var content = Child(viewObject.transform, "Content").GetComponent<RectTransform>();
+            Set(view, "content", content);
+            Set(view, "marker", Child(content, "Marker").GetComponent<RectTransform>());
+            Set(view, "scoreMeasurePrefab", Prefab<MusicViewMeasureScore>(viewObject.transform, 60));
+            Set(view, "tabMeasurePrefab", Prefab<MusicViewMeasureTab>(viewObject.transform, 100));
+            Set(view, "lyricsMeasurePrefab", Prefab<MusicViewMeasureLyrics>(viewObject.transform, 60));
+            view.Initialize(false, () => true, () => 2.5f, () => 4);
+            view.CurrentMode = mode;
+            view.SetTranspose(transpose);
+            view.SetNotation(notation);
+            return view;
+        }
+
+        static T[] Bars<T>(MusicView view) where T : MusicViewMeasure
+        {
+            return Get<RectTransform>(view, "content").GetComponentsInChildren<T>().OrderBy(b => b.X).ToArray();
         }
 
         static MusicNotationSong TestNotation()
@@ -123,29 +152,9 @@ namespace briraTix.Tests
         [Fact]
         public void MusicViewShowsScoreTabAndLyricsBarsWithAMarkerThatFollowsPlayback()
         {
-            var notation = TestNotation();
-            var sprite = Sprite.Create(new Texture2D(32, 32), new Rect(0, 0, 16, 16), new Vector2(0.5f, 0.5f));
-            var viewObject = new GameObject("MusicView", typeof(RectTransform));
-            viewObject.GetComponent<RectTransform>().sizeDelta = new Vector2(800, 200);
-            var view = viewObject.AddComponent<MusicView>();
-            view.ScoreSprites = viewObject.AddComponent<ScoreSprites>();
-            view.TabSprites = viewObject.AddComponent<TabSprites>();
-            Fill(view.ScoreSprites, sprite);
-            Fill(view.TabSprites, sprite);
-            var content = Child(viewObject.transform, "Content").GetComponent<RectTransform>();
-            var marker = Child(content, "Marker").GetComponent<RectTransform>();
-            Set(view, "content", content);
-            Set(view, "marker", marker);
-            var prefabs = new MusicViewMeasure[] { Prefab<MusicViewMeasureScore>(60), Prefab<MusicViewMeasureTab>(100), Prefab<MusicViewMeasureLyrics>(60) };
-            Set(view, "scoreMeasurePrefab", prefabs[0]);
-            Set(view, "tabMeasurePrefab", prefabs[1]);
-            Set(view, "lyricsMeasurePrefab", prefabs[2]);
-            view.Initialize(false, () => true, () => 2.5f, () => 4);
-
-            view.CurrentMode = MusicViewMode.Score;
-            view.SetNotation(notation);
-            view.Show(1);
-            var bars = content.GetComponentsInChildren<MusicViewMeasureScore>().OrderBy(b => b.X).ToArray();
+            var view = View(TestNotation(), MusicViewMode.Score, 0);
+            var marker = Get<RectTransform>(view, "marker");
+            var bars = Bars<MusicViewMeasureScore>(view);
             Assert.Equal(3, bars.Length);
             Assert.All(bars, bar => Assert.True(bar.mesh.currentVertCount > 0));
             Assert.Equal(bars[0].X + bars[0].Width, bars[1].X);
@@ -156,17 +165,54 @@ namespace briraTix.Tests
 
             view.CurrentMode = MusicViewMode.GuitarTab;
             view.Show(2);
-            var tab = content.GetComponentsInChildren<MusicViewMeasureTab>().OrderBy(b => b.X).ToArray();
+            var tab = Bars<MusicViewMeasureTab>(view);
             Assert.Equal(3, tab.Length);
             Assert.True(tab[0].mesh.currentVertCount > 0);
             Assert.Equal(6, view.LineCount);
 
             view.CurrentMode = MusicViewMode.Karaoke;
             view.Show(1);
-            var lyrics = content.GetComponentsInChildren<MusicViewMeasureLyrics>().OrderBy(b => b.X).First();
+            var lyrics = Bars<MusicViewMeasureLyrics>(view).First();
             Assert.Contains("Hel", lyrics.GetComponentsInChildren<Text>().Select(t => t.text));
-            Object.DestroyImmediate(viewObject);
-            prefabs.ToList().ForEach(p => Object.DestroyImmediate(p.gameObject));
+            Object.DestroyImmediate(view.gameObject);
+        }
+
+        [Fact]
+        public void TabBarsCarryChordsTransposedOnceFitTheirNamesAndDrawOnlyKeptFrets()
+        {
+            var notation = new MusicNotationSong(Midi(0, new[] { 70, 74, 77, 82 }.SelectMany(n => Note(1, 0, 1, n, 1920)).ToArray(),
+                                                      Note(1, 1920, 1, 40, 1920), Note(1, 1920, 1, 41, 1920), Note(1, 3840, 1, 64, 480)));
+            notation.SetChords(new List<List<string>> { new List<string> { "Cmaj7", "Dmaj7" }, new List<string>(), new List<string> { "G" } });
+            var view = View(notation, MusicViewMode.GuitarTab, 2);
+            string[] Chords() => Bars<MusicViewMeasureTab>(view).Select(b => string.Join(" ", b.GetComponentsInChildren<Text>().Where(t => t.gameObject.name.StartsWith("chord")).Select(t => t.text))).ToArray();
+            Assert.Equal(new[] { "Dmaj7 Emaj7", "Emaj7", "A" }, Chords());
+
+            var bars = Bars<MusicViewMeasureTab>(view);
+            var last = bars[0].GetComponentsInChildren<Text>().Single(t => t.text == "Emaj7");
+            Assert.Equal(last.transform.localPosition.x + 8 + TextMeasurements.Get(last, last.text, 1 / 2f) + 24, bars[0].Width, 3);
+
+            var vertex = new UIVertex();
+            var corners = bars.Select(b => Enumerable.Range(0, b.mesh.currentVertCount).Select(i => { b.mesh.PopulateUIVertex(ref vertex, i); return vertex.position; }).ToArray());
+            Assert.Equal(new[] { 3, 1 }, corners.Take(2).Select(c => Enumerable.Range(0, c.Length / 4).Count(q => Mathf.Approximately(c[q * 4 + 2].x - c[q * 4].x, 26))));
+
+            view.SetTranspose(0);
+            Assert.Equal(new[] { "Cmaj7 Dmaj7", "Dmaj7", "G" }, Chords());
+            Object.DestroyImmediate(view.gameObject);
+        }
+
+        [Fact]
+        public void AugmentedChordWithASharpSeventhKeepsItsNameWhenTheScoreIsLoadedAgain()
+        {
+            var scoreView = new GameObject("Score", typeof(RectTransform)).AddComponent<ScoreView>();
+            scoreView.Load(GakufuTests.NewMusicFont(), new ScoreData(@"<score-partwise><part-list><score-part id=""P1""/></part-list><part id=""P1""><measure number=""1"">
+                <attributes><divisions>1</divisions><time><beats>4</beats><beat-type>4</beat-type></time><clef><sign>G</sign><line>2</line></clef></attributes>
+                <harmony><root><root-step>C</root-step></root><kind>augmented</kind><degree><degree-value>7</degree-value><degree-alter>1</degree-alter><degree-type>add</degree-type></degree></harmony>
+                <note><pitch><step>C</step><octave>5</octave></pitch><duration>4</duration><voice>1</voice><type>whole</type></note></measure></part></score-partwise>"), 0);
+            string Name() => Get<string>(scoreView.Measures[0].Columns[0].HarmonyViews.Values.Single(), "text").Trim();
+            Assert.Equal("CΔ7  (♯5)", Name());
+            scoreView.Reload();
+            Assert.Equal("CΔ7  (♯5)", Name());
+            Object.DestroyImmediate(scoreView.gameObject);
         }
 
         [Fact]

@@ -83,8 +83,6 @@ public static class HarmonyExtensions
 		{
 			var sb = new StringBuilder();
 
-			// This rewrites the shared Degree object itself, so a second call on the same harmony
-			// sees value 5 and no longer matches.
 			if( kindValue == KindValue.Augmented
 				&& degree.DegreeValue == 7
 				&& degree.DegreeAlter == 1
@@ -92,8 +90,8 @@ public static class HarmonyExtensions
 			{
 				// aug + ♯7 -> maj7 ♯5
 				kindValue = KindValue.MajorSeventh;
-				degree.DegreeValue = 5;
-				degree.DegreeType = DegreeTypeValue.Alter;
+				texts.Add( "♯5" );
+				continue;
 			}
 
 			// Plain "add" is written only for an unaltered added degree other than 7; an added 7

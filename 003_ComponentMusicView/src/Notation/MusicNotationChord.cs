@@ -368,6 +368,15 @@ namespace Component_MusicView.Notation
 					while (notesOnString.Count > 1)
 					{
 						// The lowest string keeps only its highest-fret note.
+						if (isBass)
+						{
+							notesOnString[0].BassNote.GuitarString = -1;
+						}
+						else
+						{
+							notesOnString[0].GuitarNote.GuitarString = -1;
+						}
+
 						notesOnString.RemoveAt(0);
 					}
 				}
@@ -388,6 +397,7 @@ namespace Component_MusicView.Notation
 
 							if (note.BassNote.GuitarFret > maxFret)
 							{
+								note.BassNote.GuitarString = -1;
 								continue;
 							}
 
@@ -399,6 +409,7 @@ namespace Component_MusicView.Notation
 
 							if (note.GuitarNote.GuitarFret > maxFret)
 							{
+								note.GuitarNote.GuitarString = -1;
 								continue;
 							}
 

@@ -550,8 +550,8 @@ namespace Component_MusicView.Notation
                 hasChord[i] = false;
             }
 
-            // A carried chord fills an empty or non-chord first beat. This changes the shared
-            // chordsData list in place, so repeated builds see the inserted chord.
+            // A carried chord, kept untransposed, fills an empty or non-chord first beat. This
+            // changes the shared chordsData list in place, so repeated builds see the inserted chord.
             if (showRepeatedChords && GuitarHelper.IsChord(previousHarmonyChord))
             {
                 if (chords.Count == 0)
@@ -572,13 +572,11 @@ namespace Component_MusicView.Notation
                     continue;
                 }
 
-                chord = GuitarHelper.TransposeChord(chord, transpose, preferFlats);
-
                 if (showRepeatedChords || chord != previousHarmonyChord)
                 {
                     var harmony = new MusicNotationHarmony
                     {
-                        Chord = chord, Displacement = i / (float)chords.Count
+                        Chord = GuitarHelper.TransposeChord(chord, transpose, preferFlats), Displacement = i / (float)chords.Count
                     };
                     harmonies.Add(harmony);
                     var index = Mathf.Clamp(Mathf.RoundToInt(harmony.Displacement * numerator), 0,

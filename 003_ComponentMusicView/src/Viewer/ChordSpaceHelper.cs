@@ -64,7 +64,7 @@ namespace Component_MusicView.Viewer {
                 var j = i + 1;
                 // Every later chord and the end slot move by the same excess to keep their
                 // spacing.
-                while (j < length) {
+                while (j <= length) {
                     positions[j] += excess;
                     j++;
                 }
