@@ -556,6 +556,21 @@ namespace briraTix.Tests
 		}
 
 		[Fact]
+		public void SavedSearchLanguageIsRestoredAtSignIn()
+		{
+			var main = MainScene();
+			PlayerPreferencesManager.DefaultLanguage = "hindi";
+			OpenMain(main);
+			Post(new OnSyncLanguagesFinished { ListOfLanguages = new List<string> { "hindi", "tamil" } });
+			main.SearchButtonPressed();
+			var search = (SearchDisplayPanel)main.GetDisplay(MainPanel.MainPanelState.Search);
+
+			Assert.Equal("hindi", PlayerPreferencesManager.DefaultLanguage);
+			Assert.Equal("Hindi", Get<Text>(search, "SelectedLanguagesText").text);
+			Assert.Equal(new[] { "hindi" }, Group(search, "SongName").LanguagesToDisplay);
+		}
+
+		[Fact]
 		public void RequestFormFindsMatchesAndSavesTheRequest()
 		{
 			var main = MainScene();
@@ -572,11 +587,11 @@ namespace briraTix.Tests
 			fields[0].text = "Tum Hi Ho";
 			form.InputFieldModified();
 			PlayerLoop.Run(0.3f);
-			Assert.Equal("TumHiHo", matching.Single().SearchValue);
-			Assert.Equal("TumHiHo", existing.Single().SearchValue);
+			Assert.Equal("Tum Hi Ho", matching.Single().SearchValue);
+			Assert.Equal("Tum Hi Ho", existing.Single().SearchValue);
 			Post(new OnSendMatchingRequestResults
 			{
-				SearchString = "TumHiHo", RequestsType = MatchingRequestsSearchType.SIMILAR, Sucess = true,
+				SearchString = "Tum Hi Ho", RequestsType = MatchingRequestsSearchType.SIMILAR, Sucess = true,
 				SimilarMatchingSongRequests = new List<SongRequest> { new SongRequest { SongName = "Tum Se Hi", RequestCount = 3 } }
 			});
 			Assert.Single(Group(form, "Similar Requests").ListOfDisplayDatas);
@@ -586,7 +601,7 @@ namespace briraTix.Tests
 			fields[1].text = "Aashiqui 2";
 			fields[3].text = "Arijit";
 			form.SaveButtonPressed();
-			Assert.Equal(("TumHiHo", "Aashiqui2", "Arijit"), (saved.Single().SongName, saved.Single().Movie, saved.Single().SongArtist));
+			Assert.Equal(("Tum Hi Ho", "Aashiqui 2", "Arijit"), (saved.Single().SongName, saved.Single().Movie, saved.Single().SongArtist));
 			Assert.Equal(MainPanel.MainPanelState.Requests, main.GetCurrentState());
 		}
 
@@ -607,6 +622,19 @@ namespace briraTix.Tests
 
 			main.OnBackButton();
 			Assert.Equal("Albums", Current(library));
+		}
+
+		[Fact]
+		public void OfflineLibraryWithNoStoredSongsShowsItsEmptyText()
+		{
+			var main = MainScene();
+			OpenMain(main);
+			gui.LostInternetConnection();
+			main.LibraryButtonPressed();
+			var library = main.GetDisplay(MainPanel.MainPanelState.Library);
+
+			Post(Results(SearchTypes.StoredSongs, DisplayObjectType.USER_SONG));
+			Assert.Equal("No stored songs yet", ((HeaderDisplayGroup)Group(library, "Stored Songs")).ListOfObjectDatasInDisplayHeader[0].Param);
 		}
 
 		[Fact]
@@ -698,6 +726,31 @@ namespace briraTix.Tests
 			Assert.EndsWith("/ana@example.com", serve.Result);
 			Assert.Equal("week,minutes\n1,90\n", File.ReadAllText(new Uri(PlayerLoop.OpenedUrls.Last()).LocalPath));
 			Assert.False(blocker.IsActive());
+		}
+	}
+
+	/// <summary>
+	/// Search and request jobs that run through the app's controllers against the backend stand-in.
+	/// </summary>
+	[Collection("PlayerLoop")]
+	public class SearchAndRequestTests : IClassFixture<AppStartTests.App>
+	{
+		public SearchAndRequestTests(AppStartTests.App app)
+		{
+		}
+
+		[Fact]
+		public void SearchWithoutHitsIsReportedEmptyAndANewRequestKeepsItsArtist()
+		{
+			LogIn();
+			OnSendDisplayResults none = Wait<OnSendDisplayResults>(() => Post(new OnSendSearchRequest { SearchValue = "Xylophonia" }), r => r.SearchType == SearchTypes.World);
+			Assert.False(none.FoundString);
+			Assert.Empty(none.DictListsSearchedSongs);
+
+			Wait<OnSongRequestSuccess>(() => Post(new OnSendSongRequest { SongName = "Paper Boats", SongArtist = "Meera Iyer", Lyricist = "Ravi Lal", Year = "2021" }));
+			OnSendMatchingRequestResults similar = Wait<OnSendMatchingRequestResults>(() => Post(new OnSendMatchingRequests { SearchValue = "Paper Boats", MaxNumberOfList = 5 }),
+				r => r.RequestsType == MatchingRequestsSearchType.SIMILAR);
+			Assert.Equal("Meera Iyer", similar.SimilarMatchingSongRequests.Single().SongArtist);
 		}
 	}
 }

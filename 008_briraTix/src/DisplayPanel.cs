@@ -551,7 +551,7 @@ public class DisplayPanel : MonoBehaviour
 			// the group's landscape size.
 			if (groupData is HeaderDisplayGroup && !(data.ObjectData is DisplayGroup) && ((HeaderDisplayGroup)groupData).DisplayAxisType == HeaderDisplayGroup.AxisType.VERTICAL)
 			{
-				if (data.ObjectData.GetDisplayType() == DisplayObjectType.SONG_INFO) 
+				if (data.DisplayType == DisplayObjectType.SONG_INFO)
 				{
 					((SongInfo) data.ObjectData).ShouldDisplayLarge = ((HeaderDisplayGroup) groupData).DisplaySizeType == HeaderDisplayGroup.SizeType.LARGE;
                 }

@@ -403,7 +403,8 @@ Post("/requests/add", r =>
 	var request = db.requests.FirstOrDefault(q => q.fulfilled == null && Same(q.songName, name) && (string.IsNullOrEmpty(director) || Same(q.director, director))
 		&& (string.IsNullOrEmpty(album) || Same(q.album, album)) && (string.IsNullOrEmpty(movie) || Same(q.movie, movie)));
 	if (request == null)
-		db.requests.Add(request = new Request { id = db.requests.Select(q => q.id).DefaultIfEmpty(0).Max() + 1, songName = name, director = director, album = album, movie = movie, added = DateTime.Now });
+		db.requests.Add(request = new Request { id = db.requests.Select(q => q.id).DefaultIfEmpty(0).Max() + 1, songName = name, director = director, album = album, movie = movie,
+			artist = r.B("songArtist"), lyricist = r.B("lyricist"), year = r.B("year"), added = DateTime.Now });
 	request.votes.TryAdd(u.email, DateTime.Now);
 	return new { id = request.id, requestsCounter = request.votes.Count };
 });

@@ -66,7 +66,7 @@ namespace briraTix.Server
 	public class Request
 	{
 		public int id, fastTrack;
-		public string songName, director, album, movie, artist, producer, songId;
+		public string songName, director, album, movie, artist, lyricist, year, producer, songId;
 		public DateTime added;
 		public DateTime? fulfilled;
 		public Dictionary<string, DateTime> votes = new();

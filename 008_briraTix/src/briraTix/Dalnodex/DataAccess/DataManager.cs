@@ -1413,10 +1413,8 @@ namespace briraTix.Dalnodex.DataAccess
 		{
 			Debug.Log(" RequestAdditionToSong " + p_songRequest.SongName + " artist " + p_songRequest.SongArtist +
 					  " movie  " + p_songRequest.MovieName);
-			// Lyricist and SongArtist are passed on, but RequestSongData has no fields for them,
-			// so only name, music director, album and movie reach the server.
 			RequestSong(p_userProfile, p_songRequest.SongName, p_songRequest.MusicDirector, p_songRequest.SongArtist, p_songRequest.Album,
-						p_songRequest.Lyricist, p_songRequest.MovieName, p_success);
+						p_songRequest.Lyricist, p_songRequest.MovieName, null, p_success);
 		}
 
         struct RequestSongData
@@ -1427,6 +1425,9 @@ namespace briraTix.Dalnodex.DataAccess
             public string album;
             public string requestDate;
             public string movieName;
+            public string songArtist;
+            public string lyricist;
+            public string year;
         }
 
 		/// <summary>
@@ -1439,9 +1440,10 @@ namespace briraTix.Dalnodex.DataAccess
 		/// <param name="SongAlbum">Song album.</param>
 		/// <param name="Lyricist">Lyricist.</param>
 		/// <param name="movieName">Movie name.</param>
+		/// <param name="year">Year.</param>
 		/// <param name="onFinishCallback">On finish callback.</param>
 		public void RequestSong(UserProfile p_userProfile, string SongName, string musicDirector, 
-								string SongArtist, string SongAlbum, string Lyricist, string movieName, 
+								string SongArtist, string SongAlbum, string Lyricist, string movieName, string year,
 								Action<bool> onFinishCallback)
 		{
             // requestDate is device-local time in 12-hour form. The hour has no leading zero and
@@ -1453,6 +1455,9 @@ namespace briraTix.Dalnodex.DataAccess
                 album = SongAlbum,
                 email = p_userProfile.Email,
                 movieName = movieName,
+                songArtist = SongArtist,
+                lyricist = Lyricist,
+                year = year,
                 requestDate = DateTime.Now.ToString("yyyy-MM-dd h:mm tt")
             };
 

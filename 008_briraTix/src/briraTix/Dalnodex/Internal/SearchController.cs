@@ -115,7 +115,7 @@ namespace briraTix.Dalnodex.Internal
 
         /// <summary>
         /// World search. The found callback posts results keyed by subcategory, and the not-found
-        /// callback posts FoundString false with both dictionaries null.
+        /// callback posts FoundString false with both dictionaries empty.
         /// </summary>
         public void SearchForTabOnServer(UserProfile p_userProfile, string p_searchString)
         {
@@ -151,8 +151,8 @@ namespace briraTix.Dalnodex.Internal
                     SearchType = Enum.Search.SearchTypes.World,
                     SearchString = p_searchString,
                     FoundString = false,
-                    DictOfDisplayDatas = null,
-                    DictListsSearchedSongs = null,
+                    DictOfDisplayDatas = new Dictionary<DisplayObjectType, List<object>>(),
+                    DictListsSearchedSongs = new Dictionary<WorldSearchSubCategories, List<UserSong>>(),
                 };
 
                 PostEvent(storeEvent);
@@ -490,7 +490,7 @@ namespace briraTix.Dalnodex.Internal
 
         public void RequestSong(UserProfile p_userProfile, string SongName, string musicDirector, string SongArtist, string SongAlbum, string Lyricist, string movieName, string year)
         {
-            DataManager.Instance.RequestSong(p_userProfile, SongName, musicDirector, SongArtist, SongAlbum, Lyricist, movieName, (bool success) =>
+            DataManager.Instance.RequestSong(p_userProfile, SongName, musicDirector, SongArtist, SongAlbum, Lyricist, movieName, year, (bool success) =>
             {
                 if (success)
                 {

@@ -72,7 +72,7 @@ namespace briraTix.Dalnodex.Ui
         private List<SongRequest> lastMatchingSuggestions;
         private OnSendSongRequest onSendSongRequest;
         /// <summary>
-        /// The song name with spaces removed, from the last search that was started. Results whose
+        /// The song name with its ends trimmed, from the last search that was started. Results whose
         /// search string differs from it are dropped.
         /// </summary>
         private string previousSearch;
@@ -284,8 +284,8 @@ namespace briraTix.Dalnodex.Ui
         /// <returns><c>true</c>, if interactable was opted, <c>false</c> otherwise.</returns>
         private bool GetIfButtonIsInteractableOrNot()
         {
-            // The song name without spaces must be non-empty, so a field holding only spaces does
-            // not count as a name.
+            // The trimmed song name must be non-empty, so a field holding only spaces does not
+            // count as a name.
             var trimmedSongName = InputFields[0].text.RemoveSpaces();
             return !string.IsNullOrEmpty(trimmedSongName) && trimmedSongName.Length > 0;
         }
@@ -362,8 +362,8 @@ namespace briraTix.Dalnodex.Ui
 
         public void SetExistingSongsList(bool sucess, List<UserSong> foundedSongsList)
         {
-            // The server list is filtered again against the current text without spaces and capped
-            // at 30 entries. A server match that lacks the typed text as a substring is dropped.
+            // The server list is filtered again against the current trimmed text and capped at 30
+            // entries. A server match that lacks the typed text as a substring is dropped.
             if (sucess && foundedSongsList.Count > 0)
             {
                 string textSearched = InputFields[0].text.ToLower().RemoveSpaces();
@@ -689,8 +689,8 @@ namespace briraTix.Dalnodex.Ui
 
         /// <summary>
         /// The fields are read by index, so InputFields must keep the order song, movie, music
-        /// director, artist, lyricist, year, album. Spaces are removed from every value, including
-        /// inner ones.
+        /// director, artist, lyricist, year, album. Every value is trimmed at both ends; inner
+        /// spaces stay.
         /// </summary>
         private void FillSongRequestEvent()
         {

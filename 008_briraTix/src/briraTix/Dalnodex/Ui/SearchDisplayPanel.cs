@@ -191,7 +191,7 @@ namespace briraTix.Dalnodex.Ui
         public override void HandleReceiveDisplayObjectDatas(OnSendDisplayResults message)
         {
             // Drops results that are stale (the term differs from the last sent search or from the
-            // current field text, spaces removed), not from a World search, or arriving while a
+            // current field text, ends trimmed), not from a World search, or arriving while a
             // debounced search is still pending.
             if (message.SearchString.RemoveSpaces() != previousSearch.RemoveSpaces() || message.SearchString.RemoveSpaces() != SearchInputField.text.RemoveSpaces()
                 || message.SearchType != SearchTypes.World || isGoingToSearch) return;
@@ -329,13 +329,13 @@ namespace briraTix.Dalnodex.Ui
         public void UpdateLanguagesList(List<string> listOfLanguages)
         {
             dictOfLanguages.Clear();
-            // "All" is always selected at first; saved preferences below only switch more entries
-            // on, and "All" stays selected alongside them.
-            dictOfLanguages.Add(DefaultSearchLanguage, true);
+            // The saved preferences below switch entries on; "All" is on only when it was saved or
+            // nothing else is.
+            dictOfLanguages.Add(DefaultSearchLanguage, false);
             listOfLanguages.ForEach((language) => { dictOfLanguages.Add(language, false); });
 
             // The preference holds a comma-separated list of lower-case names, for example
-            // "all,hindi", written by ChangeLanguageTexts.
+            // "hindi,tamil", written by ChangeLanguageTexts.
             var languagesPreferences = PlayerPreferencesManager.DefaultLanguage.Split(',');
             for (var i = 0; i < languagesPreferences.Length; i++)
             {
@@ -346,6 +346,7 @@ namespace briraTix.Dalnodex.Ui
                     dictOfLanguages[CultureInfo.InvariantCulture.TextInfo.ToTitleCase(languagesPreferences[i])] = true;
                 }
             }
+            dictOfLanguages[DefaultSearchLanguage] |= !dictOfLanguages.ContainsValue(true);
 
             ChangeLanguageTexts();
             UpdateSearchLanguagesText();
@@ -403,16 +404,16 @@ namespace briraTix.Dalnodex.Ui
 
         private void SetLanguagesEnabled(string[] whichLanguagesSelected)
         {
-            // When the panel is hidden the group filters are left as they were.
+            for (int index = 0; index < Enum.GetValues(typeof(WorldSearchSubCategories)).Length; index++)
+            {
+                string key = Enum.GetName(typeof(WorldSearchSubCategories), index);
+                GetGroupByID(key).LanguagesToDisplay = whichLanguagesSelected;
+            }
+            GetGroupByID(Albums).LanguagesToDisplay = whichLanguagesSelected;
+
+            // When the panel is hidden the filters are set but the list is not reloaded.
             if (isDisplaying)
             {
-                for (int index = 0; index < Enum.GetValues(typeof(WorldSearchSubCategories)).Length; index++)
-                {
-                    string key = Enum.GetName(typeof(WorldSearchSubCategories), index);
-                    GetGroupByID(key).LanguagesToDisplay = whichLanguagesSelected;
-                }
-                GetGroupByID(Albums).LanguagesToDisplay = whichLanguagesSelected;
-
                 CheckWorldSearchSubCategoriesGroupElementsFilteredList();
                 ReloadCurrentList(DisplayLoadType.RELOAD);
             }

@@ -73,7 +73,7 @@ namespace briraTix.Dalnodex.Utilities
 
 		public static string RemoveSpaces(this string value)
 		{
-			return value == null ? string.Empty : new string(value.Where(c => !char.IsWhiteSpace(c)).ToArray());
+			return value == null ? string.Empty : value.Trim();
 		}
 	}
 }
