@@ -110,6 +110,35 @@ namespace briraTix.Tests
 			return text.Append("</part></score-partwise>").ToString();
 		}
 
+		const string Treble = "<clef><sign>G</sign><line>2</line></clef>";
+		const string Tab = "<clef><sign>TAB</sign><line>5</line></clef><staff-details><staff-lines>6</staff-lines><staff-tuning line=\"1\"><tuning-step>E</tuning-step><tuning-octave>2</tuning-octave></staff-tuning></staff-details>";
+
+		static string Part(string clef, string time, params string[] measures)
+		{
+			var text = new StringBuilder(@"<?xml version=""1.0""?><score-partwise><part-list><score-part id=""P1""><part-name>P</part-name></score-part></part-list><part id=""P1"">");
+			for (var i = 0; i < measures.Length; i++)
+			{
+				text.Append(@"<measure number=""" + (i + 1) + @""">" + (i == 0 ? "<attributes><divisions>16</divisions><time" + time + "><beats>4</beats><beat-type>4</beat-type></time>" + clef + "</attributes>" : "") + measures[i] + "</measure>");
+			}
+			return text.Append("</part></score-partwise>").ToString();
+		}
+
+		static string Note(string pitch, string type, int duration, string extra = "", string notations = "", string voice = "1")
+		{
+			var head = pitch == null ? "<rest/>" : "<pitch><step>" + pitch[0] + "</step><octave>" + pitch[1] + "</octave></pitch>";
+			return "<note>" + head + "<duration>" + duration + "</duration><voice>" + voice + "</voice><type>" + type + "</type>" + extra + "<notations>" + notations + "</notations></note>";
+		}
+
+		static string Direction(string type) => "<direction placement=\"below\"><direction-type>" + type + "</direction-type></direction>";
+
+		static List<VectorItem> Drawn(ScoreView view) => view.Measures.SelectMany(m => Flatten(m.VectorCanvas.Items)).ToList();
+
+		static IEnumerable<VectorItem> Flatten(IEnumerable<VectorItem> items) => items.SelectMany(i => new[] { i }.Concat(i is VectorGroup g ? Flatten(g.Items) : Enumerable.Empty<VectorItem>()));
+
+		static List<string> Texts(IEnumerable<VectorItem> items) => items.OfType<VectorText>().Select(t => ScreensTests.Get<string>(t, "text")).ToList();
+
+		static NoteView NoteAt(ScoreView view, int measure, int column, int note = 0) => view.Measures[measure].Columns[column].Notes[note];
+
 		[Fact]
 		public void LoadLaysOutScoreIntoDrawnMeasures()
 		{
@@ -209,6 +238,71 @@ namespace briraTix.Tests
 			Assert.All(Keys(up), k => Assert.Equal(new[] { up.MusicFont.Accidentals.SharpSprite, up.MusicFont.Accidentals.SharpSprite }, k.Items.Cast<VectorSprite>().Select(i => i.Sprite)));
 			var down = Load(Xml, ScoreView.LayoutMode.Horizontal, -2);
 			Assert.All(Keys(down), k => Assert.Equal(2, k.Items.Cast<VectorSprite>().Count(i => i.Sprite == down.MusicFont.Accidentals.FlatSprite)));
+		}
+
+		[Fact]
+		public void OctaveShiftsMoveNotesDownAndSpansKeepTheirPlaceOnReload()
+		{
+			var view = Load(Part(Treble, "",
+				Direction("<octave-shift type=\"down\" size=\"8\" default-y=\"30\"/>") + Direction("<wedge type=\"crescendo\" default-x=\"10\"/>") + Note("C7", "half", 32)
+					+ Direction("<wedge type=\"stop\" default-x=\"20\"/>") + Note("C7", "half", 32),
+				Direction("<octave-shift type=\"stop\"/>") + Direction("<octave-shift type=\"down\" size=\"15\" default-y=\"-20\"/>") + Note("C7", "whole", 64)
+					+ Direction("<octave-shift type=\"stop\" size=\"15\"/>")), ScoreView.LayoutMode.Horizontal);
+			string Spans() => string.Join(";", Drawn(view).Where(i => i is OctaveShiftView || i is WedgeView).SelectMany(i => ((VectorGroup)i).Items).Select(i => i is VectorLine l ? l.Start + "-" + l.End : i.Position.ToString()));
+
+			Assert.Equal(Load(Part(Treble, "", Note("C6", "whole", 64)), ScoreView.LayoutMode.Horizontal).Measures[0].Columns[0].Notes[0].Noteheads[0].Line, NoteAt(view, 0, 0).Noteheads[0].Line);
+			Assert.Equal(NoteAt(view, 0, 0).Noteheads[0].Line - 3.5f, NoteAt(view, 1, 0).Noteheads[0].Line);
+			Assert.Equal(2, Drawn(view).Count(i => i is OctaveShiftView));
+			Assert.Contains(Drawn(view), i => i is WedgeView);
+			var spans = Spans();
+			view.Reload();
+			Assert.Equal(spans, Spans());
+		}
+
+		[Fact]
+		public void DotsSitBesideTabNotesWithoutStemsAndRaiseForShortRests()
+		{
+			var tab = Load(Part(Tab, "", Note("E4", "whole", 96, "<dot/>", "<technical><string>1</string><fret>0</fret></technical>")), ScoreView.LayoutMode.Horizontal);
+			var stemless = Load(Part(Treble, "", Note("E4", "half", 48, "<dot/><stem>none</stem>") + Note(null, "quarter", 16)), ScoreView.LayoutMode.Horizontal);
+			var rests = Load(Part(Treble, "", Note(null, "quarter", 24, "<dot/>") + Note(null, "32nd", 3, "<dot/>")), ScoreView.LayoutMode.Horizontal);
+			float DotRise(NoteView note) => note.Noteheads[0].Position.y - note.Items.OfType<AugmentationDotView>().Single().Position.y;
+
+			Assert.True(NoteAt(tab, 0, 0).Items.OfType<AugmentationDotView>().Single().Position.x > NoteAt(tab, 0, 0).Noteheads[0].Right);
+			Assert.Single(NoteAt(stemless, 0, 0).Items.OfType<AugmentationDotView>());
+			Assert.Equal(DotRise(NoteAt(rests, 0, 0)) + rests.MusicFont.SpaceHeight, DotRise(NoteAt(rests, 0, 1)), 3);
+		}
+
+		[Fact]
+		public void PedalsBendLabelsAndTimeSignaturesDrawTheirMarks()
+		{
+			string Pedal(string type) => Direction("<pedal type=\"" + type + "\"/>");
+			string Bend(string alter) => "<technical><bend><bend-alter>" + alter + "</bend-alter><release/></bend></technical>";
+			var view = Load(Part(Treble, " symbol=\"normal\"",
+				Pedal("start") + Note("C5", "quarter", 16) + Pedal("change") + Note("D5", "quarter", 16) + Pedal("continue") + Note("E5", "quarter", 16) + Pedal("stop") + Note("F5", "quarter", 16),
+				Note("C5", "half", 32, "", Bend("-1")) + Note("C5", "half", 32, "", Bend("-3"))), ScoreView.LayoutMode.Horizontal);
+			var pedals = new[] { view.MusicFont.Pedals.PedalOnSprite, view.MusicFont.Pedals.PedalOffSprite };
+
+			Assert.Equal(new[] { "1/2", "1 1/2" }, Texts(Drawn(view).OfType<BendView>().SelectMany(b => b.Items)));
+			Assert.Equal(2, Drawn(view).OfType<VectorSprite>().Count(s => pedals.Contains(s.Sprite)));
+			Assert.DoesNotContain("ThisIsAPedal", Texts(Drawn(view)));
+			Assert.Equal(new[] { "4", "4" }, Texts(Flatten(view.Measures[0].Header.Items).OfType<TimeSignatureView>().SelectMany(t => t.Items)));
+		}
+
+		[Fact]
+		public void StemsHooksAndSlidesFollowStaffLinesBeamLevelsAndVoices()
+		{
+			string Beams(params string[] values) => "<stem>down</stem>" + string.Concat(values.Select((v, i) => "<beam number=\"" + (i + 1) + "\">" + v + "</beam>"));
+			var view = Load(Part(Treble, "",
+				Note("A4", "quarter", 16, "<stem>up</stem>") + Note("F4", "quarter", 16, "<stem>up</stem>")
+					+ Note("C5", "64th", 1, Beams("begin", "begin", "begin", "forward hook")) + Note("C5", "32nd", 3, "<dot/>" + Beams("continue", "continue", "continue"))
+					+ Note("C5", "64th", 1, Beams("continue", "continue", "continue", "begin")) + Note("C5", "64th", 1, Beams("end", "end", "end", "end")) + Note(null, "eighth", 8),
+				Note("C5", "half", 32, "", "<slide type=\"start\"/>") + Note("D5", "half", 32, "", "<slide type=\"stop\"/>") + "<backup><duration>64</duration></backup>"
+					+ Note("E4", "half", 32, "", "<slide type=\"start\"/>", "2") + Note("F4", "half", 32, "", "<slide type=\"stop\"/>", "2")), ScoreView.LayoutMode.Horizontal);
+			var lines = view.Measures[0].VectorCanvas.Items.OfType<VectorLine>().ToList();
+
+			Assert.Equal(NoteAt(view, 0, 1).Stem.Length, NoteAt(view, 0, 0).Stem.Length, 3);
+			Assert.Equal(2, lines.Count(l => Mathf.Approximately(l.Start.y, lines.Min(m => m.Start.y))));
+			Assert.Equal(2, view.Measures[1].VectorCanvas.Items.OfType<SlideView>().Count());
 		}
 	}
 }

@@ -400,10 +400,10 @@ namespace Component_Gakufu
 
                     if (beamIndentation > 0)
                     {
-                        // Hooks use a fixed 0.75 space level step and do not follow
-                        // DistanceBetweenBeams, which is raised for four-level beams.
-                        hookLine.Start.y += beamIndentation * musicFont.SpaceHeight * note.Direction * 0.75f * noteScale;
-                        hookLine.End.y += beamIndentation * musicFont.SpaceHeight * note.Direction * 0.75f * noteScale;
+                        // Hooks step by the same DistanceBetweenBeams as the beams, which is raised for
+                        // four-level beams.
+                        hookLine.Start.y += beamIndentation * musicFont.SpaceHeight * note.Direction * beam.DistanceBetweenBeams * noteScale;
+                        hookLine.End.y += beamIndentation * musicFont.SpaceHeight * note.Direction * beam.DistanceBetweenBeams * noteScale;
                     }
 
                     hookLine.SizeToFit();

@@ -416,9 +416,8 @@ namespace Component_Gakufu
                 // gives "1/4"; fractions that are not quarters add nothing.
                 float halves = bendValue * 0.5f;
                 float truncated = (float)Math.Truncate(Mathf.Abs(halves));
-                // The fraction uses the signed halves but the truncated abs value, so a negative
-                // amount gets a negative fraction and shows only the whole part.
-                float fraction = halves - truncated;
+                // Releases are negative, so the fraction is taken from the absolute halves.
+                float fraction = Mathf.Abs(halves) - truncated;
                 final = Mathf.Approximately(truncated, 0) ? string.Empty : truncated.ToString();
                 if (fraction > 0)
                 {
@@ -639,12 +638,13 @@ namespace Component_Gakufu
                 float? tempStartDefaultX = wedge.StartWedge.Position.DefaultX;
                 float? tempEndDefaultX = wedge.EndWedge.Position.DefaultX;
                 // Default-x is cleared during placement so both ends align with their columns,
-                // then it is added back as a plain offset from the column; it is restored in the
-                // object afterwards never, so the wedge data stays changed.
+                // then it is added back as a plain offset from the column and restored in the object.
                 wedge.StartWedge.Position.DefaultX = null;
                 wedge.EndWedge.Position.DefaultX = null;
                 var startPosition = CalculateDirectionViewPosition(musicFont, wedge.StartColumn, wedge.StartWedge.Position, wedge.Direction.Placement, wedge.StaffIndex, 0, defaultY);
                 var endPosition = CalculateDirectionViewPosition(musicFont, wedge.EndColumn, wedge.EndWedge.Position, wedge.Direction.Placement, wedge.StaffIndex, 0, defaultY);
+                wedge.StartWedge.Position.DefaultX = tempStartDefaultX;
+                wedge.EndWedge.Position.DefaultX = tempEndDefaultX;
                 var unit = musicFont.SpaceHeight / 10;
                 if (tempStartDefaultX != null)
                 {
@@ -758,14 +758,13 @@ namespace Component_Gakufu
             {
                 return new HarmonicView(musicFont, value);
             }
-            else if (PedalView.IsPedal(directionsInformation.Direction))
+            else if (directionsInformation.Direction.DirectionTypes[0] is Pedal)
             {
                 float defaultDistance = musicFont.SpaceHeight * 3;
                 defaultY = directionsInformation.MeasureColumnView.MeasureView.Staves[directionsInformation.StaffIndex].Height + defaultDistance;
-                // Assumes the first direction type of a pedal direction is the Pedal; any other
-                // type yields null here.
+                // Change and continue pedals draw nothing.
                 Pedal pedal = directionsInformation.Direction.DirectionTypes[0] as Pedal;
-                return PedalView.CreateSprite(musicFont, pedal);
+                return PedalView.IsPedal(directionsInformation.Direction) ? PedalView.CreateSprite(musicFont, pedal) : null;
             }
             else if (StringTechniqueView.IsStringTechnique(value))
             {

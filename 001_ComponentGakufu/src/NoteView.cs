@@ -706,9 +706,10 @@ namespace Component_Gakufu
 
             foreach (var dot in dots)
             {
-                // This depends on Stem when IsTab is true. Tab dots assume a stem exists by now.
-                dot.Position.x = IsTab ? Stem.line.Start.x + x : right + x * dot.Scale;
-                dot.Position.y = IsTab ? Stem.line.Start.y - x * Direction : dot.Position.y;
+                // Tab dots sit beside the stem start; a tab note without a stem keeps its dot beside
+                // the notehead.
+                dot.Position.x = IsTab && Stem != null ? Stem.line.Start.x + x : right + x * dot.Scale;
+                dot.Position.y = IsTab && Stem != null ? Stem.line.Start.y - x * Direction : dot.Position.y;
             }
         }
 
@@ -847,7 +848,7 @@ namespace Component_Gakufu
             notehead.Position.y = notehead.Staff.LineToY(line);
 
             CreateAccidental(note, notehead);
-            RequestCreateAugmentationDot(note, notehead, false, 0);
+            RequestCreateAugmentationDot(note, notehead, IsRest, Flags);
             RequestCreateArticulationsIfNeeded(note);
 
             MeasureView.ScoreView.TiesRenderer.AddIfNeeded(notehead);

@@ -13,8 +13,8 @@ namespace Component_Gakufu
     public class OctaveShiftsRenderer
     {
         /// <summary>
-        /// Keyed by "staff_voice"; the value is the octave count with sign, positive for Down and
-        /// negative for Up.
+        /// Keyed by "staff_voice"; the value is the octave count with sign, negative for Down and
+        /// positive for Up.
         /// </summary>
         readonly Dictionary<string, int> currentShifts = new Dictionary<string, int>();
         readonly List<Item> octaveShifts               = new List<Item>();
@@ -69,9 +69,9 @@ namespace Component_Gakufu
             string key   = staffIndex + "_" + voice;
             if (octaveShift.Type == UpDownStopContinue.Down || octaveShift.Type == UpDownStopContinue.Up)
             {
-                int mult = octaveShift.Type == UpDownStopContinue.Down ? 1 : -1;
+                int mult = octaveShift.Type == UpDownStopContinue.Down ? -1 : 1;
                 // Sizes 15 and 22 mean two and three octaves. Every other size, including 8,
-                // counts as one. For example, Up with size 15 stores -2.
+                // counts as one. For example, Up with size 15 stores 2.
                 int size = octaveShift.Size == 15 ? 2 :
                            octaveShift.Size == 22 ?    3 : 1;
                 currentShifts[key] = (int)(size * mult);
@@ -132,7 +132,8 @@ namespace Component_Gakufu
                 // the parsed direction objects themselves.
                 item.Start.Position.DefaultX = null;
                 item.End.Position.DefaultX   = null;
-                // Pull the vertical offset 16 units toward the staff.
+                // Pull the vertical offset 16 units toward the staff for this render only.
+                float? defaultY = item.Start.Position.DefaultY;
                 if (item.Start.Position.DefaultY != null)
                 {
                     if (item.Start.Position.DefaultY.Value > 0)
@@ -150,6 +151,7 @@ namespace Component_Gakufu
                 Vector2 start = DirectionsRenderer.CalculateDirectionViewPosition(musicFont, item.StartColumn,
                                                                                   item.Start.Position, null,
                                                                                   item.StaffIndex, 0, null);
+                item.Start.Position.DefaultY = defaultY;
                 Vector2 end =
                     DirectionsRenderer.CalculateDirectionViewPosition(musicFont, endColumn, item.End.Position, null,
                                                                       item.StaffIndex, offsetExtra, null);

@@ -195,9 +195,8 @@ namespace Component_Gakufu
         }
 
         /// <summary>
-        /// Returns the slide- or glissando-bearing noteheads of the given staff, but only from the
-        /// first NoteView in the list. The method returns after that one note whether or not it
-        /// matched. A notehead can be added once for each Notations entry that has a slide.
+        /// Returns the slide- or glissando-bearing noteheads of the given staff, from every NoteView
+        /// in the list. A notehead can be added once for each Notations entry that has a slide.
         /// </summary>
         private List<NoteheadView> CalculateSlides(List<NoteView> notes, int staffIndex)
         {
@@ -229,11 +228,9 @@ namespace Component_Gakufu
                         }
                     }
                 }
-
-                return noteheads;
             }
 
-            return new List<NoteheadView>();
+            return noteheads;
         }
 
         private class SlidesData

@@ -162,7 +162,7 @@ namespace Component_Gakufu
 			// On a five-line staff, a note already past the middle line toward the stem side gets
 			// a shorter stem: 2.5 if more than 0.9 lines from line 3, otherwise 3.
 			if (anchor.Staff.Lines == 5 && !this.NoteView.IsGrace && !this.NoteView.IsCue &&
-				((Direction == 1 && anchorLine > 2.25f) || (Direction == -1 && anchorLine < 2.25f))
+				((Direction == 1 && anchorLine > 3) || (Direction == -1 && anchorLine < 3))
 			   )
 			{
 				float diff = Mathf.Abs(anchorLine - 3);

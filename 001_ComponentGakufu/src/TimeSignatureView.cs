@@ -6,13 +6,13 @@ namespace Component_Gakufu
 {
     /// <summary>
     /// A numeric time signature drawn as two text lines, or a single symbol sprite for common or
-    /// cut time and similar.
+    /// cut time.
     /// </summary>
     public class TimeSignatureView : VectorGroup
     {
         public TimeSignatureView(MusicFont renderer, string numerator, string denominator, TimeSymbol? timeSymbol)
         {
-            if (timeSymbol == null || timeSymbol == TimeSymbol.None)
+            if (timeSymbol != TimeSymbol.Common && timeSymbol != TimeSymbol.Cut)
             {
                 var font = renderer.TimeSignature.Font;
                 var ppi = renderer.SpaceHeight;
