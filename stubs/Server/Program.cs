@@ -79,6 +79,7 @@ void Post(string path, Func<Req, object> handler) => app.MapPost("/api" + path, 
 
 string D(DateTime? d) => d?.ToString(F, CultureInfo.InvariantCulture) ?? "";
 string Img(Req r, string name) => $"{r.Base}/api/files/images/{name}.png";
+string Video(Req r, string name) => name == null ? "" : $"{r.Base}/api/files/videos/{name}";
 User U(string email) => db.ByEmail(email) ?? throw new Fail(404);
 User UserById(string id) => db.users.FirstOrDefault(u => u.id == id) ?? throw new Fail(404);
 Song S(string id) => db.Song(id) ?? throw new Fail(404);
@@ -97,7 +98,7 @@ object SongJson(Req r, Song s, User u, int notified = 0)
 		songId = s.id, artist = s.artist, language = s.language, lyricist = s.lyricist, movieName = s.movie, musicDirector = s.director, songName = s.name,
 		albumArtURI = Img(r, "song_" + s.id), albumArtThumbnailURI = Img(r, "song_" + s.id + "_thumb"), version = s.version, genre = s.genre,
 		flg_lesson = s.lesson, flg_album = db.albums.Any(a => a.tracks.Contains(s.id)) ? 1 : 0, flg_premium = s.premium, year = s.year,
-		producerName = db.ProducerName(db.producers.First().id), midiAvailable = s.midi, tags = s.tags, transactionDate = since,
+		producerName = db.ProducerName(s.producer), midiAvailable = s.midi, tags = s.tags, transactionDate = since,
 		favoriteFlag = u.favorites.ContainsKey(s.id) ? 1 : 0, notified
 	};
 }
@@ -158,15 +159,15 @@ object ClassJson(Req r, Class c, User u)
 	return new
 	{
 		id = c.id, producer_id = c.producer, title = c.title, description = c.description ?? "", cover_img = Img(r, "class_" + c.id), flg_active = 1,
-		isCompleted = completion == 100 ? 1 : 0, num_order = c.order, completion, videoURL = "", video_type = "",
+		isCompleted = completion == 100 ? 1 : 0, num_order = c.order, completion, videoURL = Video(r, c.video), video_type = c.videoType ?? "",
 		modules = c.modules.Select((m, mi) => new
 		{
 			id = m.id, title = m.title, description = m.description, difficulty = m.difficulty, num_order = mi + 1, flg_active = 1,
-			pre_required_module_id = mi == 0 ? 0 : c.modules[mi - 1].id, completion = Done(m.topics.SelectMany(t => t.lessons)), videoURL = "", video_type = "",
+			pre_required_module_id = mi == 0 ? 0 : c.modules[mi - 1].id, completion = Done(m.topics.SelectMany(t => t.lessons)), videoURL = Video(r, m.video), video_type = m.videoType ?? "",
 			topics = m.topics.Select((t, ti) => new
 			{
 				id = t.id, title = t.title, grade = t.grade, num_order = ti + 1, description = t.description, difficulty = t.difficulty, flg_active = 1,
-				pre_required_module_id = ti == 0 ? 0 : m.topics[ti - 1].id, completion = Done(t.lessons), videoURL = "", video_type = "",
+				pre_required_module_id = ti == 0 ? 0 : m.topics[ti - 1].id, completion = Done(t.lessons), videoURL = Video(r, t.video), video_type = t.videoType ?? "",
 				lessons = t.lessons.Select((l, li) => new
 				{
 					song_id = l.song, id = l.id, title = l.title, description = l.description, instructor = db.ProducerName(c.producer),
@@ -298,7 +299,11 @@ Get("/song/download/{email}/{id}/preview", r =>
 	db.grants[token] = s.id;
 	return $"{r.Base}/api/files/songs/{token}";
 });
-Get("/files/songs/{token}", r => new FileReply(SongFiles.Package(S(db.grants.GetValueOrDefault(r["token"])), db.ProducerName(db.producers.First().id)), "application/zip"));
+Get("/files/songs/{token}", r =>
+{
+	var s = S(db.grants.GetValueOrDefault(r["token"]));
+	return new FileReply(SongFiles.Package(s, db.ProducerName(s.producer)), "application/zip");
+});
 Get("/files/images/{name}", r => new FileReply(SongFiles.Png, "image/png"));
 Get("/files/instruments/{program}", r => new FileReply(SongFiles.Instrument(r["program"]), "application/zip"));
 Post("/instruments", r => new[]

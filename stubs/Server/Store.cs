@@ -40,7 +40,7 @@ namespace briraTix.Server
 	{
 		public string id, name, artist, movie, director, lyricist, language, genre, year, lyrics, version = "3.2.0";
 		public DateTime added;
-		public int plays, premium, lesson, midi = 1;
+		public int plays, premium, lesson, producer, midi = 1;
 		public List<string> tags = new(), chords = new();
 	}
 
@@ -57,11 +57,11 @@ namespace briraTix.Server
 
 	public class Lesson { public int id, song, test; public string title, description; }
 
-	public class Topic { public int id, difficulty; public string title, grade, description; public List<Lesson> lessons = new(); }
+	public class Topic { public int id, difficulty; public string title, grade, description, video, videoType; public List<Lesson> lessons = new(); }
 
-	public class Module { public int id, difficulty; public string title, description; public List<Topic> topics = new(); }
+	public class Module { public int id, difficulty; public string title, description, video, videoType; public List<Topic> topics = new(); }
 
-	public class Class { public int id, producer, order; public string title, description; public List<Module> modules = new(); }
+	public class Class { public int id, producer, order; public string title, description, video, videoType; public List<Module> modules = new(); }
 
 	public class Request
 	{

@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.AssetBundle: a bundle is a plain folder or a zip file of assets;
+// Stand-in for Unity's UnityEngine.AssetBundle: a bundle is a zip file of assets;
 // WAV files load as AudioClip, anything else as TextAsset.
 using System;
 using System.Collections.Generic;
@@ -15,15 +15,7 @@ namespace UnityEngine
 		static AssetBundle LoadFromFile(string path)
 		{
 			var entries = new Dictionary<string, Func<byte[]>>();
-			if (Directory.Exists(path))
-			{
-				foreach (var f in Directory.EnumerateFiles(path, "*", SearchOption.AllDirectories))
-				{
-					var file = f;
-					entries[Path.GetRelativePath(path, f).Replace('\\', '/').ToLowerInvariant()] = () => File.ReadAllBytes(file);
-				}
-			}
-			else if (File.Exists(path))
+			if (File.Exists(path))
 			{
 				try
 				{

@@ -1,3 +1,5 @@
+// Stand-in for the video renderer behind the video popup: it drives the display's buttons and raises OnClosed;
+// no video is fetched, decoded or shown.
 namespace Component_VideoPlayer
 {
   using System;

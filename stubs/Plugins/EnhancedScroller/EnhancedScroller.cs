@@ -92,6 +92,7 @@ namespace EnhancedUI.EnhancedScroller
 				recycledCells.Remove(cellView);
 			else
 				cellView = Instantiate(cellPrefab.gameObject, Container).GetComponent<EnhancedScrollerCellView>();
+			cellView.gameObject.SetActive(true);
 			return cellView;
 		}
 

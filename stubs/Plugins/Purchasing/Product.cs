@@ -1,5 +1,8 @@
 // Stand-in for Unity IAP (UnityEngine.Purchasing): a store product, its definition and store texts. The
-// stand-in store knows no prices or descriptions, so those texts are empty.
+// stand-in store holds a price and description for the backend stand-in's subscription products; any other
+// product has empty texts.
+using System.Collections.Generic;
+
 namespace UnityEngine.Purchasing
 {
 	public class Product
@@ -7,7 +10,7 @@ namespace UnityEngine.Purchasing
 		internal Product(ProductDefinition definition)
 		{
 			this.definition = definition;
-			metadata = new ProductMetadata();
+			metadata = new ProductMetadata(definition.id);
 		}
 
 		public ProductDefinition definition { get; private set; }
@@ -34,14 +37,27 @@ namespace UnityEngine.Purchasing
 
 	public class ProductMetadata
 	{
+		private static readonly Dictionary<string, string[]> prices = new Dictionary<string, string[]>
+		{
+			{ "premium_monthly", new[] { "₹99.00", "Premium songs and lessons for a month" } },
+			{ "premium_yearly", new[] { "₹999.00", "Premium songs and lessons for a year" } }
+		};
+
+		private readonly string[] texts;
+
+		internal ProductMetadata(string id)
+		{
+			texts = prices.TryGetValue(id, out string[] known) ? known : new[] { string.Empty, string.Empty };
+		}
+
 		public string localizedPriceString
 		{
-			get { return string.Empty; }
+			get { return texts[0]; }
 		}
 
 		public string localizedDescription
 		{
-			get { return string.Empty; }
+			get { return texts[1]; }
 		}
 	}
 }

@@ -1,0 +1,67 @@
+using System.Collections.Generic;
+using System.Linq;
+using briraTix.Dalnodex.Enum;
+using briraTix.Dalnodex.Enum.Search;
+using briraTix.Dalnodex.Events.Models;
+using briraTix.Dalnodex.Models;
+using briraTix.Dalnodex.Ui;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using static briraTix.Tests.AppStartTests;
+
+namespace briraTix.Tests
+{
+	[Collection("PlayerLoop")]
+	public class StandInJobTests : IClassFixture<OpenSongTests.PlaybackScene>
+	{
+		[Fact]
+		public void PremiumSongOfAnUnpaidUserListsThePricedSubscriptionsAndAPressEndsUnpaid()
+		{
+			LogIn();
+			SongInfo premium = Results<SongInfo, OnRequestPopular>(new OnRequestPopular(), SearchTypes.Popular, DisplayObjectType.SONG_INFO).First(s => s.IsPremium);
+			var subscriptions = Gui.GetPanel<SubscriptionPurchasePanel>(PanelType.PurchaseSubscription);
+			Gui.ActivateExclusivePanel(PanelType.MainPanel, PanelType.MenuPanel);
+
+			SongSelectionManager.Instance.SelectSongInfo(premium);
+			Until(() => subscriptions.IsActive);
+			var buttons = subscriptions.GetComponentsInChildren<SubscriptionPurchaseButton>();
+			Assert.Equal(new[] { "premium_monthly - ₹99.00", "premium_yearly - ₹999.00" }, buttons.Select(b => ScreensTests.Get<Text>(b, "subscriptionText").text));
+			buttons[0].OnClicked();
+			PlayerLoop.Run(1f);
+
+			Assert.False(subscriptions.IsActive);
+			Assert.False(Gui.UserProfile.HasAcessToPremiumSongs(true));
+		}
+
+	}
+
+	public class StandInScreenTests
+	{
+		[Fact]
+		public void RequestFormShownTwiceHandlesItsNewRequestCell()
+		{
+			using (var screens = new ScreensTests())
+			{
+				var main = (MainPanel)ScreensTests.Call(screens, "MainScene");
+				ScreensTests.Call(screens, "OpenMain", main, false);
+				var form = (RequestSongPanel)main.GetDisplay(MainPanel.MainPanelState.RequestSong);
+				for (int shown = 0; shown < 2; shown++)
+				{
+					main.RequestsButtonPressed();
+					((RequestsDisplayPanel)main.GetDisplay(MainPanel.MainPanelState.Requests)).ButtonOpenNewSongRequest();
+					ScreensTests.Get<InputField[]>(form, "InputFields")[0].text = "Tum Hi Ho";
+					form.InputFieldModified();
+					PlayerLoop.Run(0.3f);
+					Post(new OnSendMatchingRequestResults
+					{
+						SearchString = "TumHiHo", RequestsType = MatchingRequestsSearchType.SIMILAR, Sucess = true,
+						SimilarMatchingSongRequests = new List<SongRequest> { new SongRequest { SongName = "Tum Se Hi", RequestCount = 3 } }
+					});
+					Assert.True(main.DalnodexViewScroller.CurrentDisplayObjects.Single(d => d.Data.ParentGroup.ID == "New Request").GetComponentInChildren<Button>().interactable);
+					main.OnBackButton();
+				}
+			}
+		}
+	}
+}
