@@ -297,6 +297,9 @@ namespace briraTix.Tests
 			string email = "new" + Guid.NewGuid().ToString("N").Substring(0, 8) + "@example.com";
 			Assert.NotNull(Wait<OnSendNewUserNameQuality>(() => Post(new OnSendCheckEmailAvailability { EmailToCheck = Asha })).UserProfile);
 			Assert.Null(Wait<OnSendNewUserNameQuality>(() => Post(new OnSendCheckEmailAvailability { EmailToCheck = email })).UserProfile);
+			Wait<OnSendDisplayableMessage>(() => Post(new OnNewUserDataSuplied { Email = "ravi@example.com", FirstName = "Ravi", LastName = "Rao", Password = "ravi123", WhichSocialNetwork = SocialNetworkTypes.Email }),
+				m => m.TheMessage != DisplayableMessage.None);
+			Assert.Null(Gui.UserProfile);
 
 			Wait<OnUserLoginSuccessOpenMainPanel>(() => Post(new OnNewUserDataSuplied { Email = email, FirstName = "Nila", LastName = "Das", Password = "nila123", WhichSocialNetwork = SocialNetworkTypes.Email }));
 
@@ -357,6 +360,20 @@ namespace briraTix.Tests
 
 			Served(before, "GET /api/classes/asha@example.com 200");
 			Assert.True(PlayerPreferencesManager.GetMaxStoredSongs() > 0);
+		}
+
+		[Fact]
+		public void SyncRequestedDuringASyncDoesNotRunASecond()
+		{
+			LogIn();
+			int settings = app.Count("GET /api/settings/maxStoredSongs"), before = app.Count("GET /api/library/asha@example.com");
+			Post(new OnRequestSyncData());
+			Until(() => app.Count("GET /api/settings/maxStoredSongs") > settings);
+			Wait<OnSyncFinished>(() => Post(new OnRequestSyncData()));
+			Wait<OnSyncFinished>(() => { });
+
+			SpinWait.SpinUntil(() => app.Count("GET /api/library/asha@example.com") > before + 1, 1000);
+			Assert.Equal(before + 1, app.Count("GET /api/library/asha@example.com"));
 		}
 
 		[Fact]
@@ -601,6 +618,74 @@ namespace briraTix.Tests
 			PlayerLoop.Run(1f);
 
 			Assert.Equal(before, app.Count("POST /api/user/notifications"));
+		}
+
+		[Fact]
+		public void NotificationSubmitThatFailedAtSignUpIsRetriedAtTheNextLogin()
+		{
+			LogIn();
+			LogOut();
+			string name = "new" + Guid.NewGuid().ToString("N").Substring(0, 8), email = name + "@example.com", api = EnvironmentVariables.URLBase;
+			try
+			{
+				Wait<OnUserLoginSuccess>(() => Post(new OnNewUserDataSuplied { Email = email, FirstName = "Nila", LastName = "Das", Password = name + "123", WhichSocialNetwork = SocialNetworkTypes.Email }),
+					m => (EnvironmentVariables.URLBase = "http://127.0.0.1:1/api") != null);
+			}
+			finally
+			{
+				EnvironmentVariables.URLBase = api;
+			}
+			Wait<OnUserLoginSuccessOpenMainPanel>(() => { });
+			Assert.False(PlayerPreferencesManager.HasUserRegisteredForNotifications(email));
+			LogOut();
+			int before = app.Count("POST /api/user/notifications 200");
+
+			LogIn(email);
+
+			Served(before, "POST /api/user/notifications 200");
+			Until(() => PlayerPreferencesManager.HasUserRegisteredForNotifications(email));
+		}
+	}
+
+	[Collection("PlayerLoop")]
+	public class LoginScreenTests : IClassFixture<LoginScreenTests.LoginScene>
+	{
+		/// <summary>
+		/// The app's start scene (see AppStartTests.App) with the login screen and its page.
+		/// </summary>
+		public class LoginScene : AppStartTests.App
+		{
+			protected override void Scene(Transform gui)
+			{
+				var panel = new GameObject("LoginPanel");
+				panel.transform.SetParent(gui, false);
+				var login = panel.AddComponent<LoginPanel>();
+				login.Type = PanelType.Login;
+				login.exibitionType = PanelExibitionType.EXCLUSIVE;
+				var child = new GameObject("LoginPage");
+				child.transform.SetParent(panel.transform, false);
+				var page = child.AddComponent<LoginPage>();
+				ScreensTests.Set(login, "loginPage", page);
+				ScreensTests.Set(page, "loginPanel", login);
+				ScreensTests.Set(page, "animator", child.AddComponent<Animator>());
+				ScreensTests.Set(page, "emailField", child.AddComponent<InputField>());
+				foreach (string button in new[] { "loginButton", "forgotButton", "loginWithFacebokButton" })
+					ScreensTests.Set(page, button, new GameObject(button).AddComponent<Button>());
+			}
+		}
+
+		[Fact]
+		public void BlockerIsHiddenAfterLoginAndSync()
+		{
+			var page = UnityEngine.Object.FindObjectOfType<LoginPage>();
+			AppStartTests.Until(() => page.IsOpen);
+			page.InputEmailChanged("asha@example.com");
+			page.InputPasswordChanged("asha123");
+
+			AppStartTests.Wait<OnUserLoginSuccessOpenMainPanel>(page.ButtonLogin);
+			PlayerLoop.Run(1f);
+
+			Assert.False(MonoBehaviourSingleton<Blocker>.Instance.IsActive());
 		}
 	}
 }

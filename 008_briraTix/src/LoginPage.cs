@@ -209,10 +209,10 @@ public class LoginPage : LoginSlidingPage
       {
         return;
       }
-      // The blocker stays up until the close animation ends, and the search panel then opens.
+      // The blocker is hidden at once; the search panel opens when the close animation ends.
+      Utilities.MonoBehaviourSingleton<Blocker>.Instance.Hide();
       Close(() =>
       {
-        Utilities.MonoBehaviourSingleton<Blocker>.Instance.Hide();
         loginPanel.OpenSearchPanel();
       });
     }

@@ -51,7 +51,7 @@ namespace briraTix.Login
 			PlayerPreferencesManager.UserLoggedOut = true;		
 		}
 
-		public void CreateNewUser( string p_newEmail, string p_firstName, string p_lastName, string p_password, Action<LoginResults, UserProfile, LoginData> onLoginComplete = null )
+		public void CreateNewUser( string p_newEmail, string p_firstName, string p_lastName, string p_password, string p_notificationId, Action<LoginResults, UserProfile, LoginData> onLoginComplete = null )
 		{
       		var fullUserProfile = new UserProfile
             {
@@ -65,11 +65,10 @@ namespace briraTix.Login
                {
 					MonoBehaviourSingleton<GuiManager>.Instance.UserProfile = success ? fullUserProfile : null;
 					NewUser = success ? true : false;
+					LoginData loginData = new LoginData{Email = p_newEmail, Password = p_password, LoginType = LoginType.EMAIL, SocialNetwork = SocialNetwork.NONE, NotificationId = p_notificationId};
                   
 					if( success )
 					{
-						LoginData loginData = new LoginData{Email = p_newEmail, Password = p_password, LoginType = LoginType.EMAIL, SocialNetwork = SocialNetwork.NONE};
-
 						EmailLogin( loginData, (LoginResults p_results, UserProfile p_profile, LoginData p_loginData ) => 
 		            	{
 							MonoBehaviourSingleton<GuiManager>.Instance.UserProfile = p_profile;
@@ -87,7 +86,7 @@ namespace briraTix.Login
 					else
 					{
 						if( onLoginComplete != null )
-							onLoginComplete( LoginResults.Failure, MonoBehaviourSingleton<GuiManager>.Instance.UserProfile, null );
+							onLoginComplete( LoginResults.Failure, MonoBehaviourSingleton<GuiManager>.Instance.UserProfile, loginData );
 					}
 				});
 		}
@@ -302,7 +301,6 @@ namespace briraTix.Login
 				});
 
 				UserProfileFC.Instance.SyncLanguages();
-				DataManager.Instance.syncInProgress = false;
 			}	
 			else 
 			{

@@ -884,8 +884,6 @@ namespace briraTix.Dalnodex.DataAccess
 
 			Action<string> callBackSuccess = p_value =>
 			{
-				// Runs on success and failure alike. The caller only learns that the attempt has
-				// ended.
 				if (onTransmitCompleteCallback != null)
 					onTransmitCompleteCallback();
 			};
@@ -893,8 +891,6 @@ namespace briraTix.Dalnodex.DataAccess
 			Action CallBackFailed = () =>
 			{
 				Debug.Log("Submit Notification To Server failed ");
-				if (onTransmitCompleteCallback != null)
-					onTransmitCompleteCallback();
 			};
 
 			ExternalDataManager.Instance.RequestPost(briraTix.Dalnodex.Environment.DataTransferURL.RegisterForNotifications, raw,

@@ -85,11 +85,11 @@ namespace briraTix.Dalnodex.Internal
         {
             if (p_whichNetwork != SocialNetwork.NONE)
             {
-                loginInterface.SocialNetworkLogin(new LoginData { LoginType = LoginType.SOCIAL_NETWORK, Email = p_email, SocialNetwork = p_whichNetwork }, OnLoginResult);
+                loginInterface.SocialNetworkLogin(new LoginData { LoginType = LoginType.SOCIAL_NETWORK, Email = p_email, SocialNetwork = p_whichNetwork, NotificationId = p_notificationId }, OnLoginResult);
             }
             else
             {
-                loginInterface.EmailLogin(new LoginData { LoginType = LoginType.EMAIL, Email = p_email, Password = p_password }, OnLoginResult);
+                loginInterface.EmailLogin(new LoginData { LoginType = LoginType.EMAIL, Email = p_email, Password = p_password, NotificationId = p_notificationId }, OnLoginResult);
             }
         }
 
@@ -241,9 +241,9 @@ namespace briraTix.Dalnodex.Internal
             UserProfileFC.Instance.Get(p_emailToCheckForAvailabilityString, loginCallback, newLoginCallback);
         }
 
-        public void CreateNewEmailUser(String p_newEmail, String p_firstName, String p_lastName, String p_password)
+        public void CreateNewEmailUser(String p_newEmail, String p_firstName, String p_lastName, String p_password, String p_notificationId)
         {
-            LoginInterface.Instance.CreateNewUser(p_newEmail, p_firstName, p_lastName, p_password, OnLoginResult);
+            LoginInterface.Instance.CreateNewUser(p_newEmail, p_firstName, p_lastName, p_password, p_notificationId, OnLoginResult);
         }
 
         // ReSharper disable once InconsistentNaming

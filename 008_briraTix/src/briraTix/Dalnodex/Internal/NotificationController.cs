@@ -73,13 +73,10 @@ namespace briraTix.Dalnodex.Internal
             Debug.Log("GameControllerExample:HandleNotificationReceived: " + message);
             Debug.Log("displayType: " + result.notification.displayType);
 
-            // Notifications without additional data stop here and never reach HandleNotification,
-            // so no recently-added refresh is posted for them.
             Dictionary<string, object> additionalData = payload.additionalData;
             if (additionalData == null)
             {
                 Debug.Log("[HandleNotificationReceived] Additional Data == null");
-                return;
             }
 
             Debug.Log(string.Format("[HandleNotificationReceived] message {0}, additionalData: {1}",
@@ -91,8 +88,7 @@ namespace briraTix.Dalnodex.Internal
         }
 
         /// <summary>
-        /// Shared by the opened-notification path, which only calls it after ruling out null data.
-        /// The null check still keeps the refresh posted when additional data is absent.
+        /// The refresh is posted whether or not additional data is present.
         /// </summary>
         private void HandleNotification(string message, Dictionary<string, object> additionalData, bool isActive)
         {

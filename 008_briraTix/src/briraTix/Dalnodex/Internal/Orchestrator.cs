@@ -310,9 +310,8 @@ namespace briraTix.Dalnodex.Internal
 
 		void IEventListener<OnSyncFinished>.HandleEvent(OnSyncFinished message)
 		{
-			// Notification login is attempted only while no notification user id is known; a null
-			// id does not match string.Empty and does not trigger it.
-			if (notificationController.CurrentUserID == string.Empty)
+			// Notification login is attempted only while no notification user id is known.
+			if (string.IsNullOrEmpty(notificationController.CurrentUserID))
 			{
 				notificationController.RequestNotificationLogin();
 			}
@@ -417,7 +416,7 @@ namespace briraTix.Dalnodex.Internal
 			// Only email sign-up is handled here; other social network types are ignored.
 			if (message.WhichSocialNetwork == SocialNetworkTypes.Email)
 			{
-				loginController.CreateNewEmailUser(message.Email, message.FirstName, message.LastName, message.Password);
+				loginController.CreateNewEmailUser(message.Email, message.FirstName, message.LastName, message.Password, notificationController.CurrentUserID);
 				analyticsController.StartLogin();
 			}
 		}
