@@ -298,7 +298,7 @@ namespace briraTix.Tests
 			Assert.NotNull(Wait<OnSendNewUserNameQuality>(() => Post(new OnSendCheckEmailAvailability { EmailToCheck = Asha })).UserProfile);
 			Assert.Null(Wait<OnSendNewUserNameQuality>(() => Post(new OnSendCheckEmailAvailability { EmailToCheck = email })).UserProfile);
 			Wait<OnSendDisplayableMessage>(() => Post(new OnNewUserDataSuplied { Email = "ravi@example.com", FirstName = "Ravi", LastName = "Rao", Password = "ravi123", WhichSocialNetwork = SocialNetworkTypes.Email }),
-				m => m.TheMessage != DisplayableMessage.None);
+				m => m.TheMessage == DisplayableMessage.EmailInUse);
 			Assert.Null(Gui.UserProfile);
 
 			Wait<OnUserLoginSuccessOpenMainPanel>(() => Post(new OnNewUserDataSuplied { Email = email, FirstName = "Nila", LastName = "Das", Password = "nila123", WhichSocialNetwork = SocialNetworkTypes.Email }));

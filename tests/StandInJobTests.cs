@@ -55,7 +55,7 @@ namespace briraTix.Tests
 					PlayerLoop.Run(0.3f);
 					Post(new OnSendMatchingRequestResults
 					{
-						SearchString = "TumHiHo", RequestsType = MatchingRequestsSearchType.SIMILAR, Sucess = true,
+						SearchString = "Tum Hi Ho", RequestsType = MatchingRequestsSearchType.SIMILAR, Sucess = true,
 						SimilarMatchingSongRequests = new List<SongRequest> { new SongRequest { SongName = "Tum Se Hi", RequestCount = 3 } }
 					});
 					Assert.True(main.DalnodexViewScroller.CurrentDisplayObjects.Single(d => d.Data.ParentGroup.ID == "New Request").GetComponentInChildren<Button>().interactable);

@@ -9,12 +9,17 @@ namespace briraTix.Login
 		public string Password;
 		public string NotificationId;
 		public SocialNetwork SocialNetwork;
+		public bool EmailInUse;
 
 		public DisplayableMessage GetFailureMessageForLoginType(bool isInternetConnected)
 		{
 			if (!isInternetConnected)
 			{
 				return LoginType == LoginType.OFFLINE ? DisplayableMessage.NoConnectionNoUser : DisplayableMessage.NoConnection;
+			}
+			if (EmailInUse)
+			{
+				return DisplayableMessage.EmailInUse;
 			}
 			switch (LoginType)
 			{

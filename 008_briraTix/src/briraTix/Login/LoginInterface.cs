@@ -85,6 +85,7 @@ namespace briraTix.Login
 					}
 					else
 					{
+						loginData.EmailInUse = true;
 						if( onLoginComplete != null )
 							onLoginComplete( LoginResults.Failure, MonoBehaviourSingleton<GuiManager>.Instance.UserProfile, loginData );
 					}
