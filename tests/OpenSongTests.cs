@@ -101,22 +101,6 @@ namespace briraTix.Tests
 		}
 
 		[Fact]
-		public void PremiumSongOfAnUnpaidUserOpensTheSubscriptionPanelInsteadOfThePlayer()
-		{
-			LogIn();
-			SongInfo premium = Results<SongInfo, OnRequestPopular>(new OnRequestPopular(), SearchTypes.Popular, DisplayObjectType.SONG_INFO).First(s => s.IsPremium);
-			SubscriptionPurchasePanel subscriptions = Gui.GetPanel<SubscriptionPurchasePanel>(PanelType.PurchaseSubscription);
-			Gui.ActivateExclusivePanel(PanelType.MainPanel, PanelType.MenuPanel);
-
-			SongSelectionManager.Instance.SelectSongInfo(premium);
-			Until(() => subscriptions.IsActive);
-			subscriptions.Cancel();
-			PlayerLoop.Run(1f);
-
-			Assert.False(Panel.IsActive);
-		}
-
-		[Fact]
 		public void StoredSongOpensFromItsFileAndPlaysOffline()
 		{
 			LogIn();

@@ -16,7 +16,7 @@ namespace briraTix.Tests
 	public class StandInJobTests : IClassFixture<OpenSongTests.PlaybackScene>
 	{
 		[Fact]
-		public void PremiumSongOfAnUnpaidUserListsThePricedSubscriptionsAndAPressEndsUnpaid()
+		public void PremiumSongOfAnUnpaidUserOpensThePricedSubscriptionsInsteadOfThePlayerAndAPressEndsUnpaid()
 		{
 			LogIn();
 			SongInfo premium = Results<SongInfo, OnRequestPopular>(new OnRequestPopular(), SearchTypes.Popular, DisplayObjectType.SONG_INFO).First(s => s.IsPremium);
@@ -32,6 +32,7 @@ namespace briraTix.Tests
 
 			Assert.False(subscriptions.IsActive);
 			Assert.False(Gui.UserProfile.HasAcessToPremiumSongs(true));
+			Assert.False(OpenSongTests.Panel.IsActive);
 		}
 
 	}
