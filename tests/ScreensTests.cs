@@ -589,11 +589,12 @@ namespace briraTix.Tests
 			PlayerLoop.Run(0.3f);
 			Assert.Equal("Tum Hi Ho", matching.Single().SearchValue);
 			Assert.Equal("Tum Hi Ho", existing.Single().SearchValue);
-			Post(new OnSendMatchingRequestResults
+			var similar = new OnSendMatchingRequestResults
 			{
 				SearchString = "Tum Hi Ho", RequestsType = MatchingRequestsSearchType.SIMILAR, Sucess = true,
 				SimilarMatchingSongRequests = new List<SongRequest> { new SongRequest { SongName = "Tum Se Hi", RequestCount = 3 } }
-			});
+			};
+			Post(similar);
 			Assert.Single(Group(form, "Similar Requests").ListOfDisplayDatas);
 			Assert.True(Group(form, "New Request").Enabled);
 
@@ -603,6 +604,13 @@ namespace briraTix.Tests
 			form.SaveButtonPressed();
 			Assert.Equal(("Tum Hi Ho", "Aashiqui 2", "Arijit"), (saved.Single().SongName, saved.Single().Movie, saved.Single().SongArtist));
 			Assert.Equal(MainPanel.MainPanelState.Requests, main.GetCurrentState());
+
+			((RequestsDisplayPanel)main.GetDisplay(MainPanel.MainPanelState.Requests)).ButtonOpenNewSongRequest();
+			fields[0].text = "Tum Hi Ho";
+			form.InputFieldModified();
+			PlayerLoop.Run(0.3f);
+			Post(similar);
+			Assert.True(main.DalnodexViewScroller.CurrentDisplayObjects.Single(d => d.Data.ParentGroup.ID == "New Request").GetComponentInChildren<Button>().interactable);
 		}
 
 		[Fact]

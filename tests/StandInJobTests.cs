@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using System.Linq;
 using briraTix.Dalnodex.Enum;
 using briraTix.Dalnodex.Enum.Search;
@@ -33,36 +32,6 @@ namespace briraTix.Tests
 			Assert.False(subscriptions.IsActive);
 			Assert.False(Gui.UserProfile.HasAcessToPremiumSongs(true));
 			Assert.False(OpenSongTests.Panel.IsActive);
-		}
-
-	}
-
-	public class StandInScreenTests
-	{
-		[Fact]
-		public void RequestFormShownTwiceHandlesItsNewRequestCell()
-		{
-			using (var screens = new ScreensTests())
-			{
-				var main = (MainPanel)ScreensTests.Call(screens, "MainScene");
-				ScreensTests.Call(screens, "OpenMain", main, false);
-				var form = (RequestSongPanel)main.GetDisplay(MainPanel.MainPanelState.RequestSong);
-				for (int shown = 0; shown < 2; shown++)
-				{
-					main.RequestsButtonPressed();
-					((RequestsDisplayPanel)main.GetDisplay(MainPanel.MainPanelState.Requests)).ButtonOpenNewSongRequest();
-					ScreensTests.Get<InputField[]>(form, "InputFields")[0].text = "Tum Hi Ho";
-					form.InputFieldModified();
-					PlayerLoop.Run(0.3f);
-					Post(new OnSendMatchingRequestResults
-					{
-						SearchString = "Tum Hi Ho", RequestsType = MatchingRequestsSearchType.SIMILAR, Sucess = true,
-						SimilarMatchingSongRequests = new List<SongRequest> { new SongRequest { SongName = "Tum Se Hi", RequestCount = 3 } }
-					});
-					Assert.True(main.DalnodexViewScroller.CurrentDisplayObjects.Single(d => d.Data.ParentGroup.ID == "New Request").GetComponentInChildren<Button>().interactable);
-					main.OnBackButton();
-				}
-			}
 		}
 	}
 }
