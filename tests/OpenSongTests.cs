@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using briraTix.Dalnodex.DataAccess;
+using briraTix.Dalnodex.Environment;
 using briraTix.Dalnodex.Enum;
 using briraTix.Dalnodex.Enum.Search;
 using briraTix.Dalnodex.Events.Models;
@@ -118,6 +119,29 @@ namespace briraTix.Tests
 				Assert.False(DataManager.Instance.IsInternetConnected);
 				Assert.True(controller.DalnodexPlayer.GetPeak(1) > 0f);
 			});
+		}
+
+		[Fact]
+		public void StoredSongWhoseFileWasClearedClosesThePlayerWithTheReasonWhenTheServerCannotBeReached()
+		{
+			LogIn();
+			UserSong stored = null;
+			Until(() => (stored = DataManager.Instance.MyLocalSongs(Gui.UserProfile).FirstOrDefault(s => !s.SongInfo.IsPremium && File.Exists(s.LocalFilePath))) != null);
+			byte[] file = File.ReadAllBytes(stored.LocalFilePath);
+			CacheClearer.Run();
+			Gui.ActivateExclusivePanel(PanelType.MainPanel, PanelType.MenuPanel);
+			string api = EnvironmentVariables.URLBase;
+			EnvironmentVariables.URLBase = "http://127.0.0.1:1/api";
+			try
+			{
+				Wait<OnSendDisplayableMessage>(() => SongSelectionManager.Instance.SelectUserSong(stored), m => m.TheMessage == DisplayableMessage.GetDownloadLinkFailure);
+				Until(() => !Panel.IsActive);
+			}
+			finally
+			{
+				EnvironmentVariables.URLBase = api;
+				File.WriteAllBytes(stored.LocalFilePath, file);
+			}
 		}
 	}
 }

@@ -9,6 +9,7 @@ using briraTix.Dalnodex.Enum;
 using briraTix.Dalnodex.Ui;
 using Component_DorderiaPlayer;
 using Component_Ongaku;
+using NAudio.Midi;
 using NAudio.Wave;
 using Ongaku.Data;
 using Ongaku.IO;
@@ -27,6 +28,7 @@ namespace briraTix.Tests
 		private readonly string dir = Directory.CreateTempSubdirectory("player-tests").FullName;
 		private readonly GameObject prefabs = new GameObject("Prefabs");
 		private readonly List<PlaybackEvents.Events> events = new List<PlaybackEvents.Events>();
+		private readonly Dictionary<PlaybackEvents.Events, object> values = new Dictionary<PlaybackEvents.Events, object>();
 
 		public PlayerTests()
 		{
@@ -45,7 +47,11 @@ namespace briraTix.Tests
 			Directory.Delete(dir, true);
 		}
 
-		private void OnEvent(PlaybackEvents.Events type, object value) => events.Add(type);
+		private void OnEvent(PlaybackEvents.Events type, object value)
+		{
+			events.Add(type);
+			values[type] = value;
+		}
 
 		private static Sprite Blank() => Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), Vector2.zero);
 
@@ -185,10 +191,13 @@ namespace briraTix.Tests
 			return karaoke;
 		}
 
+		private const string Lead = "{\"channels\":[{\"channel\":1,\"label\":\"Lead\",\"notation\":\"Keys\"}]}";
+
 		private string Song() => Package(
 			Text("info.json", "{\"artist\":\"Singer\",\"songName\":\"Test\",\"year\":\"1999\"}"),
-			Text("song.json", "{\"channels\":[{\"channel\":1,\"label\":\"Lead\",\"notation\":\"Keys\"}]}"),
+			Text("song.json", Lead),
 			("song.mid", Midi(60, 62, 64, 65, 67, 69, 71, 72)),
+			Text("lyrics.csv", "\n\nla,la"),
 			Text("readme.txt", "Read me"));
 
 		private static SongPackagePlayer Loaded(SongPackagePlayer player, SongPackage package)
@@ -200,6 +209,23 @@ namespace briraTix.Tests
 		}
 
 		private static byte[] Midi(params int[] notes) => AudioTests.Midi(false, notes);
+
+		/// <summary>
+		/// One middle C a beat at the given tempo, with time signatures as (tick, numerator, denominator as a power of two).
+		/// </summary>
+		private static byte[] Meters(int bpm, int beats, params (int tick, int numerator, int denominator)[] meters)
+		{
+			var midi = new MidiFile(new MemoryStream(Midi(Enumerable.Repeat(60, beats).ToArray())), false);
+			midi.Events[0].Add(new TempoEvent(60000000 / bpm, 0));
+			foreach (var (tick, numerator, denominator) in meters)
+			{
+				midi.Events[0].Add(new TimeSignatureEvent(tick, numerator, denominator, 24, 8));
+			}
+			midi.Events.PrepareForExport();
+			var stream = new MemoryStream();
+			MidiFile.Export(stream, midi.Events);
+			return stream.ToArray();
+		}
 
 		private string Package(params (string name, byte[] data)[] entries) => AudioTests.Zip(Path.Combine(dir, Guid.NewGuid() + ".zip"), entries);
 
@@ -222,6 +248,8 @@ namespace briraTix.Tests
 			controller.DalnodexPlayer.Processed += () => processed++;
 
 			Assert.NotNull(controller.MusicView.Notation);
+			Assert.Empty(controller.MusicView.Notation.GetLyrics(-1, 1, 0));
+			Assert.Equal(new[] { "la", "la" }, controller.MusicView.Notation.GetLyrics(-1, 1, 2).Select(l => l.Text));
 			Assert.Equal("Read me", controller.ReadmeText);
 			Assert.Contains(PlaybackEvents.Events.SongLoaded, events);
 			player.View.OnPlayButtonPressed();
@@ -252,6 +280,7 @@ namespace briraTix.Tests
 			var second = Get<System.Collections.IList>(musicView, "measures")[1] as Component_MusicView.Viewer.IMusicViewMeasure;
 			musicView.OnPointerClick(new UnityEngine.EventSystems.PointerEventData(null) { position = new Vector2((second.X + second.Width / 2) * musicView.Zoom, 0) });
 			Assert.InRange(dalnodex.CurrentPosition, 2.2f, 2.8f);
+			Assert.Equal(2, values[PlaybackEvents.Events.Seek]);
 
 			view.OnLoopButtonPressed();
 			Assert.True(dalnodex.IsLooping);
@@ -274,6 +303,10 @@ namespace briraTix.Tests
 			view.OnTransposeButtonPressed(true);
 			Assert.Equal(1, dalnodex.Transpose);
 			Assert.Equal("1", Get<Text>(view, "transposeLabel").text);
+			view.SetNotationTranspose(true);
+			view.Close();
+			view.Open();
+			Assert.Equal(1, Get<int>(musicView, "transpose"));
 
 			var metronome = dalnodex.Metronome;
 			view.OnMetronomeButtonPressed();
@@ -289,6 +322,16 @@ namespace briraTix.Tests
 			Assert.True(player.Escape());
 			Assert.True(view.gameObject.activeSelf);
 			Assert.Equal("TrueFalse", hook);
+		}
+
+		[Fact]
+		public void CountInAfterAMeterChangeCountsTheMeterAtThePlayhead()
+		{
+			var player = Loaded(Player(), Open(Package(Text("song.json", Lead), ("song.mid", Meters(120, 16, (0, 4, 2), (1920, 6, 3))))));
+			player.Controller.DalnodexPlayer.Seek(2880);
+			player.View.OnPlayButtonPressed();
+
+			Assert.Equal("6", Get<Text>(Get<Countdown>(player.View, "countdown"), "label").text);
 		}
 
 		[Fact]
@@ -317,7 +360,7 @@ namespace briraTix.Tests
 		public void KaraokeRecordsATakeShowsItInTheTracksAndSavesItAsWave()
 		{
 			Environment.SetEnvironmentVariable("UNITY_MICROPHONE", "Test microphone");
-			var player = Loaded(Player(), Open(Song()));
+			var player = Loaded(Player(), Open(Package(Text("song.json", Lead), ("song.mid", Meters(76, 5, (0, 3, 2))))));
 			var mixer = player.Controller.AudioPlayer.Mixer;
 			string shared = null;
 			player.Share += path => shared = path;
@@ -332,6 +375,7 @@ namespace briraTix.Tests
 			using (var reader = new WaveFileReader(shared))
 			{
 				Assert.Equal(2, reader.WaveFormat.Channels);
+				Assert.Equal(0, reader.Length % reader.WaveFormat.BlockAlign);
 				Assert.Equal(mixer.Duration, reader.TotalTime.TotalSeconds, 1);
 			}
 			Assert.Contains(PlaybackEvents.Events.KaraokeShare, events);

@@ -39,7 +39,7 @@ namespace Component_Ongaku {
                     var duration = songPlayer.Song.Timing.CalculateDuration(songPlayer.Clock.Speed);
                     // The count is in interleaved stereo shorts, for example 2.5 s at 44100 Hz
                     // gives 220500.
-                    var sampleCount = (int) (duration * sampleRate * 2);
+                    var sampleCount = (int) (duration * sampleRate) * 2;
                     var numBytes = sampleCount * sizeof(short);
                     var shortArray = new ByteShortArray(numBytes);
                     MemoryDebug.PrintAudioBufferInfo("SongPlayer render", shortArray.ShortsLength, 2, sampleRate,
@@ -75,7 +75,7 @@ namespace Component_Ongaku {
             new Thread(() => {
                 // Throws if the mixer has no layers. Layer 0's duration sets the render length.
                 var duration = newMixer.Layers[0].AudioData.Duration;
-                var sampleCount = (int) (duration * sampleRate * 2);
+                var sampleCount = (int) (duration * sampleRate) * 2;
                 var numBytes = sampleCount * sizeof(short);
                 var shortArray = new ByteShortArray(numBytes);
                 MemoryDebug.PrintAudioBufferInfo("AudioMixer render", shortArray.ShortsLength, 2, sampleRate, 16);

@@ -176,6 +176,7 @@ namespace Component_DorderiaPlayer
             this.PlaybackStop();
             base.gameObject.SetActive(false);
             notationTransposeOffset = 0;
+            this.controller.MusicView.SetTranspose(this.controller.DalnodexPlayer.Transpose);
         }
 
         public void CloseWithoutStop()
@@ -449,6 +450,7 @@ namespace Component_DorderiaPlayer
             base.gameObject.SetActive(true);
             this.UpdatePlayButton();
             notationTransposeOffset = 0;
+            this.controller.MusicView.SetTranspose(this.controller.DalnodexPlayer.Transpose);
         }
 
         public void ResumeAutoScroll()
@@ -618,9 +620,9 @@ namespace Component_DorderiaPlayer
                 // The play button is hidden during the count-in so it cannot be pressed again. The
                 // completion callback brings it back before starting playback.
                 this.playButton.gameObject.SetActive(false);
-                // The time signature comes from the start of the song, but the tempo from the
-                // current tick. A count-in from mid-song therefore uses the local tempo.
-                Component_MusicView.Songs.TimeSignature timeSignature = this.controller.MusicView.Notation.Song.GetTimeSignatureAt(0L);
+                // The time signature and the tempo both come from the current tick, so a count-in
+                // from mid-song uses the local meter and tempo.
+                Component_MusicView.Songs.TimeSignature timeSignature = this.controller.MusicView.Notation.Song.GetTimeSignatureAt(this.controller.DalnodexPlayer.CurrentTick);
                 int number = timeSignature.Numerator;
                 int number2 = timeSignature.Denominator;
                 float num2 = this.controller.MusicView.Notation.Song.GetTempoAt(this.controller.DalnodexPlayer.CurrentTick);

@@ -167,9 +167,9 @@ namespace Component_MusicView.Viewer
                 return;
             }
 
-            OnTapped?.Invoke();
             if (isLoopingMeasure)
             {
+                OnTapped?.Invoke();
                 loopStart = Mathf.Min(loopStart, index + 1);
                 loopEnd = Mathf.Max(loopEnd, index + 1);
                 RaiseLoop();
@@ -179,6 +179,7 @@ namespace Component_MusicView.Viewer
             var songMeasure = Notation.Song.Measures[index];
             var displacement = measures[index].GetDisplacementInMeasure(point.x - measures[index].X);
             Seek?.Invoke(songMeasure.StartTick + (long)(displacement * (songMeasure.EndTick - songMeasure.StartTick + 1)));
+            OnTapped?.Invoke();
         }
 
         public void ResumeAutoScroll()

@@ -72,7 +72,7 @@ namespace Ongaku.Data
                 return;
             }
 
-            csv = csv.Trim();
+            csv = csv.TrimEnd();
 
             if(string.IsNullOrEmpty(csv))
             {

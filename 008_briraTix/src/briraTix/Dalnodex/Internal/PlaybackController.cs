@@ -19,7 +19,8 @@ namespace briraTix.Dalnodex.Internal
 {
     /// <summary>
     /// The app's side of playback: reads a stored song file back and opens it in the PlaybackPanel's player, also when
-    /// the song last asked for has finished downloading; fetches the instruments the player lacks from the server.
+    /// the song last asked for has finished downloading, or else closes the screen and shows why; fetches the instruments the
+    /// player lacks from the server.
     /// </summary>
     public class PlaybackController : BaseController, IEventListener<OnSendTabFromServerFinished>
     {
@@ -61,9 +62,18 @@ namespace briraTix.Dalnodex.Internal
 
         public void HandleEvent(OnSendTabFromServerFinished message)
         {
-            if (message.Success && message.UserSong == lastRequestedSong)
+            if (message.UserSong != lastRequestedSong)
+            {
+                return;
+            }
+            if (message.Success)
             {
                 LoadSong(message.UserSong);
+            }
+            else
+            {
+                GuiManager.Instance.ActivateExclusivePanel(PanelType.MainPanel, PanelType.MenuPanel);
+                PostEvent(new OnSendDisplayableMessage { TheMessage = message.Message });
             }
         }
 

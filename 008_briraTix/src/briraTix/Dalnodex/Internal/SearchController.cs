@@ -23,7 +23,7 @@ namespace briraTix.Dalnodex.Internal
 
             // The encrypted path is not put on the event. Only the decrypted path is passed on,
             // and it is null when the file was already stored locally.
-            StartSongDownload(p_userProfile, p_userSong, (bool completed, string MidiFilePathEncrypted, string MidiFilePathDecrypted) =>
+            StartSongDownload(p_userProfile, p_userSong, (bool completed, string MidiFilePathEncrypted, string MidiFilePathDecrypted, DisplayableMessage error) =>
             {
                 MonoBehaviourSingleton<Blocker>.Instance.Hide();
 
@@ -32,6 +32,7 @@ namespace briraTix.Dalnodex.Internal
                     Success = completed,
                     UserSong = p_userSong,
                     DecryptedMidiFilePath = MidiFilePathDecrypted,
+                    Message = error,
                 };
 
                 PostEvent(storeEvent);
@@ -40,10 +41,10 @@ namespace briraTix.Dalnodex.Internal
 
         /// <summary>
         /// Resolves the song's MIDI URL, then downloads the file only if no local copy exists. The
-        /// callback gets (completed, encrypted path, decrypted path) and is optional; every branch
+        /// callback gets (completed, encrypted path, decrypted path, message) and is optional; every branch
         /// checks it for null before calling it.
         /// </summary>
-        public void StartSongDownload(UserProfile p_userProfile, UserSong p_userSong, System.Action<bool, string, string> p_onTabPurchaseComplete = null)
+        public void StartSongDownload(UserProfile p_userProfile, UserSong p_userSong, System.Action<bool, string, string, DisplayableMessage> p_onTabPurchaseComplete = null)
         {
             DataManager.Instance.GetMidiURL(p_userProfile, p_userSong, (DisplayableMessage Error, string URL, DateTime transactionTime) =>
            {
@@ -77,14 +78,14 @@ namespace briraTix.Dalnodex.Internal
 
                                if (p_onTabPurchaseComplete != null)
                                {
-                                   p_onTabPurchaseComplete(true, MIDI_Path_Encrypted, MIDI_Path_Decrypted);
+                                   p_onTabPurchaseComplete(true, MIDI_Path_Encrypted, MIDI_Path_Decrypted, downloadMIDIsuccess);
                                }
                            }
                            else
                            {
                                if (p_onTabPurchaseComplete != null)
                                {
-                                   p_onTabPurchaseComplete(false, null, null);
+                                   p_onTabPurchaseComplete(false, null, null, downloadMIDIsuccess);
                                }
 
                                MonoBehaviourSingleton<Blocker>.Instance.Hide();
@@ -97,7 +98,7 @@ namespace briraTix.Dalnodex.Internal
                        {
                            // For a cached file the stored path goes in the encrypted slot, and the
                            // decrypted path is null.
-                           p_onTabPurchaseComplete(true, p_userSong.LocalFilePath, null);
+                           p_onTabPurchaseComplete(true, p_userSong.LocalFilePath, null, Error);
                        }
                    }
                }
@@ -107,7 +108,7 @@ namespace briraTix.Dalnodex.Internal
                    // null.
                    if (p_onTabPurchaseComplete != null)
                    {
-                       p_onTabPurchaseComplete(false, null, null);
+                       p_onTabPurchaseComplete(false, null, null, Error);
                    }
                }
            });

@@ -1,3 +1,4 @@
+using briraTix.Dalnodex.Enum;
 using briraTix.Dalnodex.Models;
 
 namespace briraTix.Dalnodex.Events.Models
@@ -7,5 +8,6 @@ namespace briraTix.Dalnodex.Events.Models
 		public bool Success;
 		public UserSong UserSong;
 		public string DecryptedMidiFilePath;
+		public DisplayableMessage Message;
 	}
 }
