@@ -304,5 +304,13 @@ namespace briraTix.Tests
 			Assert.Equal(2, lines.Count(l => Mathf.Approximately(l.Start.y, lines.Min(m => m.Start.y))));
 			Assert.Equal(2, view.Measures[1].VectorCanvas.Items.OfType<SlideView>().Count());
 		}
+
+		[Fact]
+		public void AClefLateInTheFirstMeasureFollowsATrebleClef()
+		{
+			var view = Load(Part("", "", Note("C5", "half", 32) + "<attributes><clef><sign>F</sign><line>4</line></clef></attributes>" + Note("C3", "half", 32)), ScoreView.LayoutMode.Horizontal);
+
+			Assert.Equal(new[] { ClefSign.G, ClefSign.F }, new[] { 0, 32 }.Select(t => view.ScoreData.Clefs.Get(0, 0, t).Sign));
+		}
 	}
 }

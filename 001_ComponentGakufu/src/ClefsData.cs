@@ -66,11 +66,11 @@ namespace Component_Gakufu
                     {
                         // A clef change later in the measure leaves tick 0 empty, so the previous
                         // measure's last clef is added at tick 0. In the first measure
-                        // previousClefs is null, which throws here.
+                        // the default clef is added instead.
                         Clef clef = thisClefs[i].Get(0);
                         if (clef == null)
                         {
-                            Clef previousClef = previousClefs[i].Last();
+                            Clef previousClef = previousClefs != null ? previousClefs[i].Last() : DefaultClef;
                             if (previousClef != null)
                             {
                                 thisClefs[i].Add(previousClef, 0);
