@@ -312,5 +312,14 @@ namespace briraTix.Tests
 
 			Assert.Equal(new[] { ClefSign.G, ClefSign.F }, new[] { 0, 32 }.Select(t => view.ScoreData.Clefs.Get(0, 0, t).Sign));
 		}
+
+		[Fact]
+		public void AFlaggedGraceNoteKeepsClearOfItsMainNote()
+		{
+			var view = Load(Part(Treble, "", "<note><grace/><pitch><step>D</step><octave>5</octave></pitch><voice>1</voice><type>eighth</type><stem>up</stem></note>" + Note("C5", "whole", 64)), ScoreView.LayoutMode.Horizontal);
+			var staff = view.Measures[0].Columns[0].Staves.Single();
+
+			Assert.True(staff.Notes[0].Left - staff.Items.OfType<NoteView>().Single(n => n.IsGrace).Right >= 20);
+		}
 	}
 }

@@ -92,7 +92,7 @@ namespace Component_Gakufu
                 // flag clears the main note.
                 if (firstNote.Direction == NoteDirection.Up && firstNote.HasFlag)
                 {
-                    x += 20f;
+                    x -= 20f;
                 }
 
                 for (var i = notes.Count - 1; i >= 0; i--)
