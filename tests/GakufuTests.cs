@@ -321,5 +321,13 @@ namespace briraTix.Tests
 
 			Assert.True(staff.Notes[0].Left - staff.Items.OfType<NoteView>().Single(n => n.IsGrace).Right >= 20);
 		}
+
+		[Fact]
+		public void AClosingRepeatStaysOnTheLastMeasure()
+		{
+			var view = Load(Part(Treble, "", Note("C5", "whole", 64) + "<barline location=\"right\"><bar-style>light-heavy</bar-style><repeat direction=\"backward\"/></barline>"), ScoreView.LayoutMode.Horizontal);
+
+			Assert.True(view.Measures[0].RightBarline.HasDots);
+		}
 	}
 }

@@ -114,8 +114,12 @@ namespace Component_Gakufu
 
 		private void EnsureFinalBarline()
 		{
-			// Always overrides the last right barline with a light-heavy final bar, even a repeat.
-			Measures[Measures.Count - 1].Barlines.Right = new Barline(BarStyle.LightHeavy, RightLeftMiddle.Right);
+			// Adds a light-heavy final bar only when the last measure has no right barline.
+			var lastBarlines = Measures[Measures.Count - 1].Barlines;
+			if (lastBarlines.Right == null)
+			{
+				lastBarlines.Right = new Barline(BarStyle.LightHeavy, RightLeftMiddle.Right);
+			}
 		}
 	}
 }
