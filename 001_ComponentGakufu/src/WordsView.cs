@@ -36,7 +36,7 @@ namespace Component_Gakufu
         /// </summary>
         public static bool IsWords(string text)
         {
-            if (IsMetricModulation(text))
+            if (text == null || IsMetricModulation(text))
             {
                 return false;
             }
