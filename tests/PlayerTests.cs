@@ -448,5 +448,22 @@ namespace briraTix.Tests
 			Assert.NotEqual(main, worker);
 			Assert.Equal(main, done);
 		}
+
+		[Fact]
+		public void SettingsReopenedWhileClosingCloseAgain()
+		{
+			var view = Player().View;
+			var settings = Get<SettingsPopup>(view, "settingsPopup");
+			var close = new AnimationClip { name = "Close", length = 0.25f };
+			close.AddEvent(new AnimationEvent { functionName = "OnAnimationClosed", time = close.length });
+			settings.GetComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController { animationClips = new[] { close } };
+
+			view.ButtonSettingsPressed();
+			settings.Escape();
+			view.ButtonSettingsPressed();
+			settings.Escape();
+			PlayerLoop.Run(0.5f);
+			Assert.False(settings.gameObject.activeSelf);
+		}
 	}
 }

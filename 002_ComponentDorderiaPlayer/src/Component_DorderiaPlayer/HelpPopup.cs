@@ -48,6 +48,7 @@ namespace Component_DorderiaPlayer
 		public void Show()
 		{
 			Sounds.WindowOpen();
+			isHiding = false;
 			gameObject.SetActive(true);
 			GetComponent<Animator>().Play("Open");
 			PlaybackEvents.Trigger(popupEvent, true);

@@ -64,6 +64,7 @@ namespace Component_DorderiaPlayer
         public void Show()
         {
             Sounds.WindowOpen();
+            this.isHiding = false;
             base.gameObject.SetActive(true);
             base.GetComponent<Animator>().Play("Open");
             this.bodyLabel.text = ((!string.IsNullOrEmpty(this.controller.ReadmeText)) ? this.controller.ReadmeText : EmptyText);

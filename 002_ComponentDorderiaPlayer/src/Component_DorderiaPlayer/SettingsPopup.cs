@@ -115,6 +115,7 @@ namespace Component_DorderiaPlayer
             this.UpdateAutoHideToggle();
             this.UpdateNoteNameModeToggles();
             Sounds.WindowOpen();
+            this.isHiding = false;
             base.gameObject.SetActive(true);
             base.GetComponent<Animator>().Play("Open");
             PlaybackEvents.Trigger(PlaybackEvents.Events.SettingsPopup, true);

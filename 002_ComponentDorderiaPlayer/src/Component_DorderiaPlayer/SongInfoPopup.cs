@@ -127,6 +127,7 @@ namespace Component_DorderiaPlayer
 		public void Show()
 		{
 			Sounds.WindowOpen();
+			isHiding = false;
 			gameObject.SetActive(true);
 			GetComponent<Animator>().Play("Open");
 			PlaybackEvents.Trigger(PlaybackEvents.Events.SongInfoPopup, true);

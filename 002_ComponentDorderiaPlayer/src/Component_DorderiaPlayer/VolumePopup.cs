@@ -145,6 +145,7 @@ namespace Component_DorderiaPlayer
 		public void Show()
 		{
 			Sounds.WindowOpen();
+			this.isHiding = false;
 			this.gameObject.SetActive(true);
 			var animator = GetComponent<Animator>();
 			animator.Play("Open");
