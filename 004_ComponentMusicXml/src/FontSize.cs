@@ -10,7 +10,7 @@ public class FontSize
 		Css = TextEnum<CssFontSize>.TryParse( value );
 		// Exactly one of Css and Size is set; a value that is neither a CSS size name nor a number
 		// throws.
-		Size = Css == null ? float.Parse( value ) : (float?)null;
+		Size = Css == null ? float.Parse( value, System.Globalization.CultureInfo.InvariantCulture ) : (float?)null;
 	}
 }
 }
