@@ -337,5 +337,16 @@ namespace briraTix.Tests
             Assert.InRange(recording.Length, Rate / 2 - 100, Rate / 2 + 100);
             Environment.SetEnvironmentVariable("UNITY_MICROPHONE", null);
         }
+
+        [Fact]
+        public void MicrophoneKeepsATakeThatStoppedAtItsLength()
+        {
+            AudioSettings.outputSampleRate = Rate;
+            Environment.SetEnvironmentVariable("UNITY_MICROPHONE", "Test microphone");
+            Assert.True(DalnodexMicrophone.BeginRecording(1f));
+            PlayerLoop.Run(1.5f);
+            Assert.Equal(Rate, DalnodexMicrophone.EndRecording().Length);
+            Environment.SetEnvironmentVariable("UNITY_MICROPHONE", null);
+        }
     }
 }

@@ -29,7 +29,7 @@ namespace Component_Ongaku {
         }
 
         public static AudioData EndRecording() {
-            if (!Microphone.IsRecording(null)) {
+            if (audioClip == null) {
                 Debug.Log("Not recording");
                 return null;
             }
