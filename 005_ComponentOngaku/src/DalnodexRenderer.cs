@@ -35,6 +35,10 @@ namespace Component_Ongaku {
             // thread.
             progress ??= EmptyProgress;
             songPlayer.LoadSong(song, success1 => {
+                if (!success1) {
+                    callback.Invoke(null);
+                    return;
+                }
                 new Thread(() => {
                     var duration = songPlayer.Song.Timing.CalculateDuration(songPlayer.Clock.Speed);
                     // The count is in interleaved stereo shorts, for example 2.5 s at 44100 Hz
