@@ -19,6 +19,9 @@ namespace Component_Ongaku {
     private readonly Dictionary<BankProgramIndex, string> programPaths =
       new Dictionary<BankProgramIndex, string>();
 
+    private readonly Dictionary<BankProgramIndex, int> programBundleUsers =
+      new Dictionary<BankProgramIndex, int>();
+
     /// <summary>
     /// The directory from which instruments are loaded
     /// </summary>
@@ -151,6 +154,10 @@ namespace Component_Ongaku {
           programBundles[index] = bundle;
         }
 
+        int users;
+        programBundleUsers.TryGetValue(index, out users);
+        programBundleUsers[index] = users + 1;
+
         // Takes the first .txt asset as the instrument definition; if none exists the path is null
         // and loading fails.
         string sfzPath = bundle.GetAllAssetNames().FirstOrDefault(name => name.EndsWith(".txt"));
@@ -159,6 +166,7 @@ namespace Component_Ongaku {
 
         var sfzFile = (sfzTextAssetRequest.asset as TextAsset) as TextAsset;
         if (sfzFile == null) {
+          programBundleUsers[index]--;
           callback(null);
           yield break;
         }
@@ -192,11 +200,17 @@ namespace Component_Ongaku {
           yield return new WaitForSeconds(0.25f);
         }
 
-        Debug.Log($"Unloading asset bundle at: {path}");
-        // The bundle is unloaded only after all samples are copied into the instrument, because
-        // Unload(true) destroys the loaded assets.
-        programBundles.Remove(index);
-        bundle.Unload(true);
+        // The bundle is unloaded only after all samples are copied into the instrument and no other
+        // load still uses it, because Unload(true) destroys the loaded assets.
+        int remainingUsers = programBundleUsers[index] - 1;
+        if (remainingUsers > 0) {
+          programBundleUsers[index] = remainingUsers;
+        } else {
+          Debug.Log($"Unloading asset bundle at: {path}");
+          programBundleUsers.Remove(index);
+          programBundles.Remove(index);
+          bundle.Unload(true);
+        }
         bundle = null;
         GC.Collect();
 
