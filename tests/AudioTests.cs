@@ -348,5 +348,20 @@ namespace briraTix.Tests
             Assert.Equal(Rate, DalnodexMicrophone.EndRecording().Length);
             Environment.SetEnvironmentVariable("UNITY_MICROPHONE", null);
         }
+
+        [Fact]
+        public void MutingATrackReleasesItsSoundingNotes()
+        {
+            var synth = LoadedPlayer(Song.FromData(Midi(false, 60))).Synth;
+            synth.NoteOn(1, 60, 100);
+            synth.SetTrackMute(1, true);
+            synth.NoteOff(1, 60);
+            synth.SetTrackMute(1, false);
+            var buffer = new float[Rate / 5];
+            synth.AudioEngine.Process(buffer);
+            Array.Clear(buffer);
+            synth.AudioEngine.Process(buffer);
+            Assert.Equal(0f, Peak(buffer));
+        }
     }
 }

@@ -240,8 +240,8 @@ namespace Component_SongPlayer
 
         public void NoteOff(int channel, int note, int offset = 0)
         {
-            // Note-offs are dropped on muted tracks as well, so muting while a note sounds leaves
-            // it held until AllNotesOff or Reset.
+            // Note-offs are dropped on muted tracks as well; SetTrackMute releases the notes still
+            // sounding on a track when it is muted.
             if (this.tracks[channel].mute)
             {
                 return;
@@ -416,6 +416,16 @@ namespace Component_SongPlayer
 
         public void SetTrackMute(int track, bool value)
         {
+            if (value && !this.tracks[track].mute)
+            {
+                for (int i = 0; i < this.voices.Length; i++)
+                {
+                    if (this.voices[i].IsActive && this.voices[i].Channel == track)
+                    {
+                        this.voices[i].NoteOff(0);
+                    }
+                }
+            }
             this.tracks[track].mute = value;
         }
 
