@@ -89,7 +89,7 @@ namespace Component_Vector
 
         internal void RenderRectangle(Vector2 position, Vector2 size, Vector2 anchor, float? rotation = null, Color32? colorOverride = null)
         {
-            VectorRenderer.DrawSprite(vertexHelper, white, position, size, anchor, rotation, (colorOverride == null) ? color : colorOverride.Value);
+            VectorRenderer.DrawSprite(vertexHelper, white, position, size, anchor, rotation, (colorOverride == null) ? Color : colorOverride.Value);
         }
 
         internal void RenderSprite(Sprite sprite, Vector2 position, Vector2 size, Vector2 anchor, float? rotation = null, Color32? colorOverride = null)
