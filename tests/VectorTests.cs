@@ -23,5 +23,17 @@ namespace briraTix.Tests
 			canvas.mesh.PopulateUIVertex(ref vertex, 0);
 			Assert.Equal(new Color32(0, 0, 0, 255), vertex.color);
 		}
+
+		[Fact]
+		public void AlignLeftKeepsTheGroupsBoundsOnItsItems()
+		{
+			var group = new VectorGroup { Position = new Vector2(100, 100) };
+			group.Items.Add(new VectorSprite(Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), new Vector2(0.5f, 0.5f)), new Vector2(10, -20)));
+			group.SizeToFit();
+			group.AlignLeft();
+
+			Assert.Equal(new Vector2(108, 78), new Vector2(group.Left, group.Top));
+			Assert.Equal(new Vector2(group.Left, group.Top), group.Position + new Vector2(group.Items[0].Left, group.Items[0].Top));
+		}
 	}
 }

@@ -29,7 +29,8 @@ namespace Component_Vector
                 }
             }
 
-            Offset = Vector2.zero;
+            Position.x -= Offset.x;
+            Offset = new Vector2(0f, Offset.y);
         }
 
         public override void Render(VectorCanvas canvas, Vector2 parentPosition)
