@@ -575,20 +575,28 @@ namespace Albeza.DataGateway
                                     Dictionary<string, string> dict = new Dictionary<string, string>();
 
                                     // For each reader row, every select's keys go into one
-                                    // dictionary, and that same dictionary is added once per
-                                    // select.
+                                    // dictionary, and that dictionary is added once per row.
+                                    int keyCount = 0;
                                     for (int i = 0; i < p_sqliteSelects.listSqliteSelects.Count; i++)
                                     {
                                         SqliteSelect sqliteSelect = p_sqliteSelects.listSqliteSelects[i];
 
                                         for (int j = 0; j < sqliteSelect.listSelectKeys.Count; j++)
                                         {
-                                            string data = reader.GetString(i);
-                                            dict.Add(sqliteSelect.listSelectKeys[i].keys[j], data);
+                                            if (sqliteSelect.listSelectKeys[j].keys == null)
+                                            {
+                                                continue;
+                                            }
+                                            for (int k = 0; k < sqliteSelect.listSelectKeys[j].keys.Length; k++)
+                                            {
+                                                string data = reader.GetValue(keyCount).ToString();
+                                                dict.Add(sqliteSelect.listSelectKeys[j].keys[k], data);
+                                                keyCount++;
+                                            }
                                         }
-
-                                        list.Add(dict);
                                     }
+
+                                    list.Add(dict);
                                 }
                             }
                         }
