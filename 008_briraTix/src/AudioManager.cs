@@ -36,6 +36,8 @@ public class AudioManager : MonoBehaviour
     [SerializeField]
     AudioSource songSource;
 
+    bool fadingOut;
+
     /// <summary>
     /// Plays a one shot audio clip (SFX) through the attached SFX audio source.
     /// </summary>
@@ -141,6 +143,7 @@ public class AudioManager : MonoBehaviour
     /// </summary>
     IEnumerator FadeOutCoroutine(Action callback)
     {
+        fadingOut = true;
         while (songSource.volume > 0.01f)
         {
             float newVolume = Mathf.Max(songSource.volume - Time.deltaTime / 1f, 0);
@@ -149,6 +152,7 @@ public class AudioManager : MonoBehaviour
             yield return null;
         }
 
+        fadingOut = false;
         songSource.Stop();
         songSource.clip = null;
 
@@ -189,12 +193,13 @@ public class AudioManager : MonoBehaviour
         AudioClip clip = GetClip(sound, out volume);
         if (clip != null)
         {
-            // Asking again for the song already loaded leaves it playing unless restart is set.
-            if (restart || songSource.clip != clip)
+            // Asking again for the song already loaded leaves it playing unless restart is set or it is fading out.
+            if (restart || songSource.clip != clip || fadingOut)
             {
                 // Stops a running fade so it cannot keep lowering the volume of the new song or
                 // clear its clip.
                 StopAllCoroutines();
+                fadingOut = false;
 
                 songSource.Stop();
                 songSource.volume = volume;
@@ -209,6 +214,7 @@ public class AudioManager : MonoBehaviour
     {
         // Cancels an earlier fade so only one coroutine ever changes songSource.
         StopAllCoroutines();
+        fadingOut = false;
 
         if (fadeout)
         {
