@@ -43,11 +43,11 @@ namespace Component_VideoPlayer
       pauseButton.onClick.AddListener(HandlePauseButton);
       closeButton.onClick.AddListener(HandleCloseButton);
 
-      // Passes the delegates attached at this moment, so handlers subscribed to this controller
-      // after Awake never receive slider events.
-      slider.OnSliderChanged += OnSliderChanged;
-      slider.OnSliderDown += OnSliderDown;
-      slider.OnSliderUp += OnSliderUp;
+      // Forwards at invoke time, so handlers subscribed to this controller
+      // after Awake also receive slider events.
+      slider.OnSliderChanged += value => OnSliderChanged?.Invoke(value);
+      slider.OnSliderDown += value => OnSliderDown?.Invoke(value);
+      slider.OnSliderUp += value => OnSliderUp?.Invoke(value);
     }
 
     private void Update()
