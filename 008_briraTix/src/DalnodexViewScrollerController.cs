@@ -89,7 +89,8 @@ public class DalnodexViewScrollerController : MonoBehaviour, IEnhancedScrollerDe
 		// The delegate is set again here because SetCurrentListOfData may be called before Start.
 		scroller.Delegate = this;
 		scroller.cellViewWillRecycle = CellWillRecycle;
-		CurrentDisplayObjects.Clear();
+		if (updateMode == UpdateMode.LOAD)
+			CurrentDisplayObjects.Clear();
 		listOfCurrentDisplayDatas = listObjectData;
 
 		float currentPosition = 0;
