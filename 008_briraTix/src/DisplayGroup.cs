@@ -105,9 +105,8 @@ public class DisplayGroup : IDisplayData
         StartNumberOfObjectsToShow = numberOfItemsToShow;
         OnDownloadData = downloadAction;
         ParentRegion = displayRegionType;
-        // The textDisplayedWhenEmpty argument is not stored here; the field is always reset to
-        // null.
-        TextDisplayedWhenEmpty = null;
+        // The textDisplayedWhenEmpty argument is stored as the text shown when the group is empty.
+        TextDisplayedWhenEmpty = textDisplayedWhenEmpty;
         DisplayGroupInternetMode = internetMode;
 
         // Offline-mode groups start disabled.
