@@ -186,10 +186,10 @@ public static class DisplayObjectCreator
 				displayObject = PoolManager.instance.Spawn(PoolManager.PoolType.USER_SONG_DISPLAY).GetComponent<DisplayObject>();
               break; 
 
-			// Always spawns the small song prefab, while GetPrefab can pick the large one for the
-			// same data.
+			// Spawns the same song prefab, small or large, that GetPrefab picks for the same data.
 			case DisplayObjectType.SONG_INFO:
-				displayObject = PoolManager.instance.Spawn(PoolManager.PoolType.SONG_INFO_DISPLAY).GetComponent<DisplayObject>();
+				PoolManager.PoolType songPoolType = (displayData as SongInfo).ShouldDisplayLarge ? PoolManager.PoolType.SONG_INFO_DISPLAY_LARGE : PoolManager.PoolType.SONG_INFO_DISPLAY;
+				displayObject = PoolManager.instance.Spawn(songPoolType).GetComponent<DisplayObject>();
 				break;
 
             case DisplayObjectType.VIDEO_DISPLAY:
@@ -228,8 +228,7 @@ public static class DisplayObjectCreator
 				displayObject = PoolManager.instance.Spawn(PoolManager.PoolType.TOPIC_DISPLAY_BUTTON).GetComponent<DisplayObject>();
 				break;
 
-            // Only the axis decides which header is spawned here, so a large horizontal header is
-            // spawned from the small pool.
+            // The axis and, for horizontal headers, the size decide which header is spawned here.
             case DisplayObjectType.HEADER:
                 HeaderDisplayGroup headerGroup = displayData as HeaderDisplayGroup;
                 if (headerGroup.IsGenreGroup)
@@ -242,7 +241,8 @@ public static class DisplayObjectCreator
 
                     if (axis == HeaderDisplayGroup.AxisType.HORIZONTAL)
                     {
-                        displayObject = PoolManager.instance.Spawn(PoolManager.PoolType.HORIZONTAL_HEADER_DISPLAY).GetComponent<DisplayObject>();
+                        PoolManager.PoolType headerPoolType = headerGroup.DisplaySizeType == HeaderDisplayGroup.SizeType.SMALL ? PoolManager.PoolType.HORIZONTAL_HEADER_DISPLAY : PoolManager.PoolType.HORIZONTAL_HEADER_DISPLAY_LARGE;
+                        displayObject = PoolManager.instance.Spawn(headerPoolType).GetComponent<DisplayObject>();
                     }
                     else
                     {

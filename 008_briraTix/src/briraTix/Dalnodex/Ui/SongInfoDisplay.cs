@@ -8,8 +8,8 @@ using briraTix.Dalnodex.Enum;
 namespace briraTix.Dalnodex.Ui
 {
     /// <summary>
-    /// Row for a single song, taken from and returned to the SONG_INFO_DISPLAY pool, so every field
-    /// set in Configurate must be reset or overwritten on reuse.
+    /// Row for a single song, taken from and returned to the SONG_INFO_DISPLAY pool or its large
+    /// variant, so every field set in Configurate must be reset or overwritten on reuse.
     /// </summary>
     public class SongInfoDisplay : DisplayObject
     {
@@ -32,9 +32,12 @@ namespace briraTix.Dalnodex.Ui
         #region INITIALISATION
         public override void Recycle()
         {
+            // Read before base.Recycle clears the song, so a large row goes back to the large pool
+            // it was spawned from.
+            PoolManager.PoolType poolType = currentSongInfo != null && currentSongInfo.ShouldDisplayLarge ? PoolManager.PoolType.SONG_INFO_DISPLAY_LARGE : PoolManager.PoolType.SONG_INFO_DISPLAY;
             base.Recycle();
 
-            PoolManager.instance.Recycle(PoolManager.PoolType.SONG_INFO_DISPLAY, this.gameObject);
+            PoolManager.instance.Recycle(poolType, this.gameObject);
         }
 
         public override void ClearData()
