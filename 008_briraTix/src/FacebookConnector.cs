@@ -177,7 +177,7 @@ public class FacebookConnector : HttpConnector {
             if (!p_getResult.isError) {                
                 __userCodeRequestResult = JsonToUserCodeRequestResult(p_getResult.rawResult);   
             }
-            // While offline, Get starts no request, so this callback never runs.
+            // While offline, Get starts no request and reports an error, so this callback gets null.
             if (p_getUserCodeResultCallback != null) {
                 p_getUserCodeResultCallback(__userCodeRequestResult);
             }   

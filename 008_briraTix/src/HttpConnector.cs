@@ -65,18 +65,19 @@ public class HttpConnector : MonoBehaviour {
     }		
 
     public static HttpRequestResult UnityWebRequestToHttpRequest(UnityWebRequest p_unityWebRequest  ) {
-        // The response code is never passed here, so responseCode is always 200. isError reflects
-        // only network errors, so an HTTP 4xx or 5xx still arrives with isError false.
-        return new HttpRequestResult(p_unityWebRequest.isNetworkError, p_unityWebRequest.error, p_unityWebRequest.downloadHandler.text);
+        // The response code is passed through. isError reflects network errors and HTTP 4xx or 5xx
+        // statuses.
+        return new HttpRequestResult(p_unityWebRequest.isNetworkError || p_unityWebRequest.isHttpError, p_unityWebRequest.error, p_unityWebRequest.downloadHandler.text, p_unityWebRequest.responseCode);
     }
 
 	protected void Get(string p_url, System.Action<HttpRequestResult> p_callbackFinish) {
-		// While offline, no coroutine starts and the callback is never called, so callers waiting
-		// on it get no result.
+		// While offline, no coroutine starts and the callback is called at once with an error
+		// result.
 		if (CheckInternetConnection ()) {
 			StartCoroutine (HandlerGet (p_url, p_callbackFinish));
 		} else {
 			Debug.Log ("Error: No internet connection available!");
+			if (p_callbackFinish != null) p_callbackFinish(new HttpRequestResult(true, "No internet connection available", string.Empty, 0));
 		}
 	}		
 
@@ -85,6 +86,7 @@ public class HttpConnector : MonoBehaviour {
             StartCoroutine(HandlerPost(p_url, p_postData, p_callbackFinish));
         } else {
             Debug.Log("Error: No internet connection available!");
+            if (p_callbackFinish != null) p_callbackFinish(new HttpRequestResult(true, "No internet connection available", string.Empty, 0));
         }
     }
 
@@ -94,6 +96,7 @@ public class HttpConnector : MonoBehaviour {
             StartCoroutine(HandlePut(p_url, p_bodyData, p_callbackFinish));
         } else {
             Debug.Log("Error: No internet connection available!");
+            if (p_callbackFinish != null) p_callbackFinish(new HttpRequestResult(true, "No internet connection available", string.Empty, 0));
         }
     }
     protected void Delete(string p_url, System.Action<HttpRequestResult> p_callbackFinish) {
@@ -101,6 +104,7 @@ public class HttpConnector : MonoBehaviour {
             StartCoroutine(HandleDelete(p_url, p_callbackFinish));
         } else {
             Debug.Log("Error: No internet connection available!");
+            if (p_callbackFinish != null) p_callbackFinish(new HttpRequestResult(true, "No internet connection available", string.Empty, 0));
         }
     }	
 

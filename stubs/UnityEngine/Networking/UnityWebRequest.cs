@@ -37,6 +37,7 @@ namespace UnityEngine.Networking
 		public DownloadHandler downloadHandler { get; set; }
 		public bool isDone { get { return m_Done; } }
 		public bool isNetworkError { get { return m_Done && m_NetworkError; } }
+		public bool isHttpError { get { return m_Done && responseCode >= 400; } }
 		public string error { get; private set; }
 		public long responseCode { get; private set; }
 
