@@ -47,6 +47,7 @@ public class ImageDisplayComponent : MonoBehaviour
     private void Clear()
     {
         loadingState = ImageLoadingState.NOT_LOADED;
+        currentURL = null;
 
         thumbnail.texture = null; noThumbnail.enabled = true;
         thumbnail.enabled = false;
