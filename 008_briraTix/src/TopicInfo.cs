@@ -107,6 +107,7 @@ public class TopicInfo : MonoBehaviour
         var r = 0f;
         var g = 0f;
         var b = 0f;
+        var anyReachable = listOfColors.Any(c => IsChannelReachable(c.r) || IsChannelReachable(c.g) || IsChannelReachable(c.b));
         
         while (!success)
         {
@@ -115,7 +116,7 @@ public class TopicInfo : MonoBehaviour
             g = Random.Range(1f, 256f);
             b = Random.Range(1f, 256f);
 
-            if (listOfColors.Count > 0)
+            if (listOfColors.Count > 0 && anyReachable)
             {
                 // Succeeds as soon as any one stored colour differs enough, so the new colour need
                 // not differ from every stored colour.
@@ -149,5 +150,10 @@ public class TopicInfo : MonoBehaviour
         }
         
         return new Color32((byte) r,(byte) g,(byte) b,255);
+    }
+
+    private static bool IsChannelReachable(byte channel)
+    {
+        return Mathf.Max(channel - 1f, 256f - channel) > MinimunColorDifference;
     }
 }
