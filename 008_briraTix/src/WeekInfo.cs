@@ -13,7 +13,6 @@ public class WeekInfo : MonoBehaviour
     private List<WeekData> weekDataList;
 
     private float totalParentWidth = 420f;
-    private float multiplier = 10f;
 
     private List<GameObject> listPoolObjects = new List<GameObject>();
 
@@ -52,22 +51,21 @@ public class WeekInfo : MonoBehaviour
 
                 if (maxMinutes == day.TotalTimeForTheDay)
                 {
-                    // Bar widths are 10 units per minute on every row; a 6-minute session is 60
-                    // wide.
-                    sliderObject.GetComponent<LayoutElement>().preferredWidth = day.ListOfDaySessionsDuration[i] * multiplier;
+                    // Bar widths scale so the busiest day's sessions fill the full row width.
+                    sliderObject.GetComponent<LayoutElement>().preferredWidth = day.ListOfDaySessionsDuration[i] * totalParentWidth / maxMinutes;
                     totalWidth = totalParentWidth;
                 }
                 else
                 {
                     week.SliderImagesParent.GetComponent<RectTransform>().sizeDelta = new Vector2(totalParentWidth, 16f);
-                    // This computed width only feeds totalWidth, which is then overwritten on the
-                    // parent size below; bar widths still come from the multiplier.
+                    // This computed width sizes the bar and feeds totalWidth, which is then set on
+                    // the parent size below.
                     var parentWidth = week.SliderImagesParent.GetComponent<RectTransform>().rect.width;
                     var porcentage = (day.ListOfDaySessionsDuration[i] * 100) / maxMinutes;
                     var newWidth = (porcentage/100f) * parentWidth;
 
                     totalWidth += newWidth;
-                    sliderObject.GetComponent<LayoutElement>().preferredWidth = day.ListOfDaySessionsDuration[i] * multiplier;
+                    sliderObject.GetComponent<LayoutElement>().preferredWidth = newWidth;
                 }
                 sliderObject.name = dayName;
 
