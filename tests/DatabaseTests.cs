@@ -164,5 +164,18 @@ namespace briraTix.Tests
 			Assert.Equal("Song 42", storedLesson.userLessonSong.SongInfo.SongName);
 			Assert.Empty(dataManager.GetLocalClassesAndLessons(Profile("other@example.com")));
 		}
+
+		[Fact]
+		public void FailedWritesLeaveNoOpenTransactionForLaterWrites()
+		{
+			DataManager dataManager = new DataManager();
+			Assert.Throws<SqliteException>(() => dataManager.tabDataDao.SaveSong(new SongInfo()));
+			dataManager.userProfileDao.SaveProfile(Profile("bea@example.com"));
+			dataManager.userProfileDao.SaveProfile(Profile(null));
+			dataManager.userProfileDao.SaveProfile(Profile());
+
+			LocalConnector.Instance.GetConnection().Close();
+			Assert.Equal(2, new DataManager().GetCountOfAllLocalUserProfilesOnDevice());
+		}
 	}
 }

@@ -66,6 +66,12 @@ namespace briraTix.Dalnodex.DataAccess
                 }
                 finally
                 {
+                    // Disposing a transaction that was neither committed nor rolled back rolls it back.
+                    if (dbTransaction != null)
+                    {
+                        dbTransaction.Dispose ();
+                        dbTransaction = null;
+                    }
                     // This is also disposed by the using block. A second Dispose does no harm on
                     // ADO.NET commands.
                     dbCommand.Dispose ();

@@ -21,9 +21,9 @@ namespace briraTix.Dalnodex.DataAccess
 		public void ForceSetSongsAsLessons(UserProfile userProfile, List<UserSong> lessonSongs, Action callback)
 		{
 			using (dbCommand = dbConnection.CreateCommand())
+			using (dbTransaction = dbConnection.BeginTransaction())
 			{
 				dbCommand.Connection = dbConnection;
-				dbTransaction = dbConnection.BeginTransaction();
 				foreach (UserSong lessonSong in lessonSongs)
 				{
 					Execute("Update SongInfo SET lessonFlag = 1 Where ServerGUID = ?;", lessonSong.SongInfo.ServerGUID);
@@ -44,9 +44,9 @@ namespace briraTix.Dalnodex.DataAccess
 		{
 			string guid = userProfile.ProfileGuid;
 			using (dbCommand = dbConnection.CreateCommand())
+			using (dbTransaction = dbConnection.BeginTransaction())
 			{
 				dbCommand.Connection = dbConnection;
-				dbTransaction = dbConnection.BeginTransaction();
 				foreach (string table in new[] { "LessonClass", "LessonModule", "LessonTopic", "Lesson" })
 				{
 					Execute("DELETE FROM " + table + " WHERE UserProfileGuid = ?;", guid);

@@ -43,9 +43,9 @@ namespace briraTix.Dalnodex.DataAccess
 		public void UpdateUserSubscriptions(List<UserSubscription> subscriptions)
 		{
 			using (dbCommand = dbConnection.CreateCommand())
+			using (dbTransaction = dbConnection.BeginTransaction())
 			{
 				dbCommand.Connection = dbConnection;
-				dbTransaction = dbConnection.BeginTransaction();
 				Execute("DELETE FROM UserSubscription;");
 				foreach (UserSubscription subscription in subscriptions)
 				{

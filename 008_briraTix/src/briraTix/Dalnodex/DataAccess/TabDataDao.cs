@@ -29,9 +29,9 @@ namespace briraTix.Dalnodex.DataAccess
 		private void SaveSongInfos(List<SongInfo> songInfos)
 		{
 			using (dbCommand = dbConnection.CreateCommand())
+			using (dbTransaction = dbConnection.BeginTransaction())
 			{
 				dbCommand.Connection = dbConnection;
-				dbTransaction = dbConnection.BeginTransaction();
 				foreach (SongInfo songInfo in songInfos)
 				{
 					Execute("INSERT or REPLACE INTO SongInfo (ServerGUID, TabCreator, SongName, Artist, MovieName, MusicDirector, Year, " +

@@ -23,9 +23,9 @@ namespace briraTix.Dalnodex.DataAccess
 		public void SaveSong(UserSong userSong)
 		{
 			using (dbCommand = dbConnection.CreateCommand())
+			using (dbTransaction = dbConnection.BeginTransaction())
 			{
 				dbCommand.Connection = dbConnection;
-				dbTransaction = dbConnection.BeginTransaction();
 				
 				InsertSong(userSong);
 				//Commit the transaction
@@ -42,9 +42,9 @@ namespace briraTix.Dalnodex.DataAccess
 		public void SaveSongList(List<UserSong> userSongList)
 		{
 			using (dbCommand = dbConnection.CreateCommand())
+			using (dbTransaction = dbConnection.BeginTransaction())
 			{
 				dbCommand.Connection = dbConnection;
-				dbTransaction = dbConnection.BeginTransaction();
 				// A row that affects nothing rolls back inside InsertSong, and the later
 				// iterations and Commit still run against that transaction.
 				for (int i = 0; i < userSongList.Count; i++)
