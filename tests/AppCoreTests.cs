@@ -96,5 +96,25 @@ namespace briraTix.Tests
 			Assert.Null(user.GetLatestActiveSubscription("Premium"));
 			Assert.False(user.HasAcessToPremiumSongs(true));
 		}
+
+		class LeavingListener : IEventListener<OnSendLibraryEntries>
+		{
+			public void HandleEvent(OnSendLibraryEntries message)
+			{
+				EventBus.Instance.Unsubscribe(this);
+			}
+		}
+
+		[Fact]
+		public void ListenerLeavingDuringAnEventLetsTheOthersHearIt()
+		{
+			var staying = new Listener();
+			EventBus.Instance.Subscribe(new LeavingListener());
+			EventBus.Instance.Subscribe(staying);
+			EventBus.Instance.PostEvent(new OnSendLibraryEntries());
+			EventBus.Instance.Unsubscribe(staying);
+
+			Assert.Equal(1, staying.Count);
+		}
 	}
 }

@@ -112,7 +112,7 @@ namespace briraTix.Dalnodex.Events
 
             // Lookup uses the compile-time TEvent, so an event is delivered only to listeners
             // registered for that exact type. Handlers run in subscription order.
-            listeners[typeof(TEvent)].ForEach(l =>
+            listeners[typeof(TEvent)].ToList().ForEach(l =>
             {
                 (l as IEventListener<TEvent>).HandleEvent(message);
             });
