@@ -128,7 +128,7 @@ namespace briraTix.Dalnodex.Internal
 
             //if not the same track, record stats
             if (!string.IsNullOrEmpty(CurrentlyListeningToSongId) && CurrentlyListeningToSongId != userSong.SongInfo.ServerGUID)
-                AnalyticsManager.Instance.ListenFinishLength(CurrentlyListeningToSongId, (float)CurrentTimeSpan.TotalMinutes, PlayerPreferencesManager.TimeListeningToSong(userSong.SongInfo.ServerGUID));
+                AnalyticsManager.Instance.ListenFinishLength(CurrentlyListeningToSongId, (float)CurrentTimeSpan.TotalMinutes, PlayerPreferencesManager.TimeListeningToSong(CurrentlyListeningToSongId));
 
             CurrentlyListeningToSongId = userSong.SongInfo.ServerGUID;
         }
