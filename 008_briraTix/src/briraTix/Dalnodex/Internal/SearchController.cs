@@ -216,11 +216,11 @@ namespace briraTix.Dalnodex.Internal
         public void SearchForGenresSongs(UserProfile p_user, string genreName)
         {
             // Two events come from one fetch: the songs themselves and their SongInfo records for
-            // the top-songs view. Both are marked successful whatever the fetch reported.
+            // the top-songs view. Both carry the success that the fetch reported.
             DataManager.Instance.GetListOfSongsForGenre(p_user, genreName, (bool success, List<UserSong> listOfSongs) =>
             {
-                SendDisplayResults(true, Enum.Search.SearchTypes.GenresSongs, DisplayObjectType.USER_SONG, listOfSongs.Cast<object>().ToList(), genreName);
-                SendDisplayResults(true, Enum.Search.SearchTypes.GenresTopSongs, DisplayObjectType.SONG_INFO, listOfSongs.Select(s => s.SongInfo).Cast<object>().ToList(), genreName);
+                SendDisplayResults(success, Enum.Search.SearchTypes.GenresSongs, DisplayObjectType.USER_SONG, listOfSongs.Cast<object>().ToList(), genreName);
+                SendDisplayResults(success, Enum.Search.SearchTypes.GenresTopSongs, DisplayObjectType.SONG_INFO, listOfSongs.Select(s => s.SongInfo).Cast<object>().ToList(), genreName);
             });
         }
 
