@@ -41,7 +41,7 @@ namespace briraTix.Dalnodex.Ui
             gameObject.SetActive(active);
             // GetComponentsInChildren includes this panel itself at index 0, so the loop starts at
             // 1 to skip it and avoid recursion.
-            BasePanel[] basePanel = gameObject.GetComponentsInChildren<BasePanel>();
+            BasePanel[] basePanel = gameObject.GetComponentsInChildren<BasePanel>(true);
             for (int i = 1; i < basePanel.Length; i++)
             {
                 if (active)
