@@ -40,12 +40,13 @@ namespace briraTix.Dalnodex.Ui
 
         private void TriggerCallback()
         {
-            if (SelectionAction != null)
-            {
-                SelectionAction();
-            }
-            // The callback is cleared after it runs, so it fires at most once for each Setup.
+            var action = SelectionAction;
+            // The callback is cleared before it runs, so it fires at most once for each Setup.
             SelectionAction = null;
+            if (action != null)
+            {
+                action();
+            }
         }
 
         public void ButtonPressed()

@@ -28,13 +28,15 @@ namespace briraTix.Dalnodex.Ui
 
     private void TriggerCallback()
     {
-      if (SelectionAction != null)
-      {
-        SelectionAction();
-      }
+      var action = SelectionAction;
 
-      // Cleared after running so a second close event cannot fire the same callback twice.
+      // Cleared before running so a second close event cannot fire the same callback twice.
       SelectionAction = null;
+
+      if (action != null)
+      {
+        action();
+      }
     }
 
     public virtual void ButtonPressed()
