@@ -735,6 +735,27 @@ namespace briraTix.Tests
 			Assert.Equal("week,minutes\n1,90\n", File.ReadAllText(new Uri(PlayerLoop.OpenedUrls.Last()).LocalPath));
 			Assert.False(blocker.IsActive());
 		}
+
+		[Fact]
+		public void PopupCallbackCanOpenTheSamePopupAgain()
+		{
+			var modal = Panel<ModalPanel>(gui.transform, PanelType.ModalPanel, PanelExibitionType.ADDITIVE);
+			var question = Panel<ModalYesNoPanel>(gui.transform, PanelType.ModalYesNoPanel, PanelExibitionType.ADDITIVE);
+			Start();
+			bool closed = false;
+			bool? answer = null;
+
+			ModalPanel.Show("Saving", "The recording could not be saved.", () => ModalPanel.Show("Saving", "Try again later.", () => closed = true));
+			ModalYesNoPanel.Show("Exit?", "Would you like to exit?", null, null, yes => ModalYesNoPanel.Show("Exit?", "Save first?", null, null, save => answer = save));
+			for (int i = 0; i < 2; i++)
+			{
+				modal.ButtonPressed();
+				question.ButtonPressed(false);
+				PlayerLoop.Run(0.5f);
+			}
+			Assert.True(closed);
+			Assert.False(answer);
+		}
 	}
 
 	/// <summary>

@@ -35,13 +35,15 @@ namespace briraTix.Dalnodex.Ui
 
     private void TriggerCallback()
     {
-      if (callback != null)
-      {
-        callback(callbackYes);
-      }
+      var pending = callback;
 
       // Cleared so that a repeated close event cannot report the answer twice.
       callback = null;
+
+      if (pending != null)
+      {
+        pending(callbackYes);
+      }
     }
 
     public void ButtonPressed(bool yes)
