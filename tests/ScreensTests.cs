@@ -756,6 +756,35 @@ namespace briraTix.Tests
 			Assert.True(closed);
 			Assert.False(answer);
 		}
+
+		[Fact]
+		public void RequestFormKeepsResultsOfUnchangedTermsAndAsksAgainAfterTheNameWasCleared()
+		{
+			var main = MainScene();
+			var existing = Record<OnSendSearchingForExistingSongs>();
+			OpenMain(main);
+			main.RequestsButtonPressed();
+			((RequestsDisplayPanel)main.GetDisplay(MainPanel.MainPanelState.Requests)).ButtonOpenNewSongRequest();
+			var form = (RequestSongPanel)main.GetDisplay(MainPanel.MainPanelState.RequestSong);
+			var fields = Get<InputField[]>(form, "InputFields");
+			fields[0].text = "Tum Hi Ho";
+			form.InputFieldModified();
+			PlayerLoop.Run(0.3f);
+			Post(new OnSendMatchingRequestResults { SearchString = "Tum Hi Ho", RequestsType = MatchingRequestsSearchType.EXISTING, Sucess = true, ExistingSongs = new List<UserSong> { Song("Tum Hi Ho") } });
+
+			fields[3].text = "Arijit";
+			form.CancelButtonPressed(3);
+			PlayerLoop.Run(0.3f);
+			Assert.Single(Group(form, "Existing Songs").ListOfDisplayDatas);
+
+			fields[0].text = string.Empty;
+			form.InputFieldModified();
+			PlayerLoop.Run(0.3f);
+			fields[0].text = "Tum Hi Ho";
+			form.InputFieldModified();
+			PlayerLoop.Run(0.3f);
+			Assert.Equal(2, existing.Count);
+		}
 	}
 
 	/// <summary>

@@ -181,6 +181,7 @@ namespace briraTix.Dalnodex.Ui
 
             GetGroupByID(ExistingSongs).ListOfDisplayDatas.Clear();
             GetGroupByID(ExistingSongs).Enabled = false;
+            lastSongNameTextSearched = string.Empty;
 
             StateOfPanel = state;
 
@@ -506,16 +507,15 @@ namespace briraTix.Dalnodex.Ui
                     {
                         LoadingOverlay.Instance.Show(mainGroupID, "Searching");
 
-                        // Old results are cleared before new ones are requested, so results from
-                        // different searches never mix.
-                        DisableAllGroups();
-
                         // Don't bother querying the server if the most recent search string results
                         // is already with us.
                         if (lastSongNameTextSearched != trimmedSongName ||
                             lastMovieTextSearched != trimmedMovieName ||
                             lastDirectorTextSearched != trimmedDirectorName)
                         {
+                            // Old results are cleared before new ones are requested, so results from
+                            // different searches never mix.
+                            DisableAllGroups();
                             FireRequests();
                         }
                         else
