@@ -226,13 +226,13 @@ namespace Component_DorderiaPlayer
         public void Initialize(PlaybackController controller)
         {
             this.controller = controller;
-            this.controller.SetLoading += new Action<bool>(this.SetLoading);
+            this.controller.SetLoading += this.SetLoading;
             this.controller.DalnodexPlayer.PlaybackEnded += delegate
             {
                 this.OnPlaybackEnded();
                 // At song end the reported position is the measure count, not CurrentPosition.
-                int a = this.controller.MusicView.Notation.Song.Measures.Count;
-                PlaybackEvents.Trigger(PlaybackEvents.Events.PlaybackState, new PlaybackEvents.Pair<bool, int> { A = false, B = a });
+                int measureCount = this.controller.MusicView.Notation.Song.Measures.Count;
+                PlaybackEvents.Trigger(PlaybackEvents.Events.PlaybackState, new PlaybackEvents.Pair<bool, int> { A = false, B = measureCount });
             };
             this.controller.DalnodexPlayer.PlaybackLooped += delegate
             {
@@ -245,8 +245,8 @@ namespace Component_DorderiaPlayer
                 // an int.
                 if (!this.controller.InKaraokeMode)
                 {
-                    int a = (int)this.controller.DalnodexPlayer.CurrentPosition;
-                    PlaybackEvents.Trigger(PlaybackEvents.Events.Seek, a);
+                    int position = (int)this.controller.DalnodexPlayer.CurrentPosition;
+                    PlaybackEvents.Trigger(PlaybackEvents.Events.Seek, position);
                 }
             };
             this.controller.MusicView.LoopMeasure += delegate(bool value, int startMeasure, int endMeasure)
@@ -343,19 +343,19 @@ namespace Component_DorderiaPlayer
             // example, speed 0.8 at clock tempo 120 gives 96.
             PlaybackEvents.Trigger(PlaybackEvents.Events.Speed, new PlaybackEvents.Pair<float, float> { A = controller.DalnodexPlayer.Speed, B = controller.DalnodexPlayer.Speed * controller.DalnodexPlayer.SongPlayer.Clock.Tempo });
             // Read before the countdown, so the reported start is where the count-in began.
-            int a = (int)controller.DalnodexPlayer.CurrentPosition;
+            int position = (int)controller.DalnodexPlayer.CurrentPosition;
             if (!controller.DalnodexPlayer.IsPlaying)
             {
                 this.controller.MusicView.FocusOnMarker();
-                DoCountdown(new Action(this.PlaybackPlay));
+                DoCountdown(this.PlaybackPlay);
                 // Sent as soon as the count-in starts, not when playback begins after it.
-                PlaybackEvents.Trigger(PlaybackEvents.Events.PlaybackState, new PlaybackEvents.Pair<bool, int> { A = true, B = a });
+                PlaybackEvents.Trigger(PlaybackEvents.Events.PlaybackState, new PlaybackEvents.Pair<bool, int> { A = true, B = position });
             }
             else
             {
                 this.PlaybackPause();
                 Sounds.Tap();
-                PlaybackEvents.Trigger(PlaybackEvents.Events.PlaybackState, new PlaybackEvents.Pair<bool, int> { A = false, B = a });
+                PlaybackEvents.Trigger(PlaybackEvents.Events.PlaybackState, new PlaybackEvents.Pair<bool, int> { A = false, B = position });
             }
         }
 
@@ -376,18 +376,18 @@ namespace Component_DorderiaPlayer
                 // Both values are captured before PlaybackStop changes them. A stop while playing
                 // reports the old position; a stop while idle reports the position read after
                 // Stop, as a seek.
-                bool a = controller.DalnodexPlayer.IsPlaying;
-                int o = (int)controller.DalnodexPlayer.CurrentPosition;
+                bool wasPlaying = controller.DalnodexPlayer.IsPlaying;
+                int position = (int)controller.DalnodexPlayer.CurrentPosition;
                 this.PlaybackStop();
                 Sounds.Tap();
-                if (a)
+                if (wasPlaying)
                 {
-                    PlaybackEvents.Trigger(PlaybackEvents.Events.PlaybackState, new PlaybackEvents.Pair<bool, int> { A = false, B = o });
+                    PlaybackEvents.Trigger(PlaybackEvents.Events.PlaybackState, new PlaybackEvents.Pair<bool, int> { A = false, B = position });
                 }
                 else
                 {
-                    int v = (int)controller.DalnodexPlayer.CurrentPosition;
-                    PlaybackEvents.Trigger(PlaybackEvents.Events.Seek, v);
+                    int newPosition = (int)controller.DalnodexPlayer.CurrentPosition;
+                    PlaybackEvents.Trigger(PlaybackEvents.Events.Seek, newPosition);
                 }
             }
         }
@@ -500,8 +500,8 @@ namespace Component_DorderiaPlayer
             // one.
             if (songPackage != null)
             {
-                int a = controller.MusicView.Notation.Song.Measures.Count;
-                PlaybackEvents.Trigger(PlaybackEvents.Events.SongLoaded, a);
+                int measureCount = controller.MusicView.Notation.Song.Measures.Count;
+                PlaybackEvents.Trigger(PlaybackEvents.Events.SongLoaded, measureCount);
             }
         }
 
@@ -538,7 +538,7 @@ namespace Component_DorderiaPlayer
                 // Channel 10 always forces Score mode, whatever its notation.
                 if (channel == 10)
                 {
-                    this.mode = 0;
+                    this.mode = (int)Mode.Score;
                     this.modeButtons.Index = this.mode;
                 }
                 else
@@ -555,16 +555,16 @@ namespace Component_DorderiaPlayer
                         {
                             if (controller.PreferScore)
                             {
-                                this.mode = 0;
+                                this.mode = (int)Mode.Score;
                             }
                             else
                             {
-                                this.mode = 1;
+                                this.mode = (int)Mode.Tab;
                             }
                         }
                         else
                         {
-                            this.mode = 0;
+                            this.mode = (int)Mode.Score;
                         }
                         this.modeButtons.Index = this.mode;
                     }
@@ -590,7 +590,7 @@ namespace Component_DorderiaPlayer
         {
             // Speed moves in 5% steps within 25%–150%. It is then rounded to two decimals to drop
             // float drift, e.g. 1.45 + 0.05 gives 1.5, and a further press stays at 1.5.
-            float value = this.controller.DalnodexPlayer.Speed + (float)((!increase) ? -5 : 5) / 100f;
+            float value = this.controller.DalnodexPlayer.Speed + ((!increase) ? -5 : 5) / 100f;
             value = Mathf.Clamp(value, 0.25f, 1.5f);
             value = Mathf.Round(value * 100f) / 100f;
             this.controller.DalnodexPlayer.Speed = value;
@@ -623,11 +623,11 @@ namespace Component_DorderiaPlayer
                 // The time signature and the tempo both come from the current tick, so a count-in
                 // from mid-song uses the local meter and tempo.
                 Component_MusicView.Songs.TimeSignature timeSignature = this.controller.MusicView.Notation.Song.GetTimeSignatureAt(this.controller.DalnodexPlayer.CurrentTick);
-                int number = timeSignature.Numerator;
-                int number2 = timeSignature.Denominator;
-                float num2 = this.controller.MusicView.Notation.Song.GetTempoAt(this.controller.DalnodexPlayer.CurrentTick);
+                int numerator = timeSignature.Numerator;
+                int denominator = timeSignature.Denominator;
+                float tempo = this.controller.MusicView.Notation.Song.GetTempoAt(this.controller.DalnodexPlayer.CurrentTick);
                 float speed = this.controller.DalnodexPlayer.Speed;
-                this.countdown.Begin(number, number2, num2, speed, delegate {
+                this.countdown.Begin(numerator, denominator, tempo, speed, delegate {
                     this.playButton.gameObject.SetActive(true);
                     callback();
                 });
