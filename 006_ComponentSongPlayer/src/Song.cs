@@ -55,12 +55,12 @@ namespace Component_SongPlayer {
             internal class Comparer : IComparer<Event> {
                 public int Compare(Event x, Event y) {
                     if (x.Tick == y.Tick) {
-                        int result1 = (int)x.EventType,
-                            result2 = (int)y.EventType;
-                        if (result1 == result2)
+                        int xType = (int)x.EventType,
+                            yType = (int)y.EventType;
+                        if (xType == yType)
                             return x.Order.CompareTo(y.Order);
                         else
-                            return result1.CompareTo(result2);
+                            return xType.CompareTo(yType);
                     }
                     else
                         return x.Tick.CompareTo(y.Tick);
@@ -120,14 +120,14 @@ namespace Component_SongPlayer {
                         continue;
                     }
 
-                    var e2 = e as ControlChangeEvent;
-                    if (e2 != null) {
-                        Event.Type? eventType = GetControlChangeEventType(e2);
+                    var controlChange = e as ControlChangeEvent;
+                    if (controlChange != null) {
+                        Event.Type? eventType = GetControlChangeEventType(controlChange);
                         if (eventType.HasValue)
                             events.Add(
                                 new Event(
-                                    eventType.Value, e2.AbsoluteTime,
-                                    e2.Channel, e2.ControllerValue, 0, eventOrder++
+                                    eventType.Value, controlChange.AbsoluteTime,
+                                    controlChange.Channel, controlChange.ControllerValue, 0, eventOrder++
                                 )
                             );
                         continue;
@@ -137,7 +137,7 @@ namespace Component_SongPlayer {
                     if (pitchBend != null) {
                         events.Add(new Event(
                             Event.Type.PitchBend, pitchBend.AbsoluteTime,
-                            pitchBend.Channel, (int) pitchBend.Pitch, 0, eventOrder++
+                            pitchBend.Channel, pitchBend.Pitch, 0, eventOrder++
                         ));
                         continue;
                     }
@@ -265,7 +265,7 @@ namespace Component_SongPlayer {
         public BankProgramIndex GetFirstProgramInChannel(int channel) {
             return firstProgramPerChannel.ContainsKey(channel)
                 ? firstProgramPerChannel[channel]
-                : new BankProgramIndex(channel == 10, 0, 0);
+                : new BankProgramIndex(channel == Synth.DrumsChannel, 0, 0);
 
         }
         public int GetFirstVolumeInChannel(int channel) {
@@ -313,7 +313,7 @@ namespace Component_SongPlayer {
                 }
                 else if (e.EventType == Event.Type.ProgramChange) {
                     // Channels 10 and 17 are treated as percussion.
-                    var index = new BankProgramIndex(e.Channel == 10 || e.Channel == 17, bankMajors[e.Channel], e.Arg1);
+                    var index = new BankProgramIndex(e.Channel == Synth.DrumsChannel || e.Channel == Synth.MetronomeChannel, bankMajors[e.Channel], e.Arg1);
                     if (!programs.Contains(index))
                         programs.Add(index);
                     if (!firstProgramPerChannel.ContainsKey(e.Channel))

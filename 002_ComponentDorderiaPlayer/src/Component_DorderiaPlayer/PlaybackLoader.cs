@@ -89,7 +89,7 @@ namespace Component_DorderiaPlayer
 									ScoreData rightHandData = new ScoreData(score, rightIndices);
 									notation.AddScores(musicXml.ChannelNumber, rightHandData);
 									// Automatically include score as tab if it is the drums
-									if (musicXml.ChannelNumber == 10)
+									if (musicXml.ChannelNumber == Synth.DrumsChannel)
 									{
 										notation.AddTabs(musicXml.ChannelNumber, rightHandData);
 									}
@@ -104,7 +104,7 @@ namespace Component_DorderiaPlayer
 
 									// Manually skip this tab if it is the drums
 									// (Even if manually overridden, it should be ignored)
-									if (musicXml.ChannelNumber == 10)
+									if (musicXml.ChannelNumber == Synth.DrumsChannel)
 									{
 										continue;
 									}

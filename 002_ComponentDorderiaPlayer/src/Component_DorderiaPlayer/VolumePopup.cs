@@ -285,7 +285,7 @@ namespace Component_DorderiaPlayer
 				{
 					continue;
 				}
-				if (channel == 17)
+				if (channel == Synth.MetronomeChannel)
 				{
 					continue;
 				}
