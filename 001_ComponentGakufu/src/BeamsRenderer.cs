@@ -56,7 +56,7 @@ namespace Component_Gakufu
 
             MarkNoteAsBeam(noteView);
 
-            for (var i = 1; i <= (int)beamCount; i += 1)
+            for (var i = 1; i <= beamCount; i += 1)
             {
                 AddBeam(noteView, beamValue, i, false);
             }
@@ -64,7 +64,7 @@ namespace Component_Gakufu
             // With no ordinary beams on whole notes the strokes are drawn at full length;
             // otherwise they are drawn as tremolo and shortened at both ends.
             var tremoloBounded = beamCount == 0 && noteView.NoteType == NoteTypeValue.Whole;
-            for (var i = beamCount + 1; i <= beamCount + (int)tremoloCount; i += 1)
+            for (var i = beamCount + 1; i <= beamCount + tremoloCount; i += 1)
             {
                 AddBeam(noteView, beamValue, i, !tremoloBounded);
             }

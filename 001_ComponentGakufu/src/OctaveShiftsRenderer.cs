@@ -74,7 +74,7 @@ namespace Component_Gakufu
                 // counts as one. For example, Up with size 15 stores 2.
                 int size = octaveShift.Size == 15 ? 2 :
                            octaveShift.Size == 22 ?    3 : 1;
-                currentShifts[key] = (int)(size * mult);
+                currentShifts[key] = size * mult;
             }
             else if (octaveShift.Type == UpDownStopContinue.Stop)
             {

@@ -13,7 +13,7 @@ namespace Component_Ongaku{
       AssetBundleRequest request = assetBundle.LoadAssetAsync<AudioClip>(path);
       yield return request;
       // A missing asset or wrong type gives null, which LoadFromAudioClip reports as a failure.
-      var audioclip = (request.asset as AudioClip) as AudioClip;
+      var audioclip = request.asset as AudioClip;
       AudioLoader.LoadFromAudioClip(audioclip, result);
     }
 
@@ -39,7 +39,7 @@ namespace Component_Ongaku{
     public static IEnumerator LoadFromResourcesAsync(string path, AudioLoaderResult result){
       ResourceRequest request = Resources.LoadAsync<AudioClip>(path);
       yield return request;
-      var audioclip = (request.asset as AudioClip) as AudioClip;
+      var audioclip = request.asset as AudioClip;
       AudioLoader.LoadFromAudioClip(audioclip, result);
     }
   }

@@ -72,8 +72,7 @@ namespace Component_Ongaku {
             }
 
             audioClip.GetData(Buffer, position - Buffer.Length);
-            var r = FloatAudioDataHelper.CalculateAbs(Buffer, 0, Buffer.Length);
-            return r;
+            return FloatAudioDataHelper.CalculateAbs(Buffer, 0, Buffer.Length);
         }
 
         public static bool IsRecording() {

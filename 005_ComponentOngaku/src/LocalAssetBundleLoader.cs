@@ -164,7 +164,7 @@ namespace Component_Ongaku {
         var sfzTextAssetRequest = bundle.LoadAssetAsync<TextAsset>(sfzPath);
         yield return sfzTextAssetRequest;
 
-        var sfzFile = (sfzTextAssetRequest.asset as TextAsset) as TextAsset;
+        var sfzFile = sfzTextAssetRequest.asset as TextAsset;
         if (sfzFile == null) {
           programBundleUsers[index]--;
           callback(null);

@@ -661,7 +661,7 @@ public class DisplayPanel : MonoBehaviour
 			case DisplayObjectType.ALBUM_BUTTON:
                 case DisplayObjectType.ALBUM_HOME:
 				objectData.OnClickAction = delegate {
-						AlbumInfo albumInfo = (AlbumInfo) ((AlbumInfo) objectData.ObjectData).Clone ();
+						AlbumInfo albumInfo = ((AlbumInfo) objectData.ObjectData).Clone ();
 						// The current group ID is part of the album group's ID, so the same album
 						// opened from different lists gets separate groups. Reopening it from the
 						// same list replaces the old group and downloads again.

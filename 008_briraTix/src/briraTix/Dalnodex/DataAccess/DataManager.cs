@@ -1556,10 +1556,10 @@ namespace briraTix.Dalnodex.DataAccess
 		/// <summary>
 		/// Saves the file path.
 		/// </summary>
-		/// <param name="__us">User Song.</param>
-		public void SaveFilePath(UserSong __us)
+		/// <param name="userSong">User Song.</param>
+		public void SaveFilePath(UserSong userSong)
 		{
-			userSongDao.SaveFilePath(__us);
+			userSongDao.SaveFilePath(userSong);
 		}
 
 		/// <summary>
@@ -1622,7 +1622,7 @@ namespace briraTix.Dalnodex.DataAccess
 		/// Saves the favorite data, assumes you are OnLine.
 		/// </summary>
 		/// <param name="userProfile">User profile.</param>
-		/// <param name="__us">User Song.</param>
+		/// <param name="userSong">User Song.</param>
 		public void SaveFavorite(UserProfile userProfile, UserSong userSong)
 		{
 			userSongDao.SaveFavorite(userSong);
@@ -1689,7 +1689,7 @@ namespace briraTix.Dalnodex.DataAccess
 				{
 					for (int i = 0; i < jsonObject.Count; i++)
 					{
-                        returnList.Add(ParseAlbum((JSONNode)jsonObject[i]));
+                        returnList.Add(ParseAlbum(jsonObject[i]));
 					}
 				}
 				if (callback != null)
@@ -1716,7 +1716,7 @@ namespace briraTix.Dalnodex.DataAccess
 				{
 					for (int i = 0; i < jsonObject.Count; i++)
 					{
-                        returnList.Add(ParseAlbum((JSONNode)jsonObject[i]));
+                        returnList.Add(ParseAlbum(jsonObject[i]));
 					}
 				}
 				if (callback != null)
