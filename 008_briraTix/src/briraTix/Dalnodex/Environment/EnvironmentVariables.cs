@@ -1,8 +1,7 @@
 namespace briraTix.Dalnodex.Environment
 {
 	/// <summary>
-	/// App settings from environment variables; the defaults point at the backend stand-in on this
-	/// machine.
+	/// App settings from environment variables, each with a default.
 	/// </summary>
 	public static class EnvironmentVariables
 	{
