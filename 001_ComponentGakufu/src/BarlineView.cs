@@ -102,10 +102,9 @@ namespace Component_Gakufu
 			var offsetTop = new Vector2(0, top);
 			var offsetBottom = new Vector2(0, bottom);
 			
-			var o = renderer;
-			float thin = o.EngravingDefaults.ThinBarlineThickness * o.SpaceHeight;
-			float thick = o.EngravingDefaults.ThickBarlineThickness * o.SpaceHeight;
-			float separation = o.EngravingDefaults.BarlineSeparation * o.SpaceHeight;
+			float thin = renderer.EngravingDefaults.ThinBarlineThickness * renderer.SpaceHeight;
+			float thick = renderer.EngravingDefaults.ThickBarlineThickness * renderer.SpaceHeight;
+			float separation = renderer.EngravingDefaults.BarlineSeparation * renderer.SpaceHeight;
 			
 			barStyle.GetLeftRight(out int left, out int right);
 			

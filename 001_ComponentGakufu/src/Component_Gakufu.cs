@@ -122,13 +122,13 @@ namespace Component_Gakufu
 				? new VectorSprite(arpeggiateUpSprite, arpeggiatePosition)
 				: new VectorSprite(arpeggiateSprite, arpeggiatePosition);
 			Items.Add(upperSpriteView);
-			float i;
+			float y;
 			// A down arpeggio stops the wavy run one segment early so the down-arrow sprite below
 			// it takes the last slot instead of overlapping a plain segment.
 			float cappedDownY = arpeggiateDirection == UpDown.Down && arpeggiateDirection != null
 				? downY - segmentIncrease
 				: downY;
-			DrawMiddle(upperY, cappedDownY, segmentIncrease, arpeggiateSprite, out i);
+			DrawMiddle(upperY, cappedDownY, segmentIncrease, arpeggiateSprite, out y);
 
 			if (arpeggiateDirection == UpDown.Down && arpeggiateDirection != null)
 			{
@@ -141,19 +141,19 @@ namespace Component_Gakufu
 			SizeToFit();
 		}
 
-		void DrawMiddle(float startY, float endY, float spaceIncrease, Sprite drawnSprite, out float i)
+		void DrawMiddle(float startY, float endY, float spaceIncrease, Sprite drawnSprite, out float y)
 		{
 			// The first middle segment starts one segment below startY because the top sprite,
 			// placed by the caller, already covers that first slot.
-			i = startY + spaceIncrease;
+			y = startY + spaceIncrease;
 			// The half-segment tolerance lets the run overshoot endY by up to half a segment, so a
 			// chord whose span is not a whole number of segments still reaches its lowest note.
-			while (i < endY + spaceIncrease * 0.5f)
+			while (y < endY + spaceIncrease * 0.5f)
 			{
-				Vector2 position = new Vector2(0, i + SpriteHelper.GetSize(drawnSprite).y / 2);
+				Vector2 position = new Vector2(0, y + SpriteHelper.GetSize(drawnSprite).y / 2);
 				VectorSprite spriteView = new VectorSprite(drawnSprite, position);
 				Items.Add(spriteView);
-				i += spaceIncrease;
+				y += spaceIncrease;
 			}
 		}
 	}
@@ -499,8 +499,7 @@ namespace Component_Gakufu
             }
             else
             {
-                float temp = -musicFont.SpaceHeight;
-                viewPosition.y = defaultY != null ? defaultY.Value : temp;
+                viewPosition.y = defaultY != null ? defaultY.Value : -musicFont.SpaceHeight;
             }
 
             StaffData staffData = column.MeasureView.ScoreView.ScoreData.Staves[staffIndex];

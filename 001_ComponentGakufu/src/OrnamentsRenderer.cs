@@ -27,12 +27,12 @@ namespace Component_Gakufu
 
 				foreach (var value in notation.Values)
 				{
-					var o = value as Ornaments;
-					if (o != null && o.Values != null && o.Values.Length > 0)
+					var ornamentsNotation = value as Ornaments;
+					if (ornamentsNotation != null && ornamentsNotation.Values != null && ornamentsNotation.Values.Length > 0)
 					{
-						foreach (var value2 in o.Values)
+						foreach (var ornamentValue in ornamentsNotation.Values)
 						{
-							var mordent = value2 as Mordent;
+							var mordent = ornamentValue as Mordent;
 							if (mordent != null)
 							{
 								ornaments.Add(new OrnamentInfo
@@ -42,7 +42,7 @@ namespace Component_Gakufu
 								});
 							}
 
-							var turn = value2 as HorizontalTurn;
+							var turn = ornamentValue as HorizontalTurn;
 							if (turn != null)
 							{
 								ornaments.Add(new OrnamentInfo

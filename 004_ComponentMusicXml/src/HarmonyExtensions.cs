@@ -151,12 +151,12 @@ public static class HarmonyExtensions
 			}
 		}
 
-		string text2 = string.Join( " ", texts.ToArray() );
+		string joined = string.Join( " ", texts.ToArray() );
 
 		// 【私のガバルール】 ( 7 ) しないよう、 ( ) を除去
-		if( text2 == "7" ) useParenthese = false;
+		if( joined == "7" ) useParenthese = false;
 
-		return useParenthese ? " (" + text2 + ")" : text2;
+		return useParenthese ? " (" + joined + ")" : joined;
 	}
 
 	//────────────────

@@ -45,12 +45,12 @@ namespace Component_Ongaku {
         }
 
         public AudioMixer Clone() {
-            var r = new AudioMixer(outputSampleRate);
+            var clone = new AudioMixer(outputSampleRate);
             foreach (var layer in Layers) {
-                r.layers.Add(layer.Clone());
+                clone.layers.Add(layer.Clone());
             }
 
-            return r;
+            return clone;
         }
 
         public void Pause() {
@@ -123,9 +123,7 @@ namespace Component_Ongaku {
             Array.Clear(pcm, 0, count);
             Process(pcm, false);
 
-            var i = offset;
-            var l = count;
-            var end = i + l;
+            var end = offset + count;
             // The last block is trimmed to dataLength. For example, with dataLength 5000, offset
             // 4096 and count 2048, only 904 shorts are written.
             if (end > dataLength) {
@@ -133,7 +131,7 @@ namespace Component_Ongaku {
             }
 
             var j = 0;
-            for (var x = i; x < end; x += 2) {
+            for (var x = offset; x < end; x += 2) {
                 // Multiplying by short.MaxValue is safe from overflow because Process has already
                 // clamped the values to ±1.
                 data[x] = (short) (pcm[j++] * short.MaxValue);

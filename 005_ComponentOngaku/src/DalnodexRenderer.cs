@@ -28,8 +28,8 @@ namespace Component_Ongaku {
                                   Action<AudioData> callback,
                                   Action<float>     progress = null) {
             var audioEngine = new AudioEngine(sampleRate, 2);
-            var synth2 = new Synth(audioEngine, synth);
-            var songPlayer = new SongPlayer(audioEngine, synth2);
+            var renderSynth = new Synth(audioEngine, synth);
+            var songPlayer = new SongPlayer(audioEngine, renderSynth);
             songPlayer.SetSpeed(speed);
             // Progress calls, like callback, run on the background thread, not the Unity main
             // thread.

@@ -313,10 +313,10 @@ namespace Component_SongPlayer
             }
             // A second pass is needed because the total duration, used as the divisor, is only
             // known after the first loop ends.
-            foreach (TempoData current2 in TempoChanges)
+            foreach (TempoData tempoChange in TempoChanges)
             {
-                current2.StartT = (float)(current2.StartTime / seconds);
-                current2.EndT = (float)(current2.EndTime / seconds);
+                tempoChange.StartT = (float)(tempoChange.StartTime / seconds);
+                tempoChange.EndT = (float)(tempoChange.EndTime / seconds);
             }
         }
 

@@ -88,15 +88,15 @@ namespace Component_SongPlayer
         {
             get
             {
-                int num = 0;
+                int count = 0;
                 for (int i = 0; i < this.voices.Length; i++)
                 {
                     if (this.voices[i].IsActive)
                     {
-                        num++;
+                        count++;
                     }
                 }
-                return num;
+                return count;
             }
         }
 
@@ -407,8 +407,8 @@ namespace Component_SongPlayer
         /// </summary>
         public void SetPeak(int channel, float value)
         {
-            float num = this.peaks[channel];
-            if (value > num)
+            float peak = this.peaks[channel];
+            if (value > peak)
             {
                 this.peaks[channel] = value;
             }
@@ -461,10 +461,10 @@ namespace Component_SongPlayer
             // Starts at 1 because the current index is already known to be active.
             for (int i = 1; i < this.polyphony; i++)
             {
-                int num = (this.voiceIndex + i) % this.polyphony;
-                if (!this.voices[num].IsActive)
+                int index = (this.voiceIndex + i) % this.polyphony;
+                if (!this.voices[index].IsActive)
                 {
-                    this.voiceIndex = num;
+                    this.voiceIndex = index;
                     return;
                 }
             }

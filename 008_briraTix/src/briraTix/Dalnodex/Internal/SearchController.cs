@@ -290,17 +290,17 @@ namespace briraTix.Dalnodex.Internal
         /// not split per tag. Tags with no case of their own are reported as AllTags, so two such
         /// tags give two AllTags events.
         /// </summary>
-        public void SearchForSongTypes(UserProfile p_user, List<SongInfo.TagName> __tl)
+        public void SearchForSongTypes(UserProfile p_user, List<SongInfo.TagName> p_tagList)
         {
-            DataManager.Instance.GetSongsForTags(p_user, __tl, (bool success, List<UserSong> userSongs) =>
+            DataManager.Instance.GetSongsForTags(p_user, p_tagList, (bool success, List<UserSong> userSongs) =>
             {
                 if (userSongs == null)
                 {
                     userSongs = new List<UserSong>();
                 }
-                for (int i = 0; i < __tl.Count; i++)
+                for (int i = 0; i < p_tagList.Count; i++)
                 {
-                    switch (__tl[i])
+                    switch (p_tagList[i])
                     {
                         case SongInfo.TagName.Jingle:
                             SendDisplayResults(success, Enum.Search.SearchTypes.Jingles, DisplayObjectType.USER_SONG, userSongs.Cast<object>().ToList(), string.Empty);

@@ -246,7 +246,7 @@ namespace briraTix.Dalnodex.Ui
             }
             else if (message.DictOfDisplayDatas.ContainsKey(DisplayObjectType.SONG_INFO))
             {
-                List<SongInfo> list2 = message.DictOfDisplayDatas[DisplayObjectType.SONG_INFO].Cast<SongInfo>().ToList();
+                List<SongInfo> songInfos = message.DictOfDisplayDatas[DisplayObjectType.SONG_INFO].Cast<SongInfo>().ToList();
                 switch (message.SearchType)
                 {
                     case SearchTypes.RecentlyAdded:
@@ -255,23 +255,23 @@ namespace briraTix.Dalnodex.Ui
                             // Popular and recently added previews pass through SplitSongName
                             // before display. The full lists in the user-song branch are only
                             // sorted by name.
-                            list2 = CheckArtitsNameToSplit(list2);
-                            HandleFinishedDownloadingGroupData("Recently Added Songs", list2.Cast<IDisplayData>().ToList());
+                            songInfos = CheckArtitsNameToSplit(songInfos);
+                            HandleFinishedDownloadingGroupData("Recently Added Songs", songInfos.Cast<IDisplayData>().ToList());
                         }
                         break;
                     case SearchTypes.Popular:
                         if (message.Successfull)
                         {
-                            list2 = CheckArtitsNameToSplit(list2);
-                            HandleFinishedDownloadingGroupData("Most Played Songs", list2.Cast<IDisplayData>().ToList());
+                            songInfos = CheckArtitsNameToSplit(songInfos);
+                            HandleFinishedDownloadingGroupData("Most Played Songs", songInfos.Cast<IDisplayData>().ToList());
                         }
                         break;
                     case SearchTypes.GenresTopSongs:
-                        GetGroupByID(message.SearchedGenre + "TopTracks").Enabled = list2.Count > 0;
-                        GetGroupByID(message.SearchedGenre + "SearchGenre").Enabled = list2.Count > 0;
+                        GetGroupByID(message.SearchedGenre + "TopTracks").Enabled = songInfos.Count > 0;
+                        GetGroupByID(message.SearchedGenre + "SearchGenre").Enabled = songInfos.Count > 0;
                         // OrderBy is ascending, so the fewest downloads come first.
-                        HandleFinishedDownloadingGroupData(message.SearchedGenre + "TopTracks", list2.OrderBy((SongInfo s) => s.DownloadedTimes).Cast<IDisplayData>().ToList());
-                        if (list2.Count <= 0)
+                        HandleFinishedDownloadingGroupData(message.SearchedGenre + "TopTracks", songInfos.OrderBy((SongInfo s) => s.DownloadedTimes).Cast<IDisplayData>().ToList());
+                        if (songInfos.Count <= 0)
                         {
                             GetGroupByID(message.SearchedGenre).DownloadState = DownloadState.NOT_STARTED;
                         }
@@ -306,10 +306,10 @@ namespace briraTix.Dalnodex.Ui
                 headerDisplayGroup.HasDinamycSizedElements = true;
                 headerDisplayGroup.OnEnterGroup = EnableTopTracks;
                 headerDisplayGroup.TextDisplayedWhenEmpty = "There are no songs available";
-                HeaderDisplayGroup headerDisplayGroup2 = CreateGroupWithHeader(genre.GenreName, genre.GenreName + "TopTracks", 1);
-                headerDisplayGroup2.HeaderTittle = "TopTracks";
-                headerDisplayGroup2.MaskOptions = briraTix.Dalnodex.Enum.CreationOptionsMasked.CreationOptionsMaskedEnum.UseFullAlbumURI;
-                headerDisplayGroup2.IsSeeAllButtonVisible = false;
+                HeaderDisplayGroup topTracksGroup = CreateGroupWithHeader(genre.GenreName, genre.GenreName + "TopTracks", 1);
+                topTracksGroup.HeaderTittle = "TopTracks";
+                topTracksGroup.MaskOptions = briraTix.Dalnodex.Enum.CreationOptionsMasked.CreationOptionsMaskedEnum.UseFullAlbumURI;
+                topTracksGroup.IsSeeAllButtonVisible = false;
                 AddCustomDisplayObject(genre.GenreName, genre.GenreName + "SearchGenre", genreSearchInputField);
             });
         }
