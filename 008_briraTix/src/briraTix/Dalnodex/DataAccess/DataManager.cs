@@ -237,7 +237,7 @@ namespace briraTix.Dalnodex.DataAccess
 		}
 
 		/// <summary>
-		/// Gets a value indicating whether this <see cref="dalnodex.deployment.DataManager"/> is internet
+		/// Gets a value indicating whether this <see cref="DataManager"/> is internet
 		/// connected.
 		/// </summary>
 		/// <value><c>true</c> if is internet connected; otherwise, <c>false</c>.</value>
@@ -907,7 +907,7 @@ namespace briraTix.Dalnodex.DataAccess
 		/// Saves the engagement data.
 		/// </summary>
 		/// <param name="email">Email.</param>
-		/// <param name="sesionTime">Sesion time.</param>
+		/// <param name="sessionTime">Sesion time.</param>
 		/// <param name="onTransmitCompleteCallback">On transmit complete callback.</param>
 		public void SaveEngagementData(string email, double sessionTime, string deviceModel, Action onTransmitCompleteCallback)
 		{
@@ -2041,7 +2041,7 @@ namespace briraTix.Dalnodex.DataAccess
 		/// Sends the server the info of song that has been marked as completed.
 		/// </summary>
 		/// <param name="userProfile">User Profile.</param>
-		/// <param name="UserSong">User song.</param>
+		/// <param name="userSong">User song.</param>
 		public void SaveCompletedToServer(UserProfile userProfile, UserSong userSong)
 		{
 			CompletedData completedData = new CompletedData
