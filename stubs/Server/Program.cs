@@ -13,7 +13,7 @@ using briraTix.Server;
 var url = Environment.GetEnvironmentVariable("BRIRATIX_SERVER_URL") ?? "http://127.0.0.1:5080";
 var key = Environment.GetEnvironmentVariable("BRIRATIX_AUTH_KEY") ?? "YOUR_CONSTANT_KEY";
 var db = Store.Load(Environment.GetEnvironmentVariable("BRIRATIX_SERVER_SEED") ?? Path.Combine(AppContext.BaseDirectory, "seed.json"));
-const string F = "yyyy-MM-dd HH:mm:ss";
+const string DateFormat = "yyyy-MM-dd HH:mm:ss";
 
 var builder = WebApplication.CreateBuilder(new WebApplicationOptions { Args = args, ContentRootPath = AppContext.BaseDirectory });
 builder.Logging.ClearProviders();
@@ -44,7 +44,7 @@ string Envelope(object result)
 	var reply = result as Reply ?? new Reply(result);
 	var data = JsonSerializer.SerializeToNode(reply.Data, Store.Json);
 	var response = reply.Direct ? data.AsObject() : new JsonObject { ["data"] = data };
-	response["dateTime"] = D(DateTime.Now);
+	response["dateTime"] = FormatDate(DateTime.Now);
 	response["type"] = reply.Type;
 	return new JsonObject { ["response"] = response }.ToJsonString();
 }
@@ -77,12 +77,12 @@ async Task<IResult> Run(HttpContext c, Func<Req, object> handler)
 void Get(string path, Func<Req, object> handler) => app.MapGet("/api" + path, (Func<HttpContext, Task<IResult>>)(c => Run(c, handler)));
 void Post(string path, Func<Req, object> handler) => app.MapPost("/api" + path, (Func<HttpContext, Task<IResult>>)(c => Run(c, handler)));
 
-string D(DateTime? d) => d?.ToString(F, CultureInfo.InvariantCulture) ?? "";
+string FormatDate(DateTime? d) => d?.ToString(DateFormat, CultureInfo.InvariantCulture) ?? "";
 string Img(Req r, string name) => $"{r.Base}/api/files/images/{name}.png";
 string Video(Req r, string name) => name == null ? "" : $"{r.Base}/api/files/videos/{name}";
-User U(string email) => db.ByEmail(email) ?? throw new Fail(404);
+User UserByEmail(string email) => db.ByEmail(email) ?? throw new Fail(404);
 User UserById(string id) => db.users.FirstOrDefault(u => u.id == id) ?? throw new Fail(404);
-Song S(string id) => db.Song(id) ?? throw new Fail(404);
+Song SongById(string id) => db.Song(id) ?? throw new Fail(404);
 bool Has(string text, params string[] fields) => fields.Any(f => f != null && f.Contains(text.Trim(), StringComparison.OrdinalIgnoreCase));
 bool Same(string a, string b) => string.Equals((a ?? "").Trim(), (b ?? "").Trim(), StringComparison.OrdinalIgnoreCase);
 bool Older(string a, string b) => Version.TryParse(a, out var va) && Version.TryParse(b, out var vb) && va < vb;
@@ -92,7 +92,7 @@ IEnumerable<Request> Voted(User u) => db.requests.Where(q => q.votes.ContainsKey
 
 object SongJson(Req r, Song s, User u, int notified = 0)
 {
-	var since = db.Library(u).TryGetValue(s.id, out var at) ? D(at) : "";
+	var since = db.Library(u).TryGetValue(s.id, out var at) ? FormatDate(at) : "";
 	return new
 	{
 		songId = s.id, artist = s.artist, language = s.language, lyricist = s.lyricist, movieName = s.movie, musicDirector = s.director, songName = s.name,
@@ -122,7 +122,7 @@ object Profile(Req r, User u) => new
 
 object Login(Req r, User u)
 {
-	u.lastVersion = r.B("version");
+	u.lastVersion = r.Field("version");
 	var profile = Profile(r, u);
 	u.lastNewestVersion = db.settings.newestVersion;
 	return profile;
@@ -130,13 +130,13 @@ object Login(Req r, User u)
 
 object RequestListJson(Request q, User u) => new
 {
-	dat_fulfilled = D(q.fulfilled), songName = q.songName, musicDirector = q.director ?? "", album = q.album ?? "", movieName = q.movie ?? "",
-	dat_added = D(q.added), requestsCounter = q.votes.Count, requested = q.votes.ContainsKey(u.email) ? 1 : 0, fastTrack = q.fastTrack, email = q.producer ?? "null"
+	dat_fulfilled = FormatDate(q.fulfilled), songName = q.songName, musicDirector = q.director ?? "", album = q.album ?? "", movieName = q.movie ?? "",
+	dat_added = FormatDate(q.added), requestsCounter = q.votes.Count, requested = q.votes.ContainsKey(u.email) ? 1 : 0, fastTrack = q.fastTrack, email = q.producer ?? "null"
 };
 
 object RequestSearchJson(Req r, Request q, User u) => new
 {
-	dat_fulfilled = D(q.fulfilled), id = q.id.ToString(), songId = q.songId ?? "", requested = q.votes.ContainsKey(u.email) ? 1 : 0, date_requested = D(q.added),
+	dat_fulfilled = FormatDate(q.fulfilled), id = q.id.ToString(), songId = q.songId ?? "", requested = q.votes.ContainsKey(u.email) ? 1 : 0, date_requested = FormatDate(q.added),
 	album = q.album ?? "", songArtist = q.artist ?? "", albumArtURI = q.songId == null ? "" : Img(r, "song_" + q.songId), musicDirector = q.director ?? "",
 	songName = q.songName, numberOfRequests = q.votes.Count, fastTrack = q.fastTrack, email = q.producer ?? "null", movieName = q.movie ?? ""
 };
@@ -203,9 +203,9 @@ object Weeks(User u, int count)
 
 object Analyse(Req r)
 {
-	var u = UserById(r.B("id_student"));
-	var song = S(r.B("id_song"));
-	var audio = Convert.FromBase64String(r.B("file") ?? "");
+	var u = UserById(r.Field("id_student"));
+	var song = SongById(r.Field("id_song"));
+	var audio = Convert.FromBase64String(r.Field("file") ?? "");
 	int start = audio.Length > 44 && Encoding.ASCII.GetString(audio, 0, 4) == "RIFF" ? 44 : 0, bars = Math.Max(1, song.chords.Count);
 	var samples = Enumerable.Range(0, (audio.Length - start) / 2).Select(i => BitConverter.ToInt16(audio, start + 2 * i) / 32768.0).ToArray();
 	int size = Math.Max(1, samples.Length / bars);
@@ -219,54 +219,54 @@ object Analyse(Req r)
 	{
 		message = $"{played.Count(p => p > 0.5)} of {bars} bars played",
 		chartData = Enumerable.Range(0, bars).Select(b => new { pitchValue = level[b] / loudest, tempoValue = played[b], pitchColor = Color(level[b] / loudest), tempoColor = Color(played[b]) }),
-		aditionalData = new Dictionary<string, string> { ["song"] = song.name, ["lesson"] = r.B("id_lesson"), ["duration"] = r.B("duration"), ["reverb"] = r.B("reverb") ?? "" }
+		aditionalData = new Dictionary<string, string> { ["song"] = song.name, ["lesson"] = r.Field("id_lesson"), ["duration"] = r.Field("duration"), ["reverb"] = r.Field("reverb") ?? "" }
 	};
 }
 
 Get("/user/location", r => new { region = db.settings.region });
 Get("/minimumRunningVersion_{platform}", r => new[] { new { value = db.settings.minimumVersions.GetValueOrDefault(r["platform"]) ?? db.settings.minimumVersions["default"] } });
 Get("/legal/latest", r => new { termsText = db.settings.legalText, version = db.settings.legalVersion });
-Get("/user/isTestUser/{email}", r => U(r["email"]).testUser != 0 ? "1" : "0");
-Get("/user/passwordReset/{email}", r => new { email = U(r["email"]).email });
-Get("/user/resendAuthorization/{email}", r => new { email = U(r["email"]).email, active = U(r["email"]).active });
+Get("/user/isTestUser/{email}", r => UserByEmail(r["email"]).testUser != 0 ? "1" : "0");
+Get("/user/passwordReset/{email}", r => new { email = UserByEmail(r["email"]).email });
+Get("/user/resendAuthorization/{email}", r => new { email = UserByEmail(r["email"]).email, active = UserByEmail(r["email"]).active });
 Post("/login/email", r =>
 {
-	var u = db.ByEmail(r.B("email"));
-	if (u?.password == null || u.password != r.B("password"))
+	var u = db.ByEmail(r.Field("email"));
+	if (u?.password == null || u.password != r.Field("password"))
 		throw new Fail(401);
 	return Login(r, u);
 });
-Post("/login/social", r => Login(r, db.users.FirstOrDefault(u => u.socialId != null && u.socialId == r.B("userID")) ?? throw new Fail(404)));
-Get("/user/details/{email}", r => Profile(r, U(r["email"])));
+Post("/login/social", r => Login(r, db.users.FirstOrDefault(u => u.socialId != null && u.socialId == r.Field("userID")) ?? throw new Fail(404)));
+Get("/user/details/{email}", r => Profile(r, UserByEmail(r["email"])));
 Post("/user/register", r =>
 {
-	string email = r.B("email")?.Trim(), social = r.B("socialID");
-	bool facebook = r.B("type") == "facebook";
-	if (string.IsNullOrEmpty(email) || !email.Contains('@') || (facebook ? string.IsNullOrEmpty(social) : string.IsNullOrEmpty(r.B("password"))))
+	string email = r.Field("email")?.Trim(), social = r.Field("socialID");
+	bool facebook = r.Field("type") == "facebook";
+	if (string.IsNullOrEmpty(email) || !email.Contains('@') || (facebook ? string.IsNullOrEmpty(social) : string.IsNullOrEmpty(r.Field("password"))))
 		throw new Fail(400);
 	if (db.ByEmail(email) != null || (facebook && db.users.Any(u => u.socialId == social)))
 		throw new Fail(409);
 	var user = new User
 	{
-		id = facebook ? social : Guid.NewGuid().ToString(), email = email, password = facebook ? null : r.B("password"), socialId = facebook ? social : null,
-		firstName = r.B("firstName"), lastName = r.B("lastName"), location = r.B("location"), preferredLanguage = r.B("preferredLanguage"), lastVersion = r.B("version")
+		id = facebook ? social : Guid.NewGuid().ToString(), email = email, password = facebook ? null : r.Field("password"), socialId = facebook ? social : null,
+		firstName = r.Field("firstName"), lastName = r.Field("lastName"), location = r.Field("location"), preferredLanguage = r.Field("preferredLanguage"), lastVersion = r.Field("version")
 	};
 	db.users.Add(user);
 	return new { id = user.id };
 });
 Post("/user/changePassword", r =>
 {
-	var u = U(r.B("email"));
-	if (u.password == null || u.password != r.B("currentPassword"))
+	var u = UserByEmail(r.Field("email"));
+	if (u.password == null || u.password != r.Field("currentPassword"))
 		throw new Fail(401);
-	if (string.IsNullOrEmpty(r.B("newPassword")))
+	if (string.IsNullOrEmpty(r.Field("newPassword")))
 		throw new Fail(400);
-	u.password = r.B("newPassword");
+	u.password = r.Field("newPassword");
 	return new { email = u.email };
 });
-Post("/user/notifications", r => new { playerID = U(r.B("email")).playerId = r.B("playerID") });
-Post("/user/engagement", r => new { total = U(r.B("email")).engagedSeconds += double.Parse(r.B("session_time"), CultureInfo.InvariantCulture) });
-Post("/version/check", r => new { update = Older(r.B("version"), db.settings.newestVersion), current_version = db.settings.newestVersion, text = db.settings.updateText });
+Post("/user/notifications", r => new { playerID = UserByEmail(r.Field("email")).playerId = r.Field("playerID") });
+Post("/user/engagement", r => new { total = UserByEmail(r.Field("email")).engagedSeconds += double.Parse(r.Field("session_time"), CultureInfo.InvariantCulture) });
+Post("/version/check", r => new { update = Older(r.Field("version"), db.settings.newestVersion), current_version = db.settings.newestVersion, text = db.settings.updateText });
 Get("/settings/freeLimitDate", r => new[] { new { value = db.settings.freeLimitDate } });
 Get("/settings/maxStoredSongs", r => new[] { new { value = db.settings.maxStoredSongs } });
 Get("/languages", r => db.Public().Select(s => s.language).Distinct().Select((l, i) => new { id = i + 1, language = l }));
@@ -274,23 +274,23 @@ Get("/languages", r => db.Public().Select(s => s.language).Distinct().Select((l,
 Get("/subscriptions", r => db.products);
 Post("/subscriptions/subscribe", r =>
 {
-	var u = UserById(r.B("id_user"));
-	var product = db.products.FirstOrDefault(p => p.id == r.B("id_subscription") && p.active != "0" && p.type != "points") ?? throw new Fail(404);
-	var receipt = r.B("receipt");
+	var u = UserById(r.Field("id_user"));
+	var product = db.products.FirstOrDefault(p => p.id == r.Field("id_subscription") && p.active != "0" && p.type != "points") ?? throw new Fail(404);
+	var receipt = r.Field("receipt");
 	if (string.IsNullOrEmpty(receipt) || db.users.Any(x => x.subscriptions.Any(s => s.receipt == receipt)))
 		throw new Fail(402);
-	var sub = new Sub { id_subscription = int.Parse(product.id), store = r.B("store") ?? "", effective_date = D(DateTime.Now), expiration_date = D(DateTime.Now.AddMonths(product.period)),
+	var sub = new Sub { id_subscription = int.Parse(product.id), store = r.Field("store") ?? "", effective_date = FormatDate(DateTime.Now), expiration_date = FormatDate(DateTime.Now.AddMonths(product.period)),
 		reference = product.reference, status = 1, receipt = receipt };
 	u.subscriptions.Add(sub);
 	return new Reply(sub, Direct: true);
 });
 
-Get("/song/{email}/{id}", r => SongJson(r, S(r["id"]), U(r["email"])));
-Get("/chords/{id}", r => string.Join(",", S(r["id"]).chords));
+Get("/song/{email}/{id}", r => SongJson(r, SongById(r["id"]), UserByEmail(r["email"])));
+Get("/chords/{id}", r => string.Join(",", SongById(r["id"]).chords));
 Get("/song/download/{email}/{id}/preview", r =>
 {
-	User u = U(r["email"]);
-	Song s = S(r["id"]);
+	User u = UserByEmail(r["email"]);
+	Song s = SongById(r["id"]);
 	if (s.midi == 0)
 		throw new Fail(404);
 	if (!db.MayOpen(u, s))
@@ -301,7 +301,7 @@ Get("/song/download/{email}/{id}/preview", r =>
 });
 Get("/files/songs/{token}", r =>
 {
-	var s = S(db.grants.GetValueOrDefault(r["token"]));
+	var s = SongById(db.grants.GetValueOrDefault(r["token"]));
 	return new FileReply(SongFiles.Package(s, db.ProducerName(s.producer)), "application/zip");
 });
 Get("/files/images/{name}", r => new FileReply(SongFiles.Png, "image/png"));
@@ -316,21 +316,21 @@ Post("/instruments", r => new[]
 
 Get("/library/{email}", r =>
 {
-	var u = U(r["email"]);
+	var u = UserByEmail(r["email"]);
 	return Songs(r, db.Library(u).OrderByDescending(p => p.Value).Select(p => db.Song(p.Key)), u);
 });
-Get("/songs/recent/{email}/{n:int}", r => new { results = Songs(r, Take(db.Public().OrderByDescending(s => s.added), r["n"]), U(r["email"])) });
-Get("/songs/popular/{email}/{n:int}", r => new { results = Songs(r, Take(db.Public().OrderByDescending(db.Plays).ThenBy(s => s.name), r["n"]), U(r["email"])) });
+Get("/songs/recent/{email}/{n:int}", r => new { results = Songs(r, Take(db.Public().OrderByDescending(s => s.added), r["n"]), UserByEmail(r["email"])) });
+Get("/songs/popular/{email}/{n:int}", r => new { results = Songs(r, Take(db.Public().OrderByDescending(db.Plays).ThenBy(s => s.name), r["n"]), UserByEmail(r["email"])) });
 Post("/songs/tags", r =>
 {
 	var tags = r.Body["search"].AsArray().Select(t => t.ToString()).ToList();
-	return Songs(r, db.Public().Where(s => s.tags.Intersect(tags).Any()).OrderBy(s => s.name), U(r.B("email")));
+	return Songs(r, db.Public().Where(s => s.tags.Intersect(tags).Any()).OrderBy(s => s.name), UserByEmail(r.Field("email")));
 });
 Get("/genres", r => db.Public().Select(s => s.genre).Distinct().Select((g, i) => new { id = i + 1, genre = g, cover_img = Img(r, "genre_" + (i + 1)) }));
-Get("/genres/songs/{email}/{genre}", r => Songs(r, db.Public().Where(s => Same(s.genre, r["genre"])).OrderByDescending(db.Plays), U(r["email"])));
+Get("/genres/songs/{email}/{genre}", r => Songs(r, db.Public().Where(s => Same(s.genre, r["genre"])).OrderByDescending(db.Plays), UserByEmail(r["email"])));
 Get("/search/{text}/{email}", r =>
 {
-	var u = U(r["email"]);
+	var u = UserByEmail(r["email"]);
 	var fields = new Func<Song, string>[] { s => s.name, s => s.movie, s => s.director, s => s.artist };
 	var found = fields.Select(f => Songs(r, db.Public().Where(s => Has(r["text"], f(s))), u)).ToList();
 	var albums = db.albums.Where(a => Has(r["text"], a.name, a.artist)).Select(a => AlbumJson(r, a)).ToList();
@@ -341,107 +341,107 @@ Get("/search/{text}/{email}", r =>
 
 Get("/history/{email}/{n:int}", r =>
 {
-	var u = U(r["email"]);
+	var u = UserByEmail(r["email"]);
 	return Songs(r, Take(u.history.OrderByDescending(h => h.at).Select(h => h.song).Distinct().Select(db.Song), r["n"]), u);
 });
 Post("/history/add", r =>
 {
-	var u = U(r.B("email"));
-	var s = S(r.B("songId"));
+	var u = UserByEmail(r.Field("email"));
+	var s = SongById(r.Field("songId"));
 	u.history.Add(new Play { song = s.id, at = DateTime.Now });
 	return new { plays = db.Plays(s) };
 });
 Get("/favorites/{email}", r =>
 {
-	var u = U(r["email"]);
+	var u = UserByEmail(r["email"]);
 	return new { results = Songs(r, u.favorites.OrderByDescending(f => f.Value).Select(f => db.Song(f.Key)), u) };
 });
 Post("/favorites/add", r =>
 {
-	var u = U(r.B("email"));
-	u.favorites.TryAdd(S(r.B("songId")).id, DateTime.Now);
+	var u = UserByEmail(r.Field("email"));
+	u.favorites.TryAdd(SongById(r.Field("songId")).id, DateTime.Now);
 	return new { favorites = u.favorites.Count };
 });
 Post("/favorites/remove", r =>
 {
-	var u = U(r.B("email"));
-	u.favorites.Remove(S(r.B("songId")).id);
+	var u = UserByEmail(r.Field("email"));
+	u.favorites.Remove(SongById(r.Field("songId")).id);
 	return new { favorites = u.favorites.Count };
 });
 
 Get("/albums/{n:int?}", r => Take(db.albums.OrderByDescending(a => a.added), r["n"] ?? "0").Select(a => AlbumJson(r, a)));
 Get("/albums/user/{email}", r =>
 {
-	var library = db.Library(U(r["email"]));
+	var library = db.Library(UserByEmail(r["email"]));
 	return db.albums.Where(a => a.tracks.Any(library.ContainsKey)).Select(a => AlbumJson(r, a));
 });
-Get("/albums/song/{id}", r => db.albums.Where(a => a.tracks.Contains(S(r["id"]).id)).Select(a => AlbumJson(r, a)));
+Get("/albums/song/{id}", r => db.albums.Where(a => a.tracks.Contains(SongById(r["id"]).id)).Select(a => AlbumJson(r, a)));
 Get("/albums/tracks/{id:int}/{email}", r =>
 {
-	var u = U(r["email"]);
+	var u = UserByEmail(r["email"]);
 	var album = db.albums.FirstOrDefault(a => a.id == int.Parse(r["id"])) ?? throw new Fail(404);
 	return album.tracks.Select((t, i) => new { positionOrder = i + 1, songInfo = db.Song(t) is Song s ? SongJson(r, s, u) : false });
 });
 
 Get("/requests/mine/{email}", r =>
 {
-	var u = U(r["email"]);
+	var u = UserByEmail(r["email"]);
 	return Voted(u).OrderByDescending(q => q.votes[u.email]).Select(q => RequestListJson(q, u));
 });
 Get("/requests/trending/{email}/{n:int}", r =>
 {
-	var u = U(r["email"]);
+	var u = UserByEmail(r["email"]);
 	return Take(db.requests.Where(q => q.fulfilled == null).OrderByDescending(q => q.votes.Count).ThenByDescending(q => q.added), r["n"]).Select(q => RequestListJson(q, u));
 });
 Get("/requests/search/{email}/{text}/{max:int}", r =>
 {
-	var u = U(r["email"]);
+	var u = UserByEmail(r["email"]);
 	var matches = db.requests.Where(q => Has(r["text"], q.songName, q.movie, q.album, q.director, q.artist)).OrderByDescending(q => q.votes.Count);
 	return Take(matches, r["max"]).Select(q => RequestSearchJson(r, q, u));
 });
 Post("/requests/add", r =>
 {
-	var u = U(r.B("email"));
-	string name = r.B("songName")?.Trim(), director = r.B("musicDirector"), album = r.B("album"), movie = r.B("movieName");
+	var u = UserByEmail(r.Field("email"));
+	string name = r.Field("songName")?.Trim(), director = r.Field("musicDirector"), album = r.Field("album"), movie = r.Field("movieName");
 	if (string.IsNullOrEmpty(name))
 		throw new Fail(400);
 	var request = db.requests.FirstOrDefault(q => q.fulfilled == null && Same(q.songName, name) && (string.IsNullOrEmpty(director) || Same(q.director, director))
 		&& (string.IsNullOrEmpty(album) || Same(q.album, album)) && (string.IsNullOrEmpty(movie) || Same(q.movie, movie)));
 	if (request == null)
 		db.requests.Add(request = new Request { id = db.requests.Select(q => q.id).DefaultIfEmpty(0).Max() + 1, songName = name, director = director, album = album, movie = movie,
-			artist = r.B("songArtist"), lyricist = r.B("lyricist"), year = r.B("year"), added = DateTime.Now });
+			artist = r.Field("songArtist"), lyricist = r.Field("lyricist"), year = r.Field("year"), added = DateTime.Now });
 	request.votes.TryAdd(u.email, DateTime.Now);
 	return new { id = request.id, requestsCounter = request.votes.Count };
 });
 Get("/fulfilled/all/{email}", r =>
 {
-	var u = U(r["email"]);
+	var u = UserByEmail(r["email"]);
 	return Voted(u).Where(q => q.fulfilled != null && db.Song(q.songId) != null).OrderByDescending(q => q.fulfilled)
 		.Select(q => SongJson(r, db.Song(q.songId), u, q.notified.Contains(u.email) ? 1 : 0));
 });
 Get("/fulfilled/recent/{email}", r =>
 {
-	var u = U(r["email"]);
+	var u = UserByEmail(r["email"]);
 	return new { results = Songs(r, Voted(u).Where(q => q.fulfilled > DateTime.Now.AddDays(-30)).Select(q => db.Song(q.songId)), u) };
 });
 Get("/fulfilled/seen/{email}", r =>
 {
-	var u = U(r["email"]);
+	var u = UserByEmail(r["email"]);
 	var seen = Voted(u).Where(q => q.fulfilled != null && q.notified.Add(u.email)).Count();
 	return new { seen };
 });
 
 Get("/classes/{email}", r =>
 {
-	var u = U(r["email"]);
+	var u = UserByEmail(r["email"]);
 	return new { classes = db.Enrolled(u).Select(c => ClassJson(r, c, u)) };
 });
 Get("/producers/{id:int}", r => ProducerJson(r, db.producers.FirstOrDefault(p => p.id == int.Parse(r["id"])) ?? throw new Fail(404)));
 Get("/producers/classes/{id:int}", r => db.classes.Where(c => c.producer == int.Parse(r["id"])).Select(c => ClassJson(r, c, null)));
 Post("/lessons/complete", r =>
 {
-	var u = U(r.B("email"));
-	int id = int.Parse(r.B("id"));
+	var u = UserByEmail(r.Field("email"));
+	int id = int.Parse(r.Field("id"));
 	var c = db.classes.FirstOrDefault(x => Store.Lessons(x).Any(l => l.id == id)) ?? throw new Fail(404);
 	if (!u.classes.Contains(c.id))
 		throw new Fail(403);
@@ -451,31 +451,31 @@ Post("/lessons/complete", r =>
 
 Post("/sessions", r =>
 {
-	var u = U(r.B("email"));
+	var u = UserByEmail(r.Field("email"));
 	var session = new Session
 	{
-		song = S(r.B("song_id")).id, lesson = int.Parse(r.B("lesson_id") ?? "0"), seconds = r.Body["songAnalytics"]["session_time"].GetValue<int>(),
-		at = DateTime.ParseExact(r.B("date_hour"), F, CultureInfo.InvariantCulture)
+		song = SongById(r.Field("song_id")).id, lesson = int.Parse(r.Field("lesson_id") ?? "0"), seconds = r.Body["songAnalytics"]["session_time"].GetValue<int>(),
+		at = DateTime.ParseExact(r.Field("date_hour"), DateFormat, CultureInfo.InvariantCulture)
 	};
 	u.sessions.RemoveAll(s => s.at == session.at && s.song == session.song && s.lesson == session.lesson);
 	u.sessions.Add(session);
 	return new { sessions = u.sessions.Count };
 });
-Get("/stats/week/{email}/{n:int}", r => Weeks(U(r["email"]), int.Parse(r["n"])));
-Get("/stats/csv/{email}", r => new FileReply(Encoding.UTF8.GetBytes("date,song,lesson,minutes\n" + string.Concat(U(r["email"]).sessions.OrderBy(s => s.at)
-	.Select(s => $"{D(s.at)},{db.Song(s.song)?.name},{s.lesson},{Minutes(s.seconds)}\n"))), "text/csv"));
+Get("/stats/week/{email}/{n:int}", r => Weeks(UserByEmail(r["email"]), int.Parse(r["n"])));
+Get("/stats/csv/{email}", r => new FileReply(Encoding.UTF8.GetBytes("date,song,lesson,minutes\n" + string.Concat(UserByEmail(r["email"]).sessions.OrderBy(s => s.at)
+	.Select(s => $"{FormatDate(s.at)},{db.Song(s.song)?.name},{s.lesson},{Minutes(s.seconds)}\n"))), "text/csv"));
 Post("/recordings/analyse", Analyse);
 Post("/recordings/save", r =>
 {
-	var u = UserById(r.B("id_student"));
-	S(r.B("id_song"));
+	var u = UserById(r.Field("id_student"));
+	SongById(r.Field("id_song"));
 	u.recordings++;
-	return new { size = Convert.FromBase64String(r.B("file") ?? "").Length, recordings = u.recordings };
+	return new { size = Convert.FromBase64String(r.Field("file") ?? "").Length, recordings = u.recordings };
 });
 
 Post("/facebookAuth", r =>
 {
-	var token = r.B("token");
+	var token = r.Field("token");
 	if (string.IsNullOrEmpty(token))
 		throw new Fail(400);
 	db.facebook[token] = new FacebookLogin();
@@ -490,7 +490,7 @@ Get("/facebookAuth/{token}", r =>
 	return new
 	{
 		id = r["token"], user_id = user?.id ?? "", name = login.name, email = login.id + "@facebook.com", facebook_id = login.id, token = r["token"],
-		dat_created = D(login.created), flg_authenticated = true, flg_registered = user != null
+		dat_created = FormatDate(login.created), flg_authenticated = true, flg_registered = user != null
 	};
 });
 app.MapGet("/facebook/login/{token}", (string token, string id, string name) =>
@@ -547,6 +547,6 @@ namespace briraTix.Server
 
 		public string this[string name] => Context.Request.RouteValues.TryGetValue(name, out var v) ? v?.ToString() : null;
 
-		public string B(string name) => Body?[name]?.ToString();
+		public string Field(string name) => Body?[name]?.ToString();
 	}
 }
