@@ -34,8 +34,8 @@ namespace Component_Ongaku {
             // Progress calls, like callback, run on the background thread, not the Unity main
             // thread.
             progress ??= EmptyProgress;
-            songPlayer.LoadSong(song, success1 => {
-                if (!success1) {
+            songPlayer.LoadSong(song, success => {
+                if (!success) {
                     callback.Invoke(null);
                     return;
                 }
