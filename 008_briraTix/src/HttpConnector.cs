@@ -52,6 +52,8 @@ public class HttpRequestResult {
 
 public class HttpConnector : MonoBehaviour {
 
+    private static readonly HttpRequestResult OfflineResult = new HttpRequestResult(true, "No internet connection available", string.Empty, 0);
+
     public bool CheckInternetConnection() {
         // Dns.GetHostEntry is a synchronous lookup, so this blocks the calling thread until DNS
         // answers or fails.
@@ -77,7 +79,7 @@ public class HttpConnector : MonoBehaviour {
 			StartCoroutine (HandlerGet (p_url, p_callbackFinish));
 		} else {
 			Debug.Log ("Error: No internet connection available!");
-			if (p_callbackFinish != null) p_callbackFinish(new HttpRequestResult(true, "No internet connection available", string.Empty, 0));
+			if (p_callbackFinish != null) p_callbackFinish(OfflineResult);
 		}
 	}		
 
@@ -86,7 +88,7 @@ public class HttpConnector : MonoBehaviour {
             StartCoroutine(HandlerPost(p_url, p_postData, p_callbackFinish));
         } else {
             Debug.Log("Error: No internet connection available!");
-            if (p_callbackFinish != null) p_callbackFinish(new HttpRequestResult(true, "No internet connection available", string.Empty, 0));
+            if (p_callbackFinish != null) p_callbackFinish(OfflineResult);
         }
     }
 
@@ -96,7 +98,7 @@ public class HttpConnector : MonoBehaviour {
             StartCoroutine(HandlePut(p_url, p_bodyData, p_callbackFinish));
         } else {
             Debug.Log("Error: No internet connection available!");
-            if (p_callbackFinish != null) p_callbackFinish(new HttpRequestResult(true, "No internet connection available", string.Empty, 0));
+            if (p_callbackFinish != null) p_callbackFinish(OfflineResult);
         }
     }
     protected void Delete(string p_url, System.Action<HttpRequestResult> p_callbackFinish) {
@@ -104,7 +106,7 @@ public class HttpConnector : MonoBehaviour {
             StartCoroutine(HandleDelete(p_url, p_callbackFinish));
         } else {
             Debug.Log("Error: No internet connection available!");
-            if (p_callbackFinish != null) p_callbackFinish(new HttpRequestResult(true, "No internet connection available", string.Empty, 0));
+            if (p_callbackFinish != null) p_callbackFinish(OfflineResult);
         }
     }	
 
