@@ -570,6 +570,13 @@ namespace briraTix.Tests
 			Assert.Equal(new[] { "hindi" }, Group(search, "SongName").LanguagesToDisplay);
 		}
 
+		static RequestSongPanel OpenRequestForm(MainPanel main)
+		{
+			main.RequestsButtonPressed();
+			((RequestsDisplayPanel)main.GetDisplay(MainPanel.MainPanelState.Requests)).ButtonOpenNewSongRequest();
+			return (RequestSongPanel)main.GetDisplay(MainPanel.MainPanelState.RequestSong);
+		}
+
 		[Fact]
 		public void RequestFormFindsMatchesAndSavesTheRequest()
 		{
@@ -578,9 +585,7 @@ namespace briraTix.Tests
 			var existing = Record<OnSendSearchingForExistingSongs>();
 			var saved = Record<OnSendSongRequest>();
 			OpenMain(main);
-			main.RequestsButtonPressed();
-			((RequestsDisplayPanel)main.GetDisplay(MainPanel.MainPanelState.Requests)).ButtonOpenNewSongRequest();
-			var form = (RequestSongPanel)main.GetDisplay(MainPanel.MainPanelState.RequestSong);
+			var form = OpenRequestForm(main);
 			var fields = Get<InputField[]>(form, "InputFields");
 			Assert.Equal(MainPanel.MainPanelState.RequestSong, main.GetCurrentState());
 
@@ -763,9 +768,7 @@ namespace briraTix.Tests
 			var main = MainScene();
 			var existing = Record<OnSendSearchingForExistingSongs>();
 			OpenMain(main);
-			main.RequestsButtonPressed();
-			((RequestsDisplayPanel)main.GetDisplay(MainPanel.MainPanelState.Requests)).ButtonOpenNewSongRequest();
-			var form = (RequestSongPanel)main.GetDisplay(MainPanel.MainPanelState.RequestSong);
+			var form = OpenRequestForm(main);
 			var fields = Get<InputField[]>(form, "InputFields");
 			fields[0].text = "Tum Hi Ho";
 			form.InputFieldModified();
