@@ -49,6 +49,7 @@ namespace briraTix.Tests
 				string dll = Directory.GetFiles(Path.Combine(Root(), "stubs", "Server", "bin"), "briraTix.Server.dll", SearchOption.AllDirectories).First();
 				JsonNode seed = JsonNode.Parse(File.ReadAllText(Path.Combine(Path.GetDirectoryName(dll), "seed.json")));
 				seed["settings"]["newestVersion"] = "3.4.0";
+				seed["albums"].AsArray().Add(JsonNode.Parse("{\"id\":3,\"name\":\"Unreleased\",\"artist\":\"Anil Das\",\"year\":\"2025\",\"added\":\"2024-01-01 09:00:00\",\"genre\":\"Folk\",\"tracks\":[]}"));
 				Directory.CreateDirectory(data);
 				File.WriteAllText(Path.Combine(data, "seed.json"), seed.ToJsonString());
 				var start = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true, UseShellExecute = false };
@@ -377,6 +378,32 @@ namespace briraTix.Tests
 		}
 
 		[Fact]
+		public void ConnectionLostDuringASyncEndsItOnceAndItStaysInProgressUntilItsRequestsReturn()
+		{
+			LogIn();
+			int opened = 0, settings = app.Count("GET /api/settings/maxStoredSongs");
+			var counter = new Seen<OnUserLoginSuccessOpenMainPanel>(message => ++opened < 0);
+			EventBus.Instance.Subscribe(counter);
+			try
+			{
+				Post(new OnRequestSyncData());
+				Until(() => app.Count("GET /api/settings/maxStoredSongs") > settings);
+				Offline(() =>
+				{
+					Assert.Equal(1, opened);
+					Assert.True(DataManager.Instance.syncInProgress);
+					Until(() => !DataManager.Instance.syncInProgress);
+					PlayerLoop.Run(0.5f);
+					Assert.Equal(1, opened);
+				});
+			}
+			finally
+			{
+				EventBus.Instance.Unsubscribe(counter);
+			}
+		}
+
+		[Fact]
 		public void HomeListsPopularAndRecentlyAddedSongs()
 		{
 			LogIn();
@@ -407,6 +434,11 @@ namespace briraTix.Tests
 			Until(() => tracks != null);
 
 			Assert.Equal(new[] { "Desert Wind", "Old Radio", "Temple Bells" }, tracks.OrderBy(t => t.TrackNumber).Select(t => t.Song.SongInfo.SongName));
+
+			List<TrackSong> none = null;
+			DataManager.Instance.GetTracksForAlbum("none", albums.Single(a => a.AlbumName == "Unreleased").Id, Gui.UserProfile, (group, success, list) => none = list);
+			Until(() => none != null);
+			Assert.Empty(none);
 		}
 
 		[Fact]
@@ -449,6 +481,8 @@ namespace briraTix.Tests
 			Assert.True(PlaybackController.Instance.IsInitialized);
 			Assert.Equal((byte)'P', PlaybackController.Instance.SongFile[0]);
 			Assert.Equal((byte)'K', PlaybackController.Instance.SongFile[1]);
+			// Opening it counted a play, so the next play counts one more.
+			Assert.Equal(PlayerPrefs.GetInt("SongID_" + song.SongInfo.ServerGUID) + 1, PlayerPreferencesManager.IncrementSongIDPlayCount(song.SongInfo.ServerGUID));
 		}
 
 		// ---- song requests ----

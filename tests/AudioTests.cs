@@ -149,6 +149,20 @@ namespace briraTix.Tests
             Assert.Equal(4, plain.Timing.GetBeats(0));
             Assert.Equal(3, waltz.Timing.GetBeats(0));
             Assert.Equal(1440 * 2, waltz.TickCount);
+
+            // The same 4/4 in two tracks, then 3/4 from the second measure on.
+            var events = new MidiEventCollection(1, 480);
+            for (var track = 0; track < 2; track++)
+            {
+                events.AddEvent(new TimeSignatureEvent(0, 4, 2, 24, 8), track);
+            }
+            events.AddEvent(new TimeSignatureEvent(1920, 3, 2, 24, 8), 0);
+            events.AddEvent(new NoteOnEvent(3360, 1, 60, 100, 480), 1);
+            events.AddEvent(new NoteEvent(3840, 1, MidiCommandCode.NoteOff, 60, 0), 1);
+            events.PrepareForExport();
+            var stream = new MemoryStream();
+            MidiFile.Export(stream, events);
+            Assert.Equal(new[] { 0, 1920, 3360 }, Song.FromData(stream.ToArray()).Timing.Measures.Select(m => m.Start));
         }
 
         [Fact]

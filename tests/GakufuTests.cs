@@ -306,6 +306,16 @@ namespace briraTix.Tests
 		}
 
 		[Fact]
+		public void SlursOfTheSameNumberOnTwoStavesOfAPartStayApart()
+		{
+			var view = Load(Part("<staves>2</staves><clef number=\"1\"><sign>G</sign><line>2</line></clef><clef number=\"2\"><sign>F</sign><line>4</line></clef>", "",
+				Note("C5", "whole", 64, "<staff>1</staff>", "<slur type=\"start\"/>") + "<backup><duration>64</duration></backup>" + Note("C3", "whole", 64, "<staff>2</staff>", "<slur type=\"start\"/>", "2"),
+				Note("D5", "whole", 64, "<staff>1</staff>", "<slur type=\"stop\"/>") + "<backup><duration>64</duration></backup>" + Note("D3", "whole", 64, "<staff>2</staff>", "<slur type=\"stop\"/>", "2")), ScoreView.LayoutMode.Horizontal);
+
+			Assert.Equal(2, Drawn(view).OfType<VectorBezier>().Count());
+		}
+
+		[Fact]
 		public void AClefLateInTheFirstMeasureFollowsATrebleClef()
 		{
 			var view = Load(Part("", "", Note("C5", "half", 32) + "<attributes><clef><sign>F</sign><line>4</line></clef></attributes>" + Note("C3", "half", 32)), ScoreView.LayoutMode.Horizontal);

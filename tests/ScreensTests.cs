@@ -512,6 +512,12 @@ namespace briraTix.Tests
 			Assert.Equal("Popular song", ((SongInfo)Group(home, "Most Played Songs").ListOfDisplayDatas.Single()).SongName);
 			Assert.Equal("Liked song", ((UserSong)Group(library, "Songs").ListOfDisplayDatas.Single()).SongInfo.SongName);
 			Assert.Contains(main.DalnodexViewScroller.CurrentDisplayObjects, cell => cell is UserSongDisplay);
+
+			Post(Results(SearchTypes.Genres, DisplayObjectType.GENRE, new GenreDisplayData { GenreName = "Folk" }));
+			OnSendDisplayResults top = Results(SearchTypes.GenresTopSongs, DisplayObjectType.SONG_INFO, new SongInfo { SongName = "Rare", DownloadedTimes = 2 }, new SongInfo { SongName = "Hit", DownloadedTimes = 9 });
+			top.SearchedGenre = "Folk";
+			Post(top);
+			Assert.Equal(new[] { "Hit", "Rare" }, Group(home, "FolkTopTracks").ListOfDisplayDatas.Cast<SongInfo>().Select(s => s.SongName));
 		}
 
 		[Fact]

@@ -261,7 +261,7 @@ namespace Component_Gakufu
 		private static string CalculateKey(int partIndex, int staffIndex, Slur slur)
 		{
 			var number = slur.Number;
-			return partIndex + "_" + number;
+			return partIndex + "_" + staffIndex + "_" + number;
 		}
 
 		/// <summary>

@@ -114,7 +114,7 @@ namespace Component_SongPlayer
             {
                 // A new time signature only takes effect at a measure boundary; one whose tick
                 // falls inside a measure starts at the next measure.
-                if (current >= nextTimeSigEvent)
+                while (current >= nextTimeSigEvent)
                 {
                     TimeSignatureEvent timeSigEvent = timeSigEvents[timeSigEventIndex++];
 

@@ -396,7 +396,7 @@ public static class PlayerPreferencesManager
             var currentPlayCount = PlayerPrefs.GetInt(key);
             var incremented = currentPlayCount + 1;
             PlayerPrefs.SetInt(key, incremented);
-            return currentPlayCount;
+            return incremented;
         }
         
         // The first play stores 1. This method does not call PlayerPrefs.Save, so the value stays

@@ -2445,11 +2445,11 @@ namespace briraTix.Dalnodex.DataAccess
                             returnList.Add(currentTrack);
                         }
 					}
+				}
 
-					if (finishCallback != null)
-					{
-						finishCallback(groupID, true, returnList);
-					}
+				if (finishCallback != null)
+				{
+					finishCallback(groupID, true, returnList);
 				}
 			};
 

@@ -26,6 +26,7 @@ namespace briraTix.Dalnodex.Internal
     {
         private readonly LoginInterface loginInterface;
         private FacebookConnector _facebookConnector;
+        private bool syncEndedByConnectionLoss;
 
         #region Dependency Injection
         [Inject]
@@ -362,13 +363,13 @@ namespace briraTix.Dalnodex.Internal
                     {
                         finishCallback = (successDownloadingClasses) =>
                         {
-                            FinishedSync(true);
+                            FinishedSyncRequests(true);
                         }
                     });
                 }
                 else
                 {
-                    FinishedSync(false);
+                    FinishedSyncRequests(false);
                 }
             });
         }
@@ -376,6 +377,22 @@ namespace briraTix.Dalnodex.Internal
         private void HandleInternetDown()
         {
             FinishedSync(false);
+            // The sync's requests still run: it stays in progress until they return.
+            DataManager.Instance.syncInProgress = syncEndedByConnectionLoss = true;
+        }
+
+        /// <summary>
+        /// The end of the sync's requests finishes the sync, unless a connection loss has finished it
+        /// already; then it only ends the in-progress flag.
+        /// </summary>
+        private void FinishedSyncRequests(bool success)
+        {
+            if (syncEndedByConnectionLoss)
+            {
+                syncEndedByConnectionLoss = DataManager.Instance.syncInProgress = false;
+                return;
+            }
+            FinishedSync(success);
         }
 
         /// <summary>

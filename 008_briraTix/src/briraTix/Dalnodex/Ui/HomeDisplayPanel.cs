@@ -269,8 +269,8 @@ namespace briraTix.Dalnodex.Ui
                     case SearchTypes.GenresTopSongs:
                         GetGroupByID(message.SearchedGenre + "TopTracks").Enabled = songInfos.Count > 0;
                         GetGroupByID(message.SearchedGenre + "SearchGenre").Enabled = songInfos.Count > 0;
-                        // OrderBy is ascending, so the fewest downloads come first.
-                        HandleFinishedDownloadingGroupData(message.SearchedGenre + "TopTracks", songInfos.OrderBy((SongInfo s) => s.DownloadedTimes).Cast<IDisplayData>().ToList());
+                        // The most downloaded come first.
+                        HandleFinishedDownloadingGroupData(message.SearchedGenre + "TopTracks", songInfos.OrderByDescending((SongInfo s) => s.DownloadedTimes).Cast<IDisplayData>().ToList());
                         if (songInfos.Count <= 0)
                         {
                             GetGroupByID(message.SearchedGenre).DownloadState = DownloadState.NOT_STARTED;
