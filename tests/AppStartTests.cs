@@ -382,7 +382,7 @@ namespace briraTix.Tests
 		{
 			LogIn();
 			int opened = 0, settings = app.Count("GET /api/settings/maxStoredSongs");
-			var counter = new Seen<OnUserLoginSuccessOpenMainPanel>(message => ++opened < 0);
+			var counter = new Seen<OnUserLoginSuccessOpenMainPanel>(message => { opened++; return false; });
 			EventBus.Instance.Subscribe(counter);
 			try
 			{

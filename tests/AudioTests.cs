@@ -40,6 +40,11 @@ namespace briraTix.Tests
             }
 
             events.AddEvent(new MetaEvent(MetaEventType.EndTrack, 0, notes.Length * 480), 0);
+            return Export(events);
+        }
+
+        private static byte[] Export(MidiEventCollection events)
+        {
             events.PrepareForExport();
             var stream = new MemoryStream();
             MidiFile.Export(stream, events);
@@ -159,10 +164,7 @@ namespace briraTix.Tests
             events.AddEvent(new TimeSignatureEvent(1920, 3, 2, 24, 8), 0);
             events.AddEvent(new NoteOnEvent(3360, 1, 60, 100, 480), 1);
             events.AddEvent(new NoteEvent(3840, 1, MidiCommandCode.NoteOff, 60, 0), 1);
-            events.PrepareForExport();
-            var stream = new MemoryStream();
-            MidiFile.Export(stream, events);
-            Assert.Equal(new[] { 0, 1920, 3360 }, Song.FromData(stream.ToArray()).Timing.Measures.Select(m => m.Start));
+            Assert.Equal(new[] { 0, 1920, 3360 }, Song.FromData(Export(events)).Timing.Measures.Select(m => m.Start));
         }
 
         [Fact]
